@@ -1,0 +1,60 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+/// <summary>
+/// Shows a context menu when a cell is clicked with the right mouse button.
+/// </summary>
+public sealed class ContextMenuMouseHandler : ItemPanelBase
+{
+    private ContextMenuStrip m_contextMenu;
+
+    public ContextMenuMouseHandler(ContextMenuStrip contextMenu)
+    {
+        SetContextMenu(contextMenu);
+    }
+
+    public override void OnMouseUp(GridCellContext sender, MouseEventArgs e)
+    {
+        base.OnMouseUp(sender, e);
+
+        if (e.Button == MouseButtons.Right)
+        {
+            SelectionModel selection = sender.ParentGrid.GetSelection();
+
+            // select the clicked cell if it is not already part of the selection.
+            if (!selection.IsPositionSelected(sender.Position))
+            {
+                selection.ResetSelection(false);
+
+                switch (sender.ParentGrid.GetSelectionMode())
+                {
+                    case MouseButtonKind.Cell:
+                        selection.SelectCell(sender.Position, false);
+                        break;
+                    case MouseButtonKind.Column:
+                        selection.SelectColumn(sender.Position.Column);
+                        break;
+                    case MouseButtonKind.Row:
+                        selection.SelectRow(sender.Position.Row);
+                        break;
+                    default:
+                        // Any other selection mode throws before the menu is shown.
+                        throw new System.InvalidOperationException(StringTable.Get(289354296));
+                }
+            }
+
+            // The menu is placed at the click point in the grid's coordinates.
+            GetContextMenu().Show(sender.ParentGrid, new Point(e.X, e.Y));
+        }
+    }
+
+    public ContextMenuStrip GetContextMenu()
+    {
+        return m_contextMenu;
+    }
+
+    protected void SetContextMenu(ContextMenuStrip contextMenu)
+    {
+        m_contextMenu = contextMenu;
+    }
+}

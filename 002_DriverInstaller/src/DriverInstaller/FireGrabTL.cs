@@ -1,0 +1,136 @@
+using System;
+
+namespace DriverInstaller
+{
+    /// <summary>
+    /// VimbaIWrapper product installation for FireGrab transport layer
+    /// </summary>
+    public class FireGrabTL : ProductDriver
+    {
+        #region Constructors
+
+        #region Constructor 1: create instance from existing installation
+
+        /// <summary>
+        /// Creates an instance of FireGrabTL from an existing installation.
+        /// Reads all driver package installations made for FireGrabTL
+        /// </summary>
+        /// <param name="productInstallation">an existing installation</param>
+        /// <param name="creationTime">the time of when the installation has been made</param>
+        public FireGrabTL(PackageRecord productInstallation, DateTime creationTime)
+            : base(productInstallation, creationTime)
+        {
+            // Check if install location exists
+            description = productInstallation.getInstallDir();
+            // An empty or missing install directory makes the constructor throw, so no instance
+            // exists without a usable base path.
+            if (string.IsNullOrEmpty(description))
+            {
+                throw new Exception(StringTable.Get(289376013));
+            }
+        }
+
+        #endregion
+
+        #endregion
+
+        /// <summary>
+        /// Product code for FireGrab transport layer
+        /// </summary>
+        private static readonly Guid productCode_FireGrabTL = new Guid("{53631D87-0BF2-4895-98EB-562698534E9F}");
+
+        /// <summary>
+        /// Gets list of FireGrabTL that are installed
+        /// </summary>
+        /// <param name="deviceClassGuid"></param>
+        /// <returns></returns>
+        public static PackageNode[] GetInstalledProducts(Guid deviceClassGuid)
+        {
+            if (deviceClassGuid == RegisteredProvider.ProviderId)
+            {
+                // Only the provider class id returns FireGrabTL installations; any other id gives
+                // an empty array, never null.
+                return ProductDriver.LoadDrivers(productCode_FireGrabTL, typeof(FireGrabTL));
+            }
+            return new PackageNode[0];
+        }
+
+        /// <summary>
+        /// Accesses if the FireGrab driver package is compatible with
+        /// a new product installation
+        /// </summary>
+        /// <param name="newProduct">product to verify the compatibility with
+        /// the FireGrab driver</param>
+        /// <returns>true if the products are compatible</returns>
+        public override bool IsCompatibleWith(PackageNode newProduct)
+        {
+            bool compatible = base.IsCompatibleWith(newProduct);
+
+            // Installer is always compatible
+            if (!compatible)
+            {
+                // When the base check fails, any DriverProduct is still treated as compatible.
+                compatible = (newProduct is DriverProduct);
+            }
+
+            return compatible;
+        }
+
+        /// <summary>
+        /// Adds all driver packages FireGrabTL consists of
+        /// </summary>
+        protected override void AddDriverPackages()
+        {
+            // decide whether the current os is 64Bit or not
+            string environmentProcessorArchitecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
+
+            // Only the value "AMD64" counts as 64 bit; any other or missing value takes the 32 bit
+            // path.
+            bool isQueasyGrabUsed = environmentProcessorArchitecture == "AMD64";
+
+            string drivefileName;
+
+            if(isQueasyGrabUsed)
+            {
+                drivefileName = @"Drivers\queasyGrab 0.2.6.21 (64Bit)\FireGrab.inf";
+            }
+            else
+            {
+                drivefileName = @"Drivers\queasyGrab 0.2.6.21\FireGrab.inf";
+            }
+
+            // Returns null when no package is built, and then no files are added.
+            ComClassInfo firegrabPackage = CreateDriverFile(RegisteredProvider.ProviderId, System.IO.Path.Combine(description, drivefileName), "PCIFireGrabber_Driver_Name", "firegrabber_driver_description");
+            if (firegrabPackage != null)
+            {
+
+
+                // x64 OS files
+                string vimbaxSysFile = System.IO.Path.Combine(System.IO.Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21 (64Bit)"), "firegrab.sys");
+                // Here the 64 bit files are mapped to the System_x86 directory and the 32 bit
+                // files to System, the reverse of FirePackage.
+                string destVimbaxSysFile = System.IO.Path.Combine(SystemDirectories.getSystemDirectoryPath(SystemDirectories.SystemDirectoryType.System_x86), "firegrab.sys");
+                firegrabPackage.addFile(vimbaxSysFile, destVimbaxSysFile);
+
+                string vimbaxCatFile = System.IO.Path.Combine(System.IO.Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21 (64Bit)"), "VimbaSys.cat");
+                string destVimbaxCatFile = System.IO.Path.Combine(SystemDirectories.getSystemDirectoryPath(SystemDirectories.SystemDirectoryType.System_x86), "VimbaSys.cat");
+                firegrabPackage.addFile(vimbaxCatFile, destVimbaxCatFile);
+
+                // x86 OS files; on a 64Bit capable operating system copy the 32Bit driver to the system32 folder
+                if (isQueasyGrabUsed)
+                {
+                    vimbaxSysFile = System.IO.Path.Combine(System.IO.Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21"), "firegrab.sys");
+                    destVimbaxSysFile = System.IO.Path.Combine(SystemDirectories.getSystemDirectoryPath(SystemDirectories.SystemDirectoryType.System), "firegrab.sys");
+                    firegrabPackage.addFile(vimbaxSysFile, destVimbaxSysFile);
+
+                    vimbaxCatFile = System.IO.Path.Combine(System.IO.Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21"), "VimbaSys.cat");
+                    destVimbaxCatFile = System.IO.Path.Combine(SystemDirectories.getSystemDirectoryPath(SystemDirectories.SystemDirectoryType.System), "VimbaSys.cat");
+                    firegrabPackage.addFile(vimbaxCatFile, destVimbaxCatFile);
+                }
+
+                // The package is listed only after all of its file mappings have been added.
+                files.Add(firegrabPackage);
+            }
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+/// <summary>
+/// This class represents a device driver
+/// </summary>
+public sealed class DriverProduct : PackageNode
+{
+    /// <summary>
+    /// Built from the first registered USB driver entry; the registry helper is disposed even if no
+    /// entry exists.
+    /// </summary>
+    public DriverProduct()
+    {
+        name = StringTable.cjs(289385150);
+        DriverFileHelper registry = new DriverFileHelper(RegisteredProvider.ProviderId);
+        try
+        {
+           DriverFileHelper.ts[] usb_drivers = registry.fev(StringTable.cjs(289385150));
+            // A missing USB driver entry makes construction throw.
+            if (usb_drivers.Length == 0)
+            {
+                throw new Exception(StringTable.cjs(289402160));
+            }
+            string driver_name = Path.GetFileName(usb_drivers[0].flh());
+            files = new System.Collections.Generic.List<ComClassInfo>();
+            files.Add(new ComClassInfo(RegisteredProvider.ProviderId, driver_name, usb_drivers[0].flf(), 
+                usb_drivers[0].flb(), this));
+
+           label =  usb_drivers[0].fkx();
+        }
+        finally
+        {
+            ((IDisposable)registry).Dispose();
+        }
+        Dump();
+    }
+
+    /// <summary>
+    /// Accepts any driver as compatible.
+    /// </summary>
+    public override bool IsCompatibleWith(PackageNode driver)
+    {
+        return true;
+    }
+}

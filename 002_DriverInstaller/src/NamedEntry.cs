@@ -1,0 +1,61 @@
+using System.Reflection;
+
+[DefaultMember("Item")]
+public abstract class NamedEntry
+{
+    private string name;
+    private string trafficCode;
+    private qf columnType;
+
+	private uf view;
+
+    internal NamedEntry(string name, 
+        string trafficCode,
+        qf column_type)
+    {
+        // The default group never keeps a code, whatever the caller passed.
+        if (column_type == qf.FilterDefaultColumnGroup)
+        {
+            // the default group has no code
+            trafficCode = null;
+        }
+
+        this.name = name;
+        this.trafficCode = trafficCode;
+        this.columnType = column_type;
+    }
+
+    public string GetVersion()
+    {
+        return trafficCode;
+    }
+
+    public qf GetKind()
+    {
+        return columnType;
+    }
+
+    public abstract bool IsAvailable();
+
+    public abstract string GetValue(string tableName);
+    
+    /// <summary>
+    /// Returns the view of this entry, created on first use
+    /// </summary>
+    public virtual uf GetView()
+    {
+        // Created lazily and cached, so each call returns the same view.
+        if (view == null)
+            view = new uf(this);
+
+        return view;
+    }
+
+    internal string GetName()
+    {
+        return name;
+    }
+
+    internal abstract int GetItemCount();
+
+}

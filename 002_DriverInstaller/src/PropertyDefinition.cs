@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+
+/// <summary>
+/// Describes a property of the owner and the cells used to show it.
+/// </summary>
+public sealed class PropertyDefinition : PropertyDescriptorBase
+{
+    private string m_propertyName;
+    private PropertyDescriptor m_descriptor;
+    private Cell2 m_primaryConverter;
+    private Cell2 m_fallbackConverter;
+    private List<ConverterFilter> m_filters = new List<ConverterFilter>();
+    private Dictionary<ConverterFilter, Cell2> m_filterConverters = new Dictionary<ConverterFilter, Cell2>();
+
+    #region Constructors
+    public PropertyDefinition(OwnerComponent owner)
+        : base(owner)
+    {
+        m_primaryConverter = new TextLabel(string.Empty);
+        m_fallbackConverter = new ObjectEditorCell();
+    }
+
+    public PropertyDefinition(OwnerComponent owner, Cell2 primaryConverter, Cell2 fallbackConverter, string propertyName)
+        : base(owner)
+    {
+        m_propertyName = propertyName;
+        m_primaryConverter = primaryConverter;
+        m_fallbackConverter = fallbackConverter;
+    }
+    #endregion
+
+    public static PropertyDefinition CreateDefault(OwnerComponent owner)
+    {
+        return new PropertyDefinition(owner, new NullConverter(), new ObjectConverter(), null);
+    }
+
+    public OwnerComponent GetOwner()
+    {
+        return (OwnerComponent)GetBaseOwner();
+    }
+
+    public string GetPropertyName()
+    {
+        return m_propertyName;
+    }
+
+    public void SetPropertyName(string propertyName)
+    {
+        m_propertyName = propertyName;
+        // A changed name invalidates the cached descriptor so the next lookup finds the new
+        // property.
+        m_descriptor = null;
+    }
+
+    public void ResetDescriptor()
+    {
+        m_descriptor = null;
+    }
+
+    /// <summary>
+    /// Looks up the descriptor of the property on the owner, ignoring case.
+    /// </summary>
+    public PropertyDescriptor GetPropertyDescriptor()
+    {
+        // The descriptor is cached after the first successful lookup; a failed lookup stays null
+        // and is tried again on the next call.
+        if (m_descriptor == null && GetOwner().GetPropertyDescriptors() != null)
+        {
+            m_descriptor = GetOwner().GetPropertyDescriptors().Find(GetPropertyName(), StringComparison.InvariantCultureIgnoreCase);
+        }
+
+        return m_descriptor;
+    }
+
+    public Cell2 GetPrimaryConverter()
+    {
+        return m_primaryConverter;
+    }
+
+    public void SetPrimaryConverter(Cell2 converter)
+    {
+        m_primaryConverter = converter;
+    }
+
+    public Cell2 GetFallbackConverter()
+    {
+        return m_fallbackConverter;
+    }
+
+    public void SetFallbackConverter(Cell2 converter)
+    {
+        m_fallbackConverter = converter;
+    }
+
+    public List<ConverterFilter> GetFilters()
+    {
+        return m_filters;
+    }
+
+    /// <summary>
+    /// Returns the cell for the given row, using the first filter that matches.
+    /// </summary>
+    public Cell2 GetConverter(int row)
+    {
+        // Filters are tried in list order and the first match wins; with no match the fallback
+        // converter is returned itself.
+        object value = GetOwner().GetDataSource().GetItem(row);
+
+        foreach (ConverterFilter filter in GetFilters())
+        {
+            if (filter.Matches(this, row, value))
+            {
+                Cell2 converter;
+                // One converter is made per filter from the fallback and reused for every row;
+                // changing the fallback later does not affect converters already made.
+                if (!m_filterConverters.TryGetValue(filter, out converter))
+                {
+                    converter = filter.CreateConverter(GetFallbackConverter());
+                    m_filterConverters.Add(filter, converter);
+                }
+
+                return converter;
+            }
+        }
+
+        return GetFallbackConverter();
+    }
+}

@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using System.Diagnostics;
+
+public sealed class RegisteredInstall : PackageNode
+{
+    private string dllFileName = "Python32.dll";
+    private string libFileName = "Python32.lib";
+
+    #region Constructor
+
+    private RegisteredInstall()
+    {
+        if (SystemInfo.GetOsVersion() >= 1000)
+        {
+            Trace.WriteLine("NewerVersionsDependencyChecker: Version 4.2+ solves the NearestForward bug");
+            dllFileName = "Python32.dll";
+            libFileName = "Python32.lib";
+        }
+    }
+    #endregion
+
+    #region FindInstalled
+    /// <summary>
+    /// Each name is looked for as a substring of DisplayName, in this order, and the first match
+    /// wins.
+    /// </summary>
+    private static readonly string[] KeyNamesLong = new string[] { "Python32.dll", "Python32.lib" };
+
+    /// <summary>
+    /// Find the packages installed on this machine
+    /// </summary>
+    /// <returns></returns>
+    public static PackageNode[] FindInstalled(Guid feature)
+    {
+        List<PackageNode> deps = new List<PackageNode>();
+
+        // Only this feature is searched; any other feature gives an empty array.
+        if (feature == MachineRegistration.ClassId)
+        {
+            // In a 32-bit process this view is redirected by WOW64, so only 32-bit uninstall
+            // entries are listed.
+            using (Microsoft.Win32.RegistryKey localMachine = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall"))
+            {
+                foreach (string keyName in localMachine.GetSubKeyNames())
+                {
+                    using (Microsoft.Win32.RegistryKey RegistryKeyClass = localMachine.OpenSubKey(keyName))
+                    {
+                        string displayName = (string)RegistryKeyClass.GetValue("DisplayName", null);
+                        // Uninstall entries without a DisplayName are skipped.
+                        if (string.IsNullOrEmpty(displayName))
+                            continue;
+                        string foundKeyName = null;
+                        foreach (string key in KeyNamesLong)
+                        {
+                            if (displayName.Contains(key))
+                            {
+                                foundKeyName = key;
+                                break;
+                            }
+                        }
+
+                        if (string.IsNullOrEmpty(foundKeyName))
+                            continue;
+
+                        RegisteredInstall tmp = new RegisteredInstall();
+                        tmp.name = foundKeyName;
+                        tmp.version = StringVersionFromName(displayName);
+                        // description holds the install folder, which CheckFileVersion combines
+                        // with the file names.
+                        tmp.description = (string)RegistryKeyClass.GetValue("InstallLocation", null);
+
+                        // An entry without an install location is left out of the result entirely.
+                        if (string.IsNullOrEmpty(tmp.description))
+                        {
+                            Trace.WriteLine("NewerVersionsDependencyChecker: Can't read install path registry key");
+                            continue;
+                        }
+
+                        // A file entry is added only when both files exist. The package is listed
+                        // either way.
+                        tmp.CheckFileVersion();
+                        Trace.WriteLine(string.Format("NewerVersionsDependencyChecker found: PackageName : {0}, version {1} ({2})", tmp.GetName(), tmp.GetVersion(), RegistryKeyClass.ToString()));
+                        tmp.Dump();
+
+                        deps.Add(tmp);
+                    }
+                }
+            }
+        }
+
+        return deps.ToArray();
+    }
+
+    #endregion
+
+    /// <summary>
+    /// Extract the version from the product name
+    /// </summary>
+    /// <param name="name"></param>
+    /// <returns></returns>
+    private static Version StringVersionFromName(string name)
+    {
+        Regex newRegex = new Regex(@"(?<MINOR>\d+\.\d+\.\d+)");
+        Match versionMatch = newRegex.Match(name);
+        if (versionMatch == null || !versionMatch.Success)
+            return null;
+        return new Version(versionMatch.Groups["MINOR"].Value);
+    }
+
+    private void CheckFileVersion()
+    {
+        string pathDLL = System.IO.Path.Combine(description, dllFileName);
+        string pathLIB = System.IO.Path.Combine(description, libFileName);
+
+        // Check if file exist
+        if (System.IO.File.Exists(pathDLL) == false)
+        {
+            Trace.WriteLine(string.Format("NewerVersionsDependencyChecker : Can't find runtime {0}", pathDLL));
+            return;
+        }
+
+        if (System.IO.File.Exists(pathLIB) == false)
+        {
+            Trace.WriteLine(string.Format("NewerVersionsDependencyChecker : Can't find runtime {0}", pathLIB));
+            return;
+        }
+
+        // Check version
+        FileVersionInfo runtimePackageVersion = FileVersionInfo.GetVersionInfo(pathDLL);
+        // The version comes from the DLL's file version resource, in all four parts, not from the
+        // product name.
+        Version version = new Version(runtimePackageVersion.FileMajorPart, runtimePackageVersion.FileMinorPart, runtimePackageVersion.FileBuildPart, runtimePackageVersion.FilePrivatePart);
+
+        ComClassInfo dependencyFileRecommended = new ComClassInfo(MachineRegistration.ClassId, dllFileName, pathLIB, version, this);
+        files.Add(dependencyFileRecommended);
+    }
+
+    /// <summary>
+    /// Is this Version compatible as a depency (eg are its change compatible with the required version).
+    /// </summary>
+    /// <param name="test">Version to test.</param>
+    /// <returns>True if compatible with this Version, false otherwise.</returns>
+    public override bool IsCompatibleWith(PackageNode test)
+    {
+        return base.IsCompatibleWith(test);
+    }
+}

@@ -1,0 +1,17 @@
+using SourceGrid.Cells.Models;
+using SourceGrid.Cells.Views;
+
+public sealed class RichTextCell : EditableCell
+{
+    /// <summary>
+    /// Uses the same rich-text view, model, controller and editor as RichTextEditor, but with the
+    /// shared default view.
+    /// </summary>
+    public RichTextCell()
+    {
+        this.SetView(SourceGrid.Cells.Views.RichTextBox.Default);
+        this.GetModel().gbq(new SourceGrid.Cells.Models.RichTextBox());
+        this.AddController(r.abp);
+        this.SetEditor(new kc());
+    }
+}

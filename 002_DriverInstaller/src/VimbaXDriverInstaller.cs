@@ -1,0 +1,37 @@
+using System;
+using System.Runtime.Serialization;
+
+[Serializable]
+public sealed class UnsupportedTypeException : BaseException
+{
+    /// <summary>
+    /// The message places type.ToString() between two string-table entries.
+    /// </summary>
+    public UnsupportedTypeException(Type type) : base(string.Concat(StringTable.cjs(289381553), type.ToString(), StringTable.cjs(289381541)))
+    {
+    }
+
+    /// <summary>
+    /// Needed so this [Serializable] exception can be rebuilt on deserialization, which otherwise
+    /// fails.
+    /// </summary>
+    protected UnsupportedTypeException(SerializationInfo info, StreamingContext context) : base(info, context)
+    {
+    }
+}
+
+[Serializable]
+public class AutoScrollNotSupportedException : ApplicationException
+{
+    public AutoScrollNotSupportedException(string message) : base(message)
+    {
+    }
+
+    public AutoScrollNotSupportedException(string message, Exception innerException) : base(message, innerException)
+    {
+    }
+
+    protected AutoScrollNotSupportedException(SerializationInfo info, StreamingContext context) : base(info, context)
+    {
+    }
+}
