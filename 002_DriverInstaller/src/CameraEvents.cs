@@ -7,7 +7,7 @@ public sealed class ValueOutOfRangeException : BaseException
     /// The out-of-range value sits between two table strings, so the message always shows it.
     /// </summary>
     public ValueOutOfRangeException(int reason)
-        : base(StringTable.cjs(289379647) + reason + StringTable.cjs(289379667))
+        : base(StringTable.GetString(289379647) + reason + StringTable.GetString(289379667))
     { }
 
     #region Serialization

@@ -28,7 +28,7 @@ public sealed class CommandDispatcher
 
         try
         {
-            System.Diagnostics.Trace.WriteLine(string.Format(StringTable.cjs(289377592), configuration.fzt()));
+            System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289377592), configuration.fzt()));
             // Indentation opened here is always closed in the finally block, so traces stay
             // balanced even when a command throws.
             System.Diagnostics.Trace.Indent();
@@ -79,25 +79,25 @@ public sealed class CommandDispatcher
                     // Uninstall is rejected exactly like an unknown command, so callers cannot
                     // tell it apart from a typo.
                     throw new DriverInstallException(
-                        string.Format(StringTable.cjs(289377631), configuration.fzt()),
+                        string.Format(StringTable.GetString(289377631), configuration.fzt()),
                         DriverInstaller.ErrorCode.UnknownCommand);
 
                 default:
                     throw new DriverInstallException(
-                        string.Format(StringTable.cjs(289377631), configuration.fzt()),
+                        string.Format(StringTable.GetString(289377631), configuration.fzt()),
                         DriverInstaller.ErrorCode.UnknownCommand);
             }
         }
         catch (DriverInstallException e)
         {
-            System.Diagnostics.Trace.WriteLine(string.Format(StringTable.cjs(289377660), e));
+            System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289377660), e));
             // The installer exception carries its own error code, which becomes the process
             // result.
             errorCode = e.geu();
         }
         catch (Exception e)
         {
-            System.Diagnostics.Trace.WriteLine(string.Format(StringTable.cjs(289377660), e));
+            System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289377660), e));
             // Any other exception is collapsed into UnknownError; the details survive only in the
             // trace.
             errorCode = DriverInstaller.ErrorCode.UnknownError;
@@ -107,7 +107,7 @@ public sealed class CommandDispatcher
             System.Diagnostics.Trace.Unindent();
         }
 
-        System.Diagnostics.Trace.WriteLine(string.Format(StringTable.cjs(289377642), errorCode));
+        System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289377642), errorCode));
 
         // The enum value is the process exit code, so renumbering ErrorCode changes what callers
         // see.
@@ -151,27 +151,27 @@ public sealed class CommandDispatcher
             {
                 // it must be a name (with maybe a version)
                 System.Text.RegularExpressions.Regex regex =
-                    new System.Text.RegularExpressions.Regex(StringTable.cjs(289377678));
+                    new System.Text.RegularExpressions.Regex(StringTable.GetString(289377678));
                 System.Text.RegularExpressions.Match match = regex.Match(product_string);
                 // A string that does not match the name pattern is rejected at once rather than
                 // tried as a name.
                 if (match.Success)
                 {
-                    string driver_name = match.Groups[StringTable.cjs(289382817)].Value.Trim();
+                    string driver_name = match.Groups[StringTable.GetString(289382817)].Value.Trim();
                     System.Version product_version;
                     // An empty version group means any version, passed on as null.
-                    if (!string.IsNullOrEmpty(match.Groups[StringTable.cjs(289388910)].Value))
+                    if (!string.IsNullOrEmpty(match.Groups[StringTable.GetString(289388910)].Value))
                     {
                         try
                         {
-                            product_version = new Version(match.Groups[StringTable.cjs(289388910)].Value);
+                            product_version = new Version(match.Groups[StringTable.GetString(289388910)].Value);
                         }
                         catch (Exception)
                         {
                             // An unparsable version is reported as ProductNotFound, not as a
                             // syntax error.
                             throw new DriverInstallException(
-                                StringTable.cjs(289377764),
+                                StringTable.GetString(289377764),
                                 DriverInstaller.ErrorCode.ProductNotFound);
                         }
                     }
@@ -184,7 +184,7 @@ public sealed class CommandDispatcher
                 else
                 {
                     throw new DriverInstallException(
-                        StringTable.cjs(289377280),
+                        StringTable.GetString(289377280),
                         DriverInstaller.ErrorCode.ProductNotFound);
                 }
             }
@@ -192,7 +192,7 @@ public sealed class CommandDispatcher
             if (product == null)
             {
                 throw new DriverInstallException(
-                    string.Format(StringTable.cjs(289377365), product_string),
+                    string.Format(StringTable.GetString(289377365), product_string),
                     DriverInstaller.ErrorCode.ProductNotFound);
             }
 
@@ -214,7 +214,7 @@ public sealed class CommandDispatcher
         {
             // An argument with this prefix names a whole device class; the rest of the string is
             // compared case-insensitively with each class's friendly name.
-            if (device_string.StartsWith(StringTable.cjs(289380571)))
+            if (device_string.StartsWith(StringTable.GetString(289380571)))
             {
                 string device_class = device_string.Substring(1);
                 if (string.Compare(device_class, ComponentCatalog2.GetFriendlyName(RegisteredProvider.ProviderId), true) == 0)
@@ -314,7 +314,7 @@ public sealed class CommandDispatcher
         // Devices are checked before products, so a command lacking both reports DeviceNeeded.
         if (devices.Length == 0)
         {
-            System.Diagnostics.Trace.WriteLine(string.Format(StringTable.cjs(289377394)));
+            System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289377394)));
             throw new DriverInstallException(DriverInstaller.ErrorCode.DeviceNeeded);
         }
 
@@ -348,7 +348,7 @@ public sealed class CommandDispatcher
             }
             else
             {
-                throw new Exception(string.Format(StringTable.cjs(289377440), device.GetType()));
+                throw new Exception(string.Format(StringTable.GetString(289377440), device.GetType()));
             }
             ed.gdi(operation);
         }
@@ -381,7 +381,7 @@ public sealed class CommandDispatcher
         Component[] devices = FindDevices(installation);
         if (devices.Length == 0)
         {
-            System.Diagnostics.Trace.WriteLine(string.Format(StringTable.cjs(289377473)));
+            System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289377473)));
             throw new DriverInstallException(DriverInstaller.ErrorCode.DeviceNeeded);
         }
 

@@ -184,10 +184,10 @@ public sealed class ComponentCatalog2
             m_primaryEntries[RegisteredProvider.ProviderId] = ComponentFactory.CreateComponents(RegisteredProvider.ProviderId, m_fallbackEntries[RegisteredProvider.ProviderId]);
             m_primaryEntries[ToolIds.DriverToolId] = ComponentFactory.CreateComponents(ToolIds.DriverToolId, m_fallbackEntries[ToolIds.DriverToolId]);
 
-            Trace.WriteLine(StringTable.Get(289377910));
+            Trace.WriteLine(StringTable.GetString(289377910));
             PrintPackages();
             PrintComponents();
-            Trace.WriteLine(StringTable.Get(289377929));
+            Trace.WriteLine(StringTable.GetString(289377929));
         }
         finally
         {
@@ -231,7 +231,7 @@ public sealed class ComponentCatalog2
         if (first.GetVersionString() == null) return -1;
         if (second.GetVersionString() == null) return 1;
 
-        Regex regex = new Regex(StringTable.Get(289377978));
+        Regex regex = new Regex(StringTable.GetString(289377978));
         Match firstMatch = regex.Match(first.GetVersionString());
         Match secondMatch = regex.Match(second.GetVersionString());
 
@@ -239,12 +239,12 @@ public sealed class ComponentCatalog2
         {
             // The named groups must hold digits; Convert.ToInt32 throws FormatException otherwise,
             // and an empty group converts to 0.
-            int firstMajor = Convert.ToInt32(firstMatch.Groups[StringTable.Get(289378035)].Value);
-            int firstMinor = Convert.ToInt32(firstMatch.Groups[StringTable.Get(289378107)].Value);
-            int firstBuild = Convert.ToInt32(firstMatch.Groups[StringTable.Get(289378021)].Value);
-            int secondMajor = Convert.ToInt32(secondMatch.Groups[StringTable.Get(289378035)].Value);
-            int secondMinor = Convert.ToInt32(secondMatch.Groups[StringTable.Get(289378107)].Value);
-            int secondBuild = Convert.ToInt32(secondMatch.Groups[StringTable.Get(289378021)].Value);
+            int firstMajor = Convert.ToInt32(firstMatch.Groups[StringTable.GetString(289378035)].Value);
+            int firstMinor = Convert.ToInt32(firstMatch.Groups[StringTable.GetString(289378107)].Value);
+            int firstBuild = Convert.ToInt32(firstMatch.Groups[StringTable.GetString(289378021)].Value);
+            int secondMajor = Convert.ToInt32(secondMatch.Groups[StringTable.GetString(289378035)].Value);
+            int secondMinor = Convert.ToInt32(secondMatch.Groups[StringTable.GetString(289378107)].Value);
+            int secondBuild = Convert.ToInt32(secondMatch.Groups[StringTable.GetString(289378021)].Value);
 
             // Fields compare numerically in order major, minor, build; for example 2.10.0 against
             // 2.9.5 gives 10 - 9 = 1, so 2.10.0 sorts later even though it is smaller as text.
@@ -410,26 +410,26 @@ public sealed class ComponentCatalog2
     {
         foreach (PackageNode package in GetAllFallbackEntries())
         {
-            Trace.WriteLine(String.Format(StringTable.Get(289374484), package));
+            Trace.WriteLine(String.Format(StringTable.GetString(289374484), package));
             // Every Indent is paired with an Unindent in a finally block, so an exception while
             // printing does not leave the trace indented for later output.
             Trace.Indent();
 
             try
             {
-                Trace.WriteLine(String.Format(StringTable.Get(289374465), package.GetFileDate()));
-                Trace.WriteLine(String.Format(StringTable.Get(289374502), package.GetBuildDate()));
-                Trace.WriteLine(String.Format(StringTable.Get(289374555), package.GetDescription()));
+                Trace.WriteLine(String.Format(StringTable.GetString(289374465), package.GetFileDate()));
+                Trace.WriteLine(String.Format(StringTable.GetString(289374502), package.GetBuildDate()));
+                Trace.WriteLine(String.Format(StringTable.GetString(289374555), package.GetDescription()));
 
                 foreach (ComClassInfo file in package.GetFiles())
                 {
-                    Trace.WriteLine(String.Format(StringTable.Get(289374584), file));
+                    Trace.WriteLine(String.Format(StringTable.GetString(289374584), file));
                     Trace.Indent();
 
                     try
                     {
-                        Trace.WriteLine(String.Format(StringTable.Get(289374613), file.GetClassId(), GetFriendlyName(file.GetClassId())));
-                        Trace.WriteLine(String.Format(StringTable.Get(289374640), file.GetPath()));
+                        Trace.WriteLine(String.Format(StringTable.GetString(289374613), file.GetClassId(), GetFriendlyName(file.GetClassId())));
+                        Trace.WriteLine(String.Format(StringTable.GetString(289374640), file.GetPath()));
                     }
                     finally
                     {
@@ -462,11 +462,11 @@ public sealed class ComponentCatalog2
             }
             else if (providerId == ToolIds.DriverToolId)
             {
-                providerName = StringTable.Get(289374677);
+                providerName = StringTable.GetString(289374677);
             }
             else
             {
-                providerName = StringTable.Get(289377544);
+                providerName = StringTable.GetString(289377544);
             }
 
             // A provider whose creation yielded null or an empty array is logged on one line and
@@ -475,52 +475,52 @@ public sealed class ComponentCatalog2
 
             if (components == null || components.Length == 0)
             {
-                Trace.WriteLine(String.Format(StringTable.Get(289374687), providerName, providerId));
+                Trace.WriteLine(String.Format(StringTable.GetString(289374687), providerName, providerId));
                 continue;
             }
 
-            Trace.WriteLine(String.Format(StringTable.Get(289374237), providerName, providerId));
+            Trace.WriteLine(String.Format(StringTable.GetString(289374237), providerName, providerId));
             Trace.Indent();
 
             try
             {
                 foreach (Component component in components)
                 {
-                    Trace.WriteLine(String.Format(StringTable.Get(289374250), component.GetName()));
+                    Trace.WriteLine(String.Format(StringTable.GetString(289374250), component.GetName()));
                     Trace.Indent();
 
                     try
                     {
-                        Trace.WriteLine(String.Format(StringTable.Get(289374279), component.GetId()));
-                        Trace.WriteLine(String.Format(StringTable.Get(289374308), component.GetVersionString()));
-                        Trace.WriteLine(String.Format(StringTable.Get(289374361), component.GetDescription()));
+                        Trace.WriteLine(String.Format(StringTable.GetString(289374279), component.GetId()));
+                        Trace.WriteLine(String.Format(StringTable.GetString(289374308), component.GetVersionString()));
+                        Trace.WriteLine(String.Format(StringTable.GetString(289374361), component.GetDescription()));
 
                         ComClassInfo classInfo = component.GetClassInfo();
 
                         if (classInfo == null)
                         {
-                            Trace.WriteLine(String.Format(StringTable.Get(289374398)));
+                            Trace.WriteLine(String.Format(StringTable.GetString(289374398)));
                         }
                         else
                         {
-                            Trace.WriteLine(String.Format(StringTable.Get(289374431), classInfo.GetName(), classInfo.GetVersion() == null ? StringTable.Get(289377544) : classInfo.GetVersion().ToString()));
-                            Trace.WriteLine(String.Format(StringTable.Get(289374640), classInfo.GetPath()));
+                            Trace.WriteLine(String.Format(StringTable.GetString(289374431), classInfo.GetName(), classInfo.GetVersion() == null ? StringTable.GetString(289377544) : classInfo.GetVersion().ToString()));
+                            Trace.WriteLine(String.Format(StringTable.GetString(289374640), classInfo.GetPath()));
 
                             PackageNode package = classInfo.GetPackage();
 
                             if (package == null)
                             {
-                                Trace.WriteLine(String.Format(StringTable.Get(289374458)));
+                                Trace.WriteLine(String.Format(StringTable.GetString(289374458)));
                             }
                             else
                             {
-                                Trace.WriteLine(String.Format(StringTable.Get(289375003), package.GetName(), package.GetVersion() == null ? StringTable.Get(289377544) : package.GetVersion().ToString()));
-                                Trace.WriteLine(String.Format(StringTable.Get(289374555), package.GetDescription()));
+                                Trace.WriteLine(String.Format(StringTable.GetString(289375003), package.GetName(), package.GetVersion() == null ? StringTable.GetString(289377544) : package.GetVersion().ToString()));
+                                Trace.WriteLine(String.Format(StringTable.GetString(289374555), package.GetDescription()));
 
                                 ProductDriver driver = package as ProductDriver;
                                 if (driver != null)
                                 {
-                                    Trace.WriteLine(String.Format(StringTable.Get(289375014), driver.GetGuid()));
+                                    Trace.WriteLine(String.Format(StringTable.GetString(289375014), driver.GetGuid()));
                                 }
                             }
                         }
@@ -535,15 +535,15 @@ public sealed class ComponentCatalog2
                 // provider.
                 if (providerId == MachineRegistration.ClassId)
                 {
-                    Trace.WriteLine(String.Format(StringTable.Get(289375067), MachineRegistration.GetRegisteredCount(), MachineRegistration.ReadDefaultSetting()));
+                    Trace.WriteLine(String.Format(StringTable.GetString(289375067), MachineRegistration.GetRegisteredCount(), MachineRegistration.ReadDefaultSetting()));
 
                     if (MachineRegistration.GetContext() != null && MachineRegistration.GetContext().GetOwner() != null)
                     {
-                        Trace.WriteLine(String.Format(StringTable.Get(289375127), MachineRegistration.GetContext().GetOwner().GetName()));
+                        Trace.WriteLine(String.Format(StringTable.GetString(289375127), MachineRegistration.GetContext().GetOwner().GetName()));
                     }
                     else
                     {
-                        Trace.WriteLine(StringTable.Get(289375144));
+                        Trace.WriteLine(StringTable.GetString(289375144));
                     }
                 }
             }

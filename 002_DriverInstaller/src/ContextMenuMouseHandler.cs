@@ -39,7 +39,7 @@ public sealed class ContextMenuMouseHandler : ItemPanelBase
                         break;
                     default:
                         // Any other selection mode throws before the menu is shown.
-                        throw new System.InvalidOperationException(StringTable.Get(289354296));
+                        throw new System.InvalidOperationException(StringTable.GetString(289354296));
                 }
             }
 

@@ -86,7 +86,7 @@ public abstract class DataSetPersister
         // The path must be set before either save or load.
         if (filePath == null)
         {
-            throw new ApplicationException(StringTable.cjs(289381663));
+            throw new ApplicationException(StringTable.GetString(289381663));
         }
 
         // save document to memory stream
@@ -97,19 +97,19 @@ public abstract class DataSetPersister
         {
             XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, System.Text.Encoding.UTF8);
             xmlTextWriter.WriteStartDocument();
-            xmlTextWriter.WriteStartElement(StringTable.cjs(289381686), StringTable.cjs(289381664));
-            xmlTextWriter.WriteStartElement(StringTable.cjs(289381704), StringTable.cjs(289381664));
+            xmlTextWriter.WriteStartElement(StringTable.GetString(289381686), StringTable.GetString(289381664));
+            xmlTextWriter.WriteStartElement(StringTable.GetString(289381704), StringTable.GetString(289381664));
             // The header records format version 1; LoadDataSet reads the compression attribute
             // only when this value is 1.
-            xmlTextWriter.WriteAttributeString(StringTable.cjs(289381757), 1.ToString());
-            xmlTextWriter.WriteAttributeString(StringTable.cjs(289381743),
+            xmlTextWriter.WriteAttributeString(StringTable.GetString(289381757), 1.ToString());
+            xmlTextWriter.WriteAttributeString(StringTable.GetString(289381743),
                 GetTableCount().ToString());
             // The save-time compression mode is stored as an integer so that load can decode the
             // payload.
-            xmlTextWriter.WriteAttributeString(StringTable.cjs(289381785), 
+            xmlTextWriter.WriteAttributeString(StringTable.GetString(289381785), 
                 ((int)baseCompressionMode).ToString());
             xmlTextWriter.WriteEndElement();
-            xmlTextWriter.WriteStartElement(StringTable.cjs(289381770), StringTable.cjs(289381664));
+            xmlTextWriter.WriteStartElement(StringTable.GetString(289381770), StringTable.GetString(289381664));
 
             // dump the dataset to memory stream
             using (MemoryStream dataStorageStream = new MemoryStream())
@@ -148,7 +148,7 @@ public abstract class DataSetPersister
     {
         if (filePath == null)
         {
-            throw new ApplicationException(StringTable.cjs(289381663));
+            throw new ApplicationException(StringTable.GetString(289381663));
         }
 
         // load document
@@ -157,21 +157,21 @@ public abstract class DataSetPersister
         documentXml.XmlResolver = null;
         documentXml.Load(filePath);
         XmlNamespaceManager nsManager = new XmlNamespaceManager(documentXml.NameTable);
-        nsManager.AddNamespace(StringTable.cjs(289381821), StringTable.cjs(289381664));
+        nsManager.AddNamespace(StringTable.GetString(289381821), StringTable.GetString(289381664));
 
         // get serialized dataset
-        XmlNode headerNode = documentXml.DocumentElement.SelectSingleNode(StringTable.cjs(289381794), nsManager);
+        XmlNode headerNode = documentXml.DocumentElement.SelectSingleNode(StringTable.GetString(289381794), nsManager);
         if (headerNode == null)
         {
-            throw new ApplicationException(StringTable.cjs(289381854));
+            throw new ApplicationException(StringTable.GetString(289381854));
         }
         XmlElement headerElement = (XmlElement)headerNode;       
-        string versionStr = headerElement.GetAttribute(StringTable.cjs(289381757));
+        string versionStr = headerElement.GetAttribute(StringTable.GetString(289381757));
         // A missing or non-numeric version attribute makes int.Parse throw.
         int version = int.Parse(versionStr);
         if (version == 1)
         {
-            string compressionMode = headerElement.GetAttribute(StringTable.cjs(289381785));
+            string compressionMode = headerElement.GetAttribute(StringTable.GetString(289381785));
             savedCompressionMode = (fp)int.Parse(compressionMode);
         }
         else if (version == 0)
@@ -183,19 +183,19 @@ public abstract class DataSetPersister
         {
             // Versions newer than 1 are refused, with the supported version appended to the
             // message; negative versions match no branch and keep the previous compression mode.
-            throw new ApplicationException(StringTable.cjs(289381874) + 1);
+            throw new ApplicationException(StringTable.GetString(289381874) + 1);
         }
 
-        string dataSetPropsStr = headerElement.GetAttribute(StringTable.cjs(289381743));
+        string dataSetPropsStr = headerElement.GetAttribute(StringTable.GetString(289381743));
         int dataSetProps = int.Parse(dataSetPropsStr);
         // The table count saved in the header is handed to the subclass to build an empty data set
         // before it is filled.
         System.Data.DataSet dataSet = CreateDataSet(dataSetProps);
         
-        XmlNode dataNode = documentXml.DocumentElement.SelectSingleNode(StringTable.cjs(289381383), nsManager);
+        XmlNode dataNode = documentXml.DocumentElement.SelectSingleNode(StringTable.GetString(289381383), nsManager);
         if (dataNode == null)
         {
-            throw new ApplicationException(StringTable.cjs(289381425));
+            throw new ApplicationException(StringTable.GetString(289381425));
         }
         XmlElement dataElement = (XmlElement)dataNode;
         byte[] dataSetBytes = System.Convert.FromBase64String(dataElement.InnerText);

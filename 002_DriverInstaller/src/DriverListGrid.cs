@@ -60,7 +60,7 @@ public sealed class DriverListGrid : Grid
         // Create row title column headers
         for (int i = 0; i < enumNames.Length; i++)
         {
-            ColumnTitle columnHeader = ColumnTitle.FromText(UiResources.GetResourceManager().GetString(StringTable.Get(289377243) + enumNames[i]));
+            ColumnTitle columnHeader = ColumnTitle.FromText(UiResources.GetResourceManager().GetString(StringTable.GetString(289377243) + enumNames[i]));
             // Column width is set once from the header text and never grows, because auto sizing
             // is switched off below.
             Columns[i].Width = columnHeader.TextWidth;
@@ -182,7 +182,7 @@ public sealed class DriverListGrid : Grid
             }
             else
             {
-                driverToolTip = StringTable.Get(289377277) + driverPackage;
+                driverToolTip = StringTable.GetString(289377277) + driverPackage;
             }
 
             string driverSource;

@@ -13,15 +13,15 @@ public sealed class DriverProduct : PackageNode
     /// </summary>
     public DriverProduct()
     {
-        name = StringTable.cjs(289385150);
+        name = StringTable.GetString(289385150);
         DriverFileHelper registry = new DriverFileHelper(RegisteredProvider.ProviderId);
         try
         {
-           DriverFileHelper.ts[] usb_drivers = registry.fev(StringTable.cjs(289385150));
+           DriverFileHelper.ts[] usb_drivers = registry.fev(StringTable.GetString(289385150));
             // A missing USB driver entry makes construction throw.
             if (usb_drivers.Length == 0)
             {
-                throw new Exception(StringTable.cjs(289402160));
+                throw new Exception(StringTable.GetString(289402160));
             }
             string driver_name = Path.GetFileName(usb_drivers[0].flh());
             files = new System.Collections.Generic.List<ComClassInfo>();

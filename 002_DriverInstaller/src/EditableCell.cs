@@ -41,7 +41,7 @@ public class EditableCell : Cell2
         // The model must never be null; a null model throws at once.
         if (model == null)
         {
-            throw new AutoScrollNotSupportedException(StringTable.Get(289354952));
+            throw new AutoScrollNotSupportedException(StringTable.GetString(289354952));
         }
 
         m_model = model;
@@ -56,7 +56,7 @@ public class EditableCell : Cell2
     {
         if (view == null)
         {
-            throw new ArgumentNullException(StringTable.Get(289354979));
+            throw new ArgumentNullException(StringTable.GetString(289354979));
         }
 
         m_view = view;

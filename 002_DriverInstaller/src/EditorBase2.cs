@@ -44,7 +44,7 @@ public abstract class EditorBase2 : SourceGrid.Cells.Editors.EditorBase
         control = CreateControl();
         if (Control() == null)
         {
-            throw new AutoScrollNotSupportedException(StringTable.Get(289355022));
+            throw new AutoScrollNotSupportedException(StringTable.GetString(289355022));
         }
         // Stays hidden until an edit starts.
         Control().Hide();
@@ -120,7 +120,7 @@ public abstract class EditorBase2 : SourceGrid.Cells.Editors.EditorBase
 
         if (Control() == null)
         {
-            throw new AutoScrollNotSupportedException(StringTable.Get(289355022));
+            throw new AutoScrollNotSupportedException(StringTable.GetString(289355022));
         }
 
         // Starts only when not already editing and editing is enabled. Otherwise only the base
@@ -129,7 +129,7 @@ public abstract class EditorBase2 : SourceGrid.Cells.Editors.EditorBase
         {
             if (EditCell != null)
             {
-                throw new AutoScrollNotSupportedException(StringTable.Get(289355043));
+                throw new AutoScrollNotSupportedException(StringTable.GetString(289355043));
             }
             if (!IsAttached())
             {
@@ -255,7 +255,7 @@ public abstract class EditorBase2 : SourceGrid.Cells.Editors.EditorBase
         {
             // Invokes a method looked up by name. If it is missing or throws, the catch falls back
             // to Hide.
-            Control().GetType().GetMethod(StringTable.Get(289355127)).Invoke(Control(), null);
+            Control().GetType().GetMethod(StringTable.GetString(289355127)).Invoke(Control(), null);
         }
         catch
         {
@@ -270,7 +270,7 @@ public abstract class EditorBase2 : SourceGrid.Cells.Editors.EditorBase
     {
         if (EditCell == null)
         {
-            throw new AutoScrollNotSupportedException(StringTable.Get(289355130));
+            throw new AutoScrollNotSupportedException(StringTable.GetString(289355130));
         }
         SetEditedValueSafe(EditCell.GetModel().GetValueModel().GetValue(EditCellContext));
     }

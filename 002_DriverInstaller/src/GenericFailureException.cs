@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 [Serializable]
 public sealed class GenericFailureException : BaseException
 {
-	public GenericFailureException() : base(StringTable.Get(289382112))
+	public GenericFailureException() : base(StringTable.GetString(289382112))
 	{
 	}
 

@@ -2,7 +2,7 @@ using System.Runtime.Serialization;
 
 [System.Serializable]
 public sealed class IndexOutOfRangeError : BaseException {
-    public IndexOutOfRangeError(int index) : base(StringTable.cjs(289378980) + index.ToString() + StringTable.cjs(289378985)) {
+    public IndexOutOfRangeError(int index) : base(StringTable.GetString(289378980) + index.ToString() + StringTable.GetString(289378985)) {
     }
     /// <summary>
     /// Needed so serialization can rebuild this exception when deserializing.

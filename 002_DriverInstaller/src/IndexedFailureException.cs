@@ -7,7 +7,7 @@ public sealed class IndexedFailureException : BaseException
 	/// <summary>
 	/// The message places the name and index between two table strings; a null name adds nothing.
 	/// </summary>
-	public IndexedFailureException(string name, int index) : base(string.Concat(StringTable.Get(289379338), name, StringTable.Get(289379422), index.ToString()))
+	public IndexedFailureException(string name, int index) : base(string.Concat(StringTable.GetString(289379338), name, StringTable.GetString(289379422), index.ToString()))
 	{
 	}
 

@@ -30,15 +30,15 @@ public sealed class InstallLocator : PackageNode
         }
 
         description = driverDir;
-        name = StringTable.Get(289394548);
+        name = StringTable.GetString(289394548);
         version = new Version((string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\VPI25", "Version", "1.0.1.0"));
-        label = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\VPI25", StringTable.Get(289394682), StringTable.Get(289394666));
+        label = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\VPI25", StringTable.GetString(289394682), StringTable.GetString(289394666));
 
         // When the first file exists it is read on its own with no exchange file; otherwise a
         // different driver file is tried with an exchange file that supplies the version.
-        if (File.Exists(Path.Combine(Path.Combine(description, "Protocol_Plugins"), StringTable.Get(289394213))))
+        if (File.Exists(Path.Combine(Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289394213))))
         {
-            ComClassInfo info = BuildComponent(ToolIds.DriverToolId, Path.Combine(description, "Protocol_Plugins"), null, StringTable.Get(289394213));
+            ComClassInfo info = BuildComponent(ToolIds.DriverToolId, Path.Combine(description, "Protocol_Plugins"), null, StringTable.GetString(289394213));
             if (info != null)
             {
                 files.Add(info);
@@ -46,7 +46,7 @@ public sealed class InstallLocator : PackageNode
         }
         else
         {
-            ComClassInfo info = BuildComponent(ToolIds.DriverToolId, Path.Combine(description, "Protocol_Plugins"), StringTable.Get(289394259), StringTable.Get(289394250));
+            ComClassInfo info = BuildComponent(ToolIds.DriverToolId, Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289394259), StringTable.GetString(289394250));
             if (info != null)
             {
                 files.Add(info);
@@ -55,9 +55,9 @@ public sealed class InstallLocator : PackageNode
 
         // The extra machine registration component is added only for build numbers of 1000 or more
         // and only when its file exists.
-        if (ProductInfo.GetBuildNumber() >= 1000 && File.Exists(Path.Combine(Path.Combine(description, "Protocol_Plugins"), StringTable.Get(289405666))))
+        if (ProductInfo.GetBuildNumber() >= 1000 && File.Exists(Path.Combine(Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289405666))))
         {
-            ComClassInfo info = BuildComponent(MachineRegistration.ClassId, Path.Combine(description, "Protocol_Plugins"), StringTable.Get(289394277), StringTable.Get(289405666));
+            ComClassInfo info = BuildComponent(MachineRegistration.ClassId, Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289394277), StringTable.GetString(289405666));
             if (info != null)
             {
                 files.Add(info);
@@ -107,7 +107,7 @@ public sealed class InstallLocator : PackageNode
     {
         // Comparison is exact and case-sensitive, so a differently cased file name does not match.
         string fileName = Path.GetFileName(filePath);
-        return fileName.Equals(StringTable.Get(289394250));
+        return fileName.Equals(StringTable.GetString(289394250));
     }
 
     #region private method

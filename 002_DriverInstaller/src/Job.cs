@@ -50,7 +50,7 @@ public abstract class Job : ab
         // The counter is a plain static increment, so jobs created on several threads can end up
         // with the same default name.
         instanceCount++;
-        SetName(StringTable.cjs(289378624) + instanceCount.ToString());
+        SetName(StringTable.GetString(289378624) + instanceCount.ToString());
         children = new ed(this);
     }
 
@@ -177,7 +177,7 @@ public abstract class Job : ab
     {
         // Waiting on a job that was never started is an error, not a no-op.
         if (task.GetState() == zq.Ready)
-            throw new BaseException(StringTable.cjs(289378672));
+            throw new BaseException(StringTable.GetString(289378672));
 
         if (task.GetState() == zq.Running)
         {
@@ -343,7 +343,7 @@ public abstract class Job : ab
     {
         // A parent can be set only once; clearing it with null is always allowed.
         if (this.parent != null && value != null)
-            throw new BaseException(StringTable.cjs(289378667));
+            throw new BaseException(StringTable.GetString(289378667));
 
         this.parent = value;
     }
@@ -356,6 +356,6 @@ public abstract class Job : ab
 		if (this.GetParent() == null)
 			return GetErrorMessage();
 		else
-			return this.GetParent().GetErrorMessage() + StringTable.cjs(289389366) + GetErrorMessage();
+			return this.GetParent().GetErrorMessage() + StringTable.GetString(289389366) + GetErrorMessage();
 	}
 }

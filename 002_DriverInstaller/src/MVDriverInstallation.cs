@@ -803,7 +803,7 @@ public sealed class ValueListMapper
         if (_displayList != null)
         {
             if (_keyList == null)
-                throw new ApplicationException(StringTable.Get(289380353));
+                throw new ApplicationException(StringTable.GetString(289380353));
 
             int index = _keyList.IndexOf(e.GetValue());
             if (index >= 0)
@@ -825,7 +825,7 @@ public sealed class ValueListMapper
         if (_valueList != null && e.GetValue() != null && e.GetValue().GetType() == GetValueType())
         {
             if (_keyList == null)
-                throw new ApplicationException(StringTable.Get(289380353));
+                throw new ApplicationException(StringTable.GetString(289380353));
 
             // A value that is already a key is kept as it is. Otherwise it is looked up in the
             // value list and mapped to the key at the same index.
@@ -855,7 +855,7 @@ public sealed class ValueListMapper
         if (_valueList != null && e.GetDestinationType() == GetValueType())
         {
             if (_keyList == null)
-                throw new ApplicationException(StringTable.Get(289380353));
+                throw new ApplicationException(StringTable.GetString(289380353));
 
             int index = _keyList.IndexOf(e.GetValue());
             if (index >= 0)
@@ -909,7 +909,7 @@ public class ImageByteConverter : TypeEditorBase
         // status is turned into an exception.
         base.ConvertFromValue(e);
         if (e.GetStatus() == ConvertStatus.Error)
-            throw new ApplicationException(StringTable.Get(289380782));
+            throw new ApplicationException(StringTable.GetString(289380782));
         if (e.GetStatus() == ConvertStatus.Completed)
             return;
         if (e.GetValue() == null)
@@ -932,7 +932,7 @@ public class ImageByteConverter : TypeEditorBase
                 e.SetValue(_converter.ConvertFromString(DesignContext.Empty, GetCultureInfo(), text));
                 return;
             }
-            throw new ApplicationException(StringTable.Get(289380807));
+            throw new ApplicationException(StringTable.GetString(289380807));
         }
 
         if (e.GetDestinationType().IsAssignableFrom(e.GetValue().GetType()))
@@ -953,7 +953,7 @@ public class ImageByteConverter : TypeEditorBase
     {
         base.ConvertToValue(e);
         if (e.GetStatus() == ConvertStatus.Error)
-            throw new ApplicationException(StringTable.Get(289380782));
+            throw new ApplicationException(StringTable.GetString(289380782));
         if (e.GetStatus() == ConvertStatus.Completed)
             return;
         if (e.GetValue() == null)
@@ -962,7 +962,7 @@ public class ImageByteConverter : TypeEditorBase
             return;
         // Conversion to string is refused when string conversion is not allowed for this type.
         if (e.GetDestinationType() == typeof(string) && !CanConvertFromString())
-            throw new ApplicationException(StringTable.Get(289380807));
+            throw new ApplicationException(StringTable.GetString(289380807));
         if (_converter != null)
             e.SetValue(_converter.ConvertTo(DesignContext.Empty, GetCultureInfo(), e.GetValue(), e.GetDestinationType()));
     }
@@ -1032,11 +1032,11 @@ public sealed class ParameterInfo
     public ParameterInfo(string name, System.Collections.Generic.ICollection<FieldDescriptor> fields, System.Collections.Generic.IList<string> keyFields)
     {
         if (string.IsNullOrEmpty(name))
-            throw new ArgumentNullException(StringTable.Get(289380506));
+            throw new ArgumentNullException(StringTable.GetString(289380506));
         if (fields == null || fields.Count == 0)
-            throw new ArgumentNullException(StringTable.Get(289390931));
+            throw new ArgumentNullException(StringTable.GetString(289390931));
         if (keyFields == null || keyFields.Count == 0)
-            throw new ArgumentNullException(StringTable.Get(289357488));
+            throw new ArgumentNullException(StringTable.GetString(289357488));
 
         _name = name;
         _fields = new ItemCollection(fields);
@@ -1048,21 +1048,21 @@ public sealed class ParameterInfo
         foreach (string keyField in _keyFields)
         {
             if (!_fields.Contains(keyField))
-                throw new ArgumentOutOfRangeException(StringTable.Get(289357488));
+                throw new ArgumentOutOfRangeException(StringTable.GetString(289357488));
         }
     }
 
     internal ParameterInfo(NativeSession session, string name)
     {
         if (session == null)
-            throw new ArgumentNullException(StringTable.Get(289357474));
+            throw new ArgumentNullException(StringTable.GetString(289357474));
         if (string.IsNullOrEmpty(name))
-            throw new ArgumentNullException(StringTable.Get(289380506));
+            throw new ArgumentNullException(StringTable.GetString(289380506));
 
         _name = name;
         // The table name goes in as a parameter of the view. The view is disposed once the fields
         // have been read, before the key fields are loaded.
-        using (ConfigurationSet view = session.OpenView(StringTable.Get(289357483), new object[] { name }))
+        using (ConfigurationSet view = session.OpenView(StringTable.GetString(289357483), new object[] { name }))
         {
             _fields = new ItemCollection(view);
         }
@@ -1086,26 +1086,26 @@ public sealed class ParameterInfo
 
     public string BuildSignature()
     {
-        System.Text.StringBuilder builder = new System.Text.StringBuilder(StringTable.Get(289357517));
+        System.Text.StringBuilder builder = new System.Text.StringBuilder(StringTable.GetString(289357517));
         builder.Append(_name);
-        builder.Append(StringTable.Get(289357562));
+        builder.Append(StringTable.GetString(289357562));
         int count = 0;
         foreach (FieldDescriptor field in GetParameters())
         {
             // The separator goes before every item but the first, so no trailing separator is
             // left.
             if (count > 0)
-                builder.Append(StringTable.Get(289381312));
+                builder.Append(StringTable.GetString(289381312));
             builder.Append(field.Describe());
             count++;
         }
-        builder.Append(StringTable.Get(289357548));
+        builder.Append(StringTable.GetString(289357548));
         count = 0;
         foreach (string keyField in GetFieldNames())
         {
             if (count > 0)
-                builder.Append(StringTable.Get(289381312));
-            builder.AppendFormat(StringTable.Get(289354009), keyField);
+                builder.Append(StringTable.GetString(289381312));
+            builder.AppendFormat(StringTable.GetString(289354009), keyField);
             count++;
         }
         builder.Append(')');
@@ -1114,18 +1114,18 @@ public sealed class ParameterInfo
 
     public string BuildParameterMarkers()
     {
-        System.Text.StringBuilder builder = new System.Text.StringBuilder(StringTable.Get(289353997));
+        System.Text.StringBuilder builder = new System.Text.StringBuilder(StringTable.GetString(289353997));
         builder.Append(_name);
-        builder.Append(StringTable.Get(289357562));
+        builder.Append(StringTable.GetString(289357562));
         int count = 0;
         foreach (FieldDescriptor field in GetParameters())
         {
             if (count > 0)
-                builder.Append(StringTable.Get(289381312));
-            builder.AppendFormat(StringTable.Get(289354009), field.GetName());
+                builder.Append(StringTable.GetString(289381312));
+            builder.AppendFormat(StringTable.GetString(289354009), field.GetName());
             count++;
         }
-        builder.Append(StringTable.Get(289354041));
+        builder.Append(StringTable.GetString(289354041));
         // Writes one '?' per field, with the separator only between markers. Three fields give ?,
         // ?, ?.
         while (count > 0)
@@ -1133,7 +1133,7 @@ public sealed class ParameterInfo
             count--;
             builder.Append('?');
             if (count > 0)
-                builder.Append(StringTable.Get(289381312));
+                builder.Append(StringTable.GetString(289381312));
         }
         builder.Append(')');
         return builder.ToString();
@@ -1141,16 +1141,16 @@ public sealed class ParameterInfo
 
     public string BuildCallText()
     {
-        System.Text.StringBuilder builder = new System.Text.StringBuilder(StringTable.Get(289354026));
+        System.Text.StringBuilder builder = new System.Text.StringBuilder(StringTable.GetString(289354026));
         int count = 0;
         foreach (FieldDescriptor field in GetParameters())
         {
             if (count > 0)
-                builder.Append(StringTable.Get(289381312));
-            builder.AppendFormat(StringTable.Get(289354009), field.GetName());
+                builder.Append(StringTable.GetString(289381312));
+            builder.AppendFormat(StringTable.GetString(289354009), field.GetName());
             count++;
         }
-        builder.AppendFormat(StringTable.Get(289354072), GetName());
+        builder.AppendFormat(StringTable.GetString(289354072), GetName());
         return builder.ToString();
     }
 
@@ -1163,14 +1163,14 @@ public sealed class ParameterInfo
     {
         // These four table names get fixed key fields and never reach the native primary key
         // lookup.
-        if (name == StringTable.Get(289354058))
-            return new string[] { StringTable.Get(289382817) };
-        if (name == StringTable.Get(289354104))
-            return new string[] { StringTable.Get(289354095), StringTable.Get(289354131) };
-        if (name == StringTable.Get(289357205))
-            return new string[] { StringTable.Get(289382817) };
-        if (name == StringTable.Get(289392391))
-            return new string[] { StringTable.Get(289382817) };
+        if (name == StringTable.GetString(289354058))
+            return new string[] { StringTable.GetString(289382817) };
+        if (name == StringTable.GetString(289354104))
+            return new string[] { StringTable.GetString(289354095), StringTable.GetString(289354131) };
+        if (name == StringTable.GetString(289357205))
+            return new string[] { StringTable.GetString(289382817) };
+        if (name == StringTable.GetString(289392391))
+            return new string[] { StringTable.GetString(289382817) };
 
         int recordHandle;
         uint error = NativeMethods.GetPrimaryKeys((int)(IntPtr)session.GetHandle(), name, out recordHandle);

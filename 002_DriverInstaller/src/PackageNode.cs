@@ -58,15 +58,15 @@ public class PackageNode : IEquatable<PackageNode>
   /// </summary>
   public virtual void Dump()
   {
-    Trace.WriteLine(string.Format(StringTable.cjs(289375212), this));
+    Trace.WriteLine(string.Format(StringTable.GetString(289375212), this));
     Trace.Indent();
     {
-      Trace.WriteLine(string.Format(StringTable.cjs(289374725), this.GetDescription()));
-      Trace.WriteLine(string.Format(StringTable.cjs(289374776), this.GetBuildDate()));
-      Trace.WriteLine(string.Format(StringTable.cjs(289374803), this.GetFileDate()));
+      Trace.WriteLine(string.Format(StringTable.GetString(289374725), this.GetDescription()));
+      Trace.WriteLine(string.Format(StringTable.GetString(289374776), this.GetBuildDate()));
+      Trace.WriteLine(string.Format(StringTable.GetString(289374803), this.GetFileDate()));
       foreach (ComClassInfo pkgDriverPackage in this.GetFiles())
       {
-        Trace.WriteLine(string.Format(StringTable.cjs(289374838), pkgDriverPackage));
+        Trace.WriteLine(string.Format(StringTable.GetString(289374838), pkgDriverPackage));
       }
       foreach (PackageNode yidagAssembledPackage in this.GetChildren())
       {
@@ -96,7 +96,7 @@ public class PackageNode : IEquatable<PackageNode>
     if (strPackageFile == null)
       return null;
 
-    Trace.WriteLine(string.Format(StringTable.cjs(289374825), gqgSystemUuid, strPackageFile));
+    Trace.WriteLine(string.Format(StringTable.GetString(289374825), gqgSystemUuid, strPackageFile));
     Trace.Indent();
     // The finally block undoes the Indent above on every return path, which keeps the trace
     // indentation balanced.
@@ -105,7 +105,7 @@ public class PackageNode : IEquatable<PackageNode>
       FileInfo fiPackage = new FileInfo(strPackageFile);
       if (!fiPackage.Exists)
       {
-        Trace.WriteLine(string.Format(StringTable.cjs(289374929), strPackageFile));
+        Trace.WriteLine(string.Format(StringTable.GetString(289374929), strPackageFile));
         return null;
       }
       // GetFiles copies the list on each call, so this loop builds two arrays per step.
@@ -114,17 +114,17 @@ public class PackageNode : IEquatable<PackageNode>
         ComClassInfo pkgCurrentTested = this.GetFiles()[numSubdriverIndex];
         if (pkgCurrentTested.bsp() == gqgSystemUuid)
         {
-          Trace.WriteLine(string.Format(StringTable.cjs(289375544), pkgCurrentTested.bsv()));
+          Trace.WriteLine(string.Format(StringTable.GetString(289375544), pkgCurrentTested.bsv()));
           if (DriverFileHelper.ffh(strPackageFile, pkgCurrentTested.bsv()))
           {
-            Trace.WriteLine(StringTable.cjs(289375579));
+            Trace.WriteLine(StringTable.GetString(289375579));
             return pkgCurrentTested;
           }
           else
-            Trace.WriteLine(StringTable.cjs(289375596));
+            Trace.WriteLine(StringTable.GetString(289375596));
         }
       }
-      Trace.WriteLine(StringTable.cjs(289375641));
+      Trace.WriteLine(StringTable.GetString(289375641));
       return null;
     }
     finally
@@ -154,7 +154,7 @@ public class PackageNode : IEquatable<PackageNode>
     if (this.GetVersion() == null)
       return this.GetName();
     else
-      return string.Format(StringTable.cjs(289375228), this.GetName(), this.GetVersion());
+      return string.Format(StringTable.GetString(289375228), this.GetName(), this.GetVersion());
   }
 
   // Implements IEquatable<PackageNode> based on name and version

@@ -33,7 +33,7 @@ using System.Diagnostics;
   protected static PackageNode[] LoadDrivers(Guid gqgSystemID, Type objAssembledPackageType)
   {
     List<PackageNode> gqgAssembledPackages = new List<PackageNode>();
-    string strSearchPattern = StringTable.cjs(289402182) + gqgSystemID.ToString() + StringTable.cjs(289402190);
+    string strSearchPattern = StringTable.GetString(289402182) + gqgSystemID.ToString() + StringTable.GetString(289402190);
     List<PackageRecord> cxsfDriverVersionInfoList = new List<PackageRecord>();
     cxsfDriverVersionInfoList.AddRange(PackageRecord.aud(strSearchPattern));
     foreach (PackageRecord cxsfVersionInfo in cxsfDriverVersionInfoList)
@@ -41,7 +41,7 @@ using System.Diagnostics;
       // Records without a name are skipped entirely and never turned into packages.
       if (cxsfVersionInfo.aur() != null)
       {
-        System.Diagnostics.Trace.WriteLine(string.Format(StringTable.cjs(289402230), cxsfVersionInfo.aur(), cxsfVersionInfo.auy(), gqgSystemID));
+        System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289402230), cxsfVersionInfo.aur(), cxsfVersionInfo.auy(), gqgSystemID));
         // When the record's file is missing, the date stays at DateTime.MinValue instead of
         // failing.
         DateTime dtpVersionDate = new DateTime();
@@ -60,7 +60,7 @@ using System.Diagnostics;
     // An empty result is only traced, not raised; callers receive an empty array.
     if (gqgAssembledPackages.Count == 0)
     {
-      System.Diagnostics.Trace.WriteLine(string.Format(StringTable.cjs(289402292), objAssembledPackageType.Name, gqgSystemID));
+      System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289402292), objAssembledPackageType.Name, gqgSystemID));
     }
     return gqgAssembledPackages.ToArray();
   }
@@ -83,12 +83,12 @@ using System.Diagnostics;
     // caller must handle it.
     if (!File.Exists(strFilePath))
     {
-      System.Diagnostics.Trace.WriteLine(string.Format(StringTable.cjs(289406077), strFilePath));
+      System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289406077), strFilePath));
       return null;
     }
     if (!File.Exists(strFilePathSupport))
     {
-      System.Diagnostics.Trace.WriteLine(string.Format(StringTable.cjs(289406077), strFilePathSupport));
+      System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289406077), strFilePathSupport));
       return null;
     }
 

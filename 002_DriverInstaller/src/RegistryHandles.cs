@@ -49,7 +49,7 @@ public sealed class RegistryHandles
 
         if (status != 0)
         {
-            throw new Exception(String.Format(StringTable.Get(289389141), status), new Win32Exception(status));
+            throw new Exception(String.Format(StringTable.GetString(289389141), status), new Win32Exception(status));
         }
 
         Microsoft.Win32.RegistryKey key = CreateKey(result, writable, true);
@@ -65,7 +65,7 @@ public sealed class RegistryHandles
         }
 
         Type keyType = typeof(Microsoft.Win32.RegistryKey);
-        FieldInfo field = keyType.GetField(StringTable.Get(289389208), BindingFlags.Instance | BindingFlags.NonPublic);
+        FieldInfo field = keyType.GetField(StringTable.GetString(289389208), BindingFlags.Instance | BindingFlags.NonPublic);
         SafeHandle handle = (SafeHandle)field.GetValue(key);
         return handle.DangerousGetHandle();
     }
@@ -80,7 +80,7 @@ public sealed class RegistryHandles
         BindingFlags nonPublicFlags = BindingFlags.Instance | BindingFlags.NonPublic;
         BindingFlags publicFlags = BindingFlags.Instance | BindingFlags.Public;
 
-        Type handleType = typeof(SafeHandleZeroOrMinusOneIsInvalid).Assembly.GetType(StringTable.Get(289389187));
+        Type handleType = typeof(SafeHandleZeroOrMinusOneIsInvalid).Assembly.GetType(StringTable.GetString(289389187));
         Type[] handleArguments = new Type[] { typeof(IntPtr), typeof(bool) };
 
         ConstructorInfo handleConstructor = handleType.GetConstructor(nonPublicFlags, null, handleArguments, null);
@@ -102,7 +102,7 @@ public sealed class RegistryHandles
         }
         else
         {
-            MethodInfo fromHandle = keyType.GetMethod(StringTable.Get(289389272), new Type[] { handleType });
+            MethodInfo fromHandle = keyType.GetMethod(StringTable.GetString(289389272), new Type[] { handleType });
             key = (Microsoft.Win32.RegistryKey)fromHandle.Invoke(null, new object[] { safeHandle });
         }
 

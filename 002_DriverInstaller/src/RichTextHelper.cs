@@ -52,6 +52,6 @@ public static class RichTextHelper
 
   public static string ExtractCleanText( DevAge.Windows.Forms.RichText objRichText )
   {
-    return Regex.Replace(RichTextHelper.ExtractText(objRichText), StringTable.cjs(289376341), String.Empty);
+    return Regex.Replace(RichTextHelper.ExtractText(objRichText), StringTable.GetString(289376341), String.Empty);
   }
 }

@@ -74,7 +74,7 @@ public sealed class SeparatorLine : System.Windows.Forms.UserControl
 	/// </summary>
 	private void InitializeComponent()
 	{
-		this.Name = StringTable.cjs(289376306);
+		this.Name = StringTable.GetString(289376306);
 		this.Size = new System.Drawing.Size(140, 140);
 	}
 	#endregion

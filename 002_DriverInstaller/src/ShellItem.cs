@@ -197,7 +197,7 @@ public sealed class ShellItem : NamedEntry
     public EntryFlags Attributes()
     {
         // Get the characteristic and convert it to the flags type
-        string val = GetValue(StringTable.Get(289389383));
+        string val = GetValue(StringTable.GetString(289389383));
         // Flags are stored as decimal text. int.Parse throws on a null or non-numeric value, for
         // example when GetValue returns null.
         return (EntryFlags)int.Parse(val, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
@@ -208,7 +208,7 @@ public sealed class ShellItem : NamedEntry
     /// </summary>
     public string Description()
     {
-        return GetValue(StringTable.Get(289356294));
+        return GetValue(StringTable.GetString(289356294));
     }
 
     /// <summary>
@@ -216,7 +216,7 @@ public sealed class ShellItem : NamedEntry
     /// </summary>
     public string Owner()
     {
-        return GetValue(StringTable.Get(289356337));
+        return GetValue(StringTable.GetString(289356337));
     }
 
     /// <summary>
@@ -228,7 +228,7 @@ public sealed class ShellItem : NamedEntry
         try
         {
             // Return the time
-            return DateTime.ParseExact(GetValue(StringTable.Get(289383014))
+            return DateTime.ParseExact(GetValue(StringTable.GetString(289383014))
                 , "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
         }
         // Handle error while parsing
@@ -248,7 +248,7 @@ public sealed class ShellItem : NamedEntry
         // The match is exact and case-sensitive, so "True" or null gives false.
         const string yesVal = "true";
         // Return the Bool value
-        return (this.GetValue(StringTable.Get(289356369))) == yesVal;
+        return (this.GetValue(StringTable.GetString(289356369))) == yesVal;
     }
 
     /// <summary>
@@ -256,7 +256,7 @@ public sealed class ShellItem : NamedEntry
     /// </summary>
     public string Comment()
     {
-        return GetValue(StringTable.Get(289382839));
+        return GetValue(StringTable.GetString(289382839));
     }
 
     /// <summary>
@@ -265,7 +265,7 @@ public sealed class ShellItem : NamedEntry
     public Uri Uri()
     {
         // Read out the value 
-        var value = GetValue(StringTable.Get(289356365));
+        var value = GetValue(StringTable.GetString(289356365));
 
         // Check for data
         if (!string.IsNullOrEmpty(value))

@@ -14,8 +14,8 @@ public sealed class RegisteredProvider : ProviderBase
     public static readonly string ProviderName;
     static RegisteredProvider()
     {
-        ProviderId = new Guid(StringTable.cjs(289405243));
-        ProviderName = StringTable.cjs(289405262);
+        ProviderId = new Guid(StringTable.GetString(289405243));
+        ProviderName = StringTable.GetString(289405262);
 
         ComponentCatalog2.SetFriendlyName(ProviderId, ProviderName);
     }
@@ -26,13 +26,13 @@ public sealed class RegisteredProvider : ProviderBase
     // ── Get the display name of the component ────────────────────────────
     public override string DisplayName()
     {
-        return StringTable.cjs(289377544);
+        return StringTable.GetString(289377544);
     }
 
     // ── Get the description of the component ─────────────────────────────
     public override string Description()
     {
-        return StringTable.cjs(289405297);
+        return StringTable.GetString(289405297);
     }
 
     // ── Detect and initialize instances of this component ────────────────
@@ -83,7 +83,7 @@ public sealed class RegisteredProvider : ProviderBase
                         // its version is read; entries without a marker are added with eby left
                         // null.
                         string fileText = DriverFileHelper.fex(entry.fkh());
-                        if (fileText != null && (fileText.Contains(StringTable.cjs(289405334)) || fileText.Contains(StringTable.cjs(289405314))))
+                        if (fileText != null && (fileText.Contains(StringTable.GetString(289405334)) || fileText.Contains(StringTable.GetString(289405314))))
                         {
                             Version version = new Version(DriverFileHelper.fey(entry.fkh()));
                             provider.eby = new ComClassInfo(ProviderId, entry.fkb(), entry.fkh(), version, null);
@@ -94,14 +94,14 @@ public sealed class RegisteredProvider : ProviderBase
                 }
                 catch (Exception ex)
                 {
-                    Trace.WriteLine(string.Format(StringTable.cjs(289405366), entry.fjx()));
+                    Trace.WriteLine(string.Format(StringTable.GetString(289405366), entry.fjx()));
                     Trace.WriteLine(ex.ToString());
                 }
             }
         }
         catch (Exception ex)
         {
-            Trace.WriteLine(StringTable.cjs(289405414));
+            Trace.WriteLine(StringTable.GetString(289405414));
             Trace.WriteLine(ex.ToString());
         }
         return providers;
@@ -174,7 +174,7 @@ public sealed class BinaryEditorDescriptor : EditorBase2
         if (value is byte[] bytes)
             return bytes;
 
-        throw new AutoScrollNotSupportedException(StringTable.cjs(289355154));
+        throw new AutoScrollNotSupportedException(StringTable.GetString(289355154));
     }
 
     public override void SetEditedValue(object value)
@@ -197,7 +197,7 @@ public sealed class BinaryEditorDescriptor : EditorBase2
 [Serializable]
 public sealed class PluginLoadException : BaseException
 {
-    public PluginLoadException() : base(StringTable.cjs(289378743)) { }
+    public PluginLoadException() : base(StringTable.GetString(289378743)) { }
 }
 internal static class KeystreamCipher
 {

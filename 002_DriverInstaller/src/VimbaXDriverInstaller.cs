@@ -7,7 +7,7 @@ public sealed class UnsupportedTypeException : BaseException
     /// <summary>
     /// The message places type.ToString() between two string-table entries.
     /// </summary>
-    public UnsupportedTypeException(Type type) : base(string.Concat(StringTable.cjs(289381553), type.ToString(), StringTable.cjs(289381541)))
+    public UnsupportedTypeException(Type type) : base(string.Concat(StringTable.GetString(289381553), type.ToString(), StringTable.GetString(289381541)))
     {
     }
 

@@ -26,7 +26,7 @@ namespace DriverInstaller
             // exists without a usable base path.
             if (string.IsNullOrEmpty(description))
             {
-                throw new Exception(StringTable.Get(289376013));
+                throw new Exception(StringTable.GetString(289376013));
             }
         }
 

@@ -41,7 +41,7 @@ namespace DriverInstaller
             {
                 // Thrown when the key or value is missing or empty; no instance is made without a
                 // directory.
-                throw new Exception(StringTable.Get(289375817));
+                throw new Exception(StringTable.GetString(289375817));
             }
         }
 

@@ -43,7 +43,7 @@ namespace DriverInstaller
             description = productInstallation.getInstallDir();
             if (string.IsNullOrEmpty(description))
             {
-                throw new Exception(StringTable.Get(289406192));
+                throw new Exception(StringTable.GetString(289406192));
             }
         }
 

@@ -32,7 +32,7 @@ namespace DriverInstaller
             // driver.
             if (VersionInfo.getBuildNumber() >= 1000)
             {
-                Trace.WriteLine(StringTable.Get(289394874));
+                Trace.WriteLine(StringTable.GetString(289394874));
                 gevPackageNewDirectoryName = @"Vimba_1.6.0_Drivers\uvision_5.0\VimbaUVisionRT.inf";
                 gevPackageDescription = @"Disable_VimbaXUVisionDriver\VimbaUVisionRT.inf";
             }
@@ -51,7 +51,7 @@ namespace DriverInstaller
             // Evaluate the install directory
             if (string.IsNullOrEmpty(description))
             {
-                throw new Exception(StringTable.Get(289395518));
+                throw new Exception(StringTable.GetString(289395518));
             }
         }
 

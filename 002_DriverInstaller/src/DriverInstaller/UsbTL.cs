@@ -25,7 +25,7 @@ namespace DriverInstaller
             // An empty install directory makes construction fail.
             if (string.IsNullOrEmpty(description))
             {
-                throw new Exception(StringTable.Get(289395742));
+                throw new Exception(StringTable.GetString(289395742));
             }
         }
 

@@ -30,7 +30,7 @@ namespace DriverInstaller
             // match below is a prefix of it.
             if (string.IsNullOrEmpty(description))
             {
-                throw new Exception(StringTable.Get(289393328));
+                throw new Exception(StringTable.GetString(289393328));
             }
 
             // Find installed transport layers and add them to report list
