@@ -116,7 +116,7 @@ namespace FeatureCompletion
 				// this is a compromise, because I can't quickly find a faster way to do it
 				string fakeText = "{Type: "+ type.Key.Name+ "}";
 				// Sort text prefixed with "AAA" places the type pseudo-item ahead of real members.
-				completions.Add(new CompletionItem(fakeText, _asyncCompletionSource, ImageElement.Empty, ImmutableArray<CompletionFilter>.Empty, string.Empty, "", "AAA"+fakeText, fakeText, fakeText));
+				completions.Add(new CompletionItem(fakeText, _asyncCompletionSource, ImageElement.Empty, ImmutableArray<CompletionFilter>.Empty, string.Empty, "", "AAA"+fakeText, fakeText, fakeText, ImmutableArray<ImageElement>.Empty));
 
 				_featureTypeToCompletions[type.Value] = completions.ToImmutableArray();
 			}
@@ -126,14 +126,20 @@ namespace FeatureCompletion
 		{
 			// Matches a dotted chain ending in "." plus an optional partial word as the completion
 			// filter; group 1 captures each ".Member" or ".Member(args)" section, so "Width.Get"
-			// yields one section. Multiline lets ^ and $ match at the end of the last line.
-			var regex = Regex.Match(textBeforeCaret, @"^\s*(?:[\w|_][\w|_\d]+)?(\.[\w|_][\w|_\d]+(?:\([^.,]*\))?)*\.(?<filter>[\w|_][\w|_\d]*)?\s*$", RegexOptions.Multiline | RegexOptions.ExplicitCapture);
+			// yields one section. Multiline lets ^ match at the start of the last line, and \z
+			// holds the match to the end of the text, at the caret.
+			var regex = Regex.Match(textBeforeCaret, @"^\s*(?:[\w|_][\w|_\d]+)?(\.[\w|_][\w|_\d]+(?:\([^.,]*\))?)*\.(?<filter>[\w|_][\w|_\d]*)?\s*\z", RegexOptions.Multiline);
 			if (!regex.Success) return false;
 			
 			var patternParenthesisWithAnyContent = "(\\(.*\\))";
 			// Strips the leading dot and any trailing argument list from each captured section,
 			// leaving only the member name.
 			var sections = regex.Groups[1].Captures.Cast<Capture>().Select(capture => capture.Value).Select(section => Regex.Match(section, @"([\w|_]+)(" + patternParenthesisWithAnyContent + ")?$").Groups[1].Value).ToArray();
+			// Resets per-request state that GetCompletionContext reads, so each
+			// GetCompletionStartDataAsync must run before GetCompletionContext.
+			_useCommandExecutionCompletion = false;
+			_sections = sections;
+
 			// No sections means the text is a single leading dot or identifier with nothing before
 			// the filter, so feature names are offered.
 			if (sections.Length == 0) return true;
@@ -159,11 +165,6 @@ namespace FeatureCompletion
 			var firstSectionCaptureStartIndex = regex.Groups[1].Captures[0].Index;
 			var lastSectionCaptureEndIndex = (regex.Groups[1].Captures[sections.Length-1].Index+ regex.Groups[1].Captures[sections.Length-1].Length);
 
-			// Resets per-request state that GetCompletionContext reads, so each
-			// GetCompletionStartDataAsync must run before GetCompletionContext.
-			_useCommandExecutionCompletion = false;
-			_sections = sections;
-
 			Type type;
 			// A single Command feature in a statement ending with "Execute();" resolves to the
 			// Task returned by execution.
@@ -177,7 +178,7 @@ namespace FeatureCompletion
 			{
 				type = _sfncFeatureTypeToFeatureType[featureNameToType.Item1];
 			}
-			else if (semanticModel.GetSymbolInfo(nodeStatement.DescendantNodes().First()).Symbol.ContainingSymbol != null)
+			else if (semanticModel.GetSymbolInfo(nodeStatement.DescendantNodes().First()).Symbol?.ContainingSymbol != null)
 			{
 				ITypeSymbol typeSymbol = (ITypeSymbol)semanticModel.GetSymbolInfo(nodeStatement.DescendantNodes().First()).Symbol.ContainingSymbol;
 				// Events are tried first, then methods, then properties; First throws if the type
@@ -262,7 +263,7 @@ namespace FeatureCompletion
 			var fakeText = "{Type: "+ abstractTypeName + "}";
 			// The "{Type: ...}" pseudo-item shows the resolved type; its sort text is prefixed
 			// with "AAA" so it sorts first.
-			completionItems.Add(new CompletionItem(fakeText, _asyncCompletionSource, ImageElement.Empty, ImmutableArray<CompletionFilter>.Empty, string.Empty, "", "AAA" + fakeText, fakeText, fakeText));
+			completionItems.Add(new CompletionItem(fakeText, _asyncCompletionSource, ImageElement.Empty, ImmutableArray<CompletionFilter>.Empty, string.Empty, "", "AAA" + fakeText, fakeText, fakeText, ImmutableArray<ImageElement>.Empty));
 			Debug.WriteLine("abstract type - " + type?.Name);
 			Debug.WriteLine("concrete type - " + type.FindConstructedTypeOfIUpdateableThroughInterface()?.AsType()?.Name);
 			Debug.WriteLine("section ends");
@@ -309,7 +310,7 @@ namespace FeatureCompletion
 
 					// this is a compromise, because I can't quickly find a faster way to do it
 					var fakeText = "{Type: " + typeof(Task).Name + "}";
-					completions.Add(new CompletionItem(fakeText, _asyncCompletionSource, ImageElement.Empty, ImmutableArray<CompletionFilter>.Empty, string.Empty, "", "AAA" + fakeText, fakeText, fakeText));
+					completions.Add(new CompletionItem(fakeText, _asyncCompletionSource, ImageElement.Empty, ImmutableArray<CompletionFilter>.Empty, string.Empty, "", "AAA" + fakeText, fakeText, fakeText, ImmutableArray<ImageElement>.Empty));
 					return new CompletionContext(completions.ToImmutableArray());
 				}
 
@@ -377,7 +378,7 @@ namespace FeatureCompletion
 					fixedTypeName += ">";
 				}
 				var fakeText = "{Type: " + fixedTypeName + "}";
-				currentCompletions.Add(new CompletionItem(fakeText, _asyncCompletionSource, ImageElement.Empty, ImmutableArray<CompletionFilter>.Empty, string.Empty, "", "AAA" + fakeText, fakeText, fakeText));
+				currentCompletions.Add(new CompletionItem(fakeText, _asyncCompletionSource, ImageElement.Empty, ImmutableArray<CompletionFilter>.Empty, string.Empty, "", "AAA" + fakeText, fakeText, fakeText, ImmutableArray<ImageElement>.Empty));
 			}
 
 			return new CompletionContext(currentCompletions.ToImmutableArray());

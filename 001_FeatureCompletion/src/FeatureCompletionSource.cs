@@ -29,8 +29,9 @@ namespace FeatureCompletion
 
         public CompletionStartData InitializeCompletion(CompletionTrigger trigger, SnapshotPoint triggerLocation, CancellationToken cancellationToken)
         {
-            var startOfLine = triggerLocation.GetContainingLine().Start;
-            var spanBeforeCaret = new SnapshotSpan(startOfLine, triggerLocation);
+            // The text runs from the start of the document, so that positions in it are
+            // positions in the document text that the completer parses.
+            var spanBeforeCaret = new SnapshotSpan(new SnapshotPoint(triggerLocation.Snapshot, 0), triggerLocation);
             string textBeforeCaret = triggerLocation.Snapshot.GetText(spanBeforeCaret);
             // InitializeCompletion is synchronous, so the async check is run to completion here on
             // this context. The full document text is fetched only if the completer reads the

@@ -93,7 +93,7 @@ public sealed class CommandDispatcher
             System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289377660), e));
             // The installer exception carries its own error code, which becomes the process
             // result.
-            errorCode = e.geu();
+            errorCode = e.toErrorCode();
         }
         catch (Exception e)
         {
@@ -247,12 +247,12 @@ public sealed class CommandDispatcher
                         }
                     }
                 }
-                if (string.Compare(device_class, ComponentCatalog2.GetFriendlyName(ToolIds.gou), true) == 0)
+                if (string.Compare(device_class, ComponentCatalog2.GetFriendlyName(ToolIds.DriverToolId), true) == 0)
                 {
                     // ethernet device
-                    if (installation.GetPrimaryEntries().ContainsKey(ToolIds.gou))
+                    if (installation.GetPrimaryEntries().ContainsKey(ToolIds.DriverToolId))
                     {
-                        foreach (Component ethernet_device in installation.GetPrimaryEntries()[ToolIds.gou])
+                        foreach (Component ethernet_device in installation.GetPrimaryEntries()[ToolIds.DriverToolId])
                         {
                             if (!devices.Contains(ethernet_device))
                             {
@@ -268,7 +268,7 @@ public sealed class CommandDispatcher
                 // exactly, with a case-sensitive comparison.
                 foreach (Component installed_device in installation.GetAllPrimaryEntries())
                 {
-                    if (installed_device.bgh() == device_string)
+                    if (installed_device.GetKeyName() == device_string)
                     {
                         if (!devices.Contains(installed_device))
                         {
@@ -399,7 +399,7 @@ public sealed class CommandDispatcher
             // files.
             foreach (ComClassInfo compatible_driver in products[0].GetFiles())
             {
-                if (compatible_driver.Equals(device.bgl()))
+                if (compatible_driver.Equals(device.GetOwner()))
                 {
                     found = true;
                     break;
@@ -440,8 +440,8 @@ public sealed class CommandDispatcher
         DependencyResolver ed = new DependencyResolver();
         foreach (PackageNode product in products)
         {
-            vl operation =
-                new vl(product);
+            DeviceInstallAction operation =
+                new DeviceInstallAction(product);
             ed.gdi(operation);
         }
 

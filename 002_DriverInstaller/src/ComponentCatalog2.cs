@@ -291,11 +291,11 @@ public sealed class ComponentCatalog2
             PackageNode package;
             if (reference != null)
             {
-                package = reference.GetPackage();
+                package = reference.getLibrary();
             }
-            else if (component.GetClassInfo() != null)
+            else if (component.GetOwner() != null)
             {
-                package = component.GetClassInfo().GetPackage();
+                package = component.GetOwner().Options();
             }
             else
             {
@@ -428,8 +428,8 @@ public sealed class ComponentCatalog2
 
                     try
                     {
-                        Trace.WriteLine(String.Format(StringTable.GetString(289374613), file.GetClassId(), GetFriendlyName(file.GetClassId())));
-                        Trace.WriteLine(String.Format(StringTable.GetString(289374640), file.GetPath()));
+                        Trace.WriteLine(String.Format(StringTable.GetString(289374613), file.Id(), GetFriendlyName(file.Id())));
+                        Trace.WriteLine(String.Format(StringTable.GetString(289374640), file.Key()));
                     }
                     finally
                     {
@@ -486,7 +486,7 @@ public sealed class ComponentCatalog2
             {
                 foreach (Component component in components)
                 {
-                    Trace.WriteLine(String.Format(StringTable.GetString(289374250), component.GetName()));
+                    Trace.WriteLine(String.Format(StringTable.GetString(289374250), component.GetDisplayName()));
                     Trace.Indent();
 
                     try
@@ -495,7 +495,7 @@ public sealed class ComponentCatalog2
                         Trace.WriteLine(String.Format(StringTable.GetString(289374308), component.GetVersionString()));
                         Trace.WriteLine(String.Format(StringTable.GetString(289374361), component.GetDescription()));
 
-                        ComClassInfo classInfo = component.GetClassInfo();
+                        ComClassInfo classInfo = component.GetOwner();
 
                         if (classInfo == null)
                         {
@@ -503,10 +503,10 @@ public sealed class ComponentCatalog2
                         }
                         else
                         {
-                            Trace.WriteLine(String.Format(StringTable.GetString(289374431), classInfo.GetName(), classInfo.GetVersion() == null ? StringTable.GetString(289377544) : classInfo.GetVersion().ToString()));
-                            Trace.WriteLine(String.Format(StringTable.GetString(289374640), classInfo.GetPath()));
+                            Trace.WriteLine(String.Format(StringTable.GetString(289374431), classInfo.Name(), classInfo.Version() == null ? StringTable.GetString(289377544) : classInfo.Version().ToString()));
+                            Trace.WriteLine(String.Format(StringTable.GetString(289374640), classInfo.Key()));
 
-                            PackageNode package = classInfo.GetPackage();
+                            PackageNode package = classInfo.Options();
 
                             if (package == null)
                             {
@@ -537,9 +537,9 @@ public sealed class ComponentCatalog2
                 {
                     Trace.WriteLine(String.Format(StringTable.GetString(289375067), MachineRegistration.GetRegisteredCount(), MachineRegistration.ReadDefaultSetting()));
 
-                    if (MachineRegistration.GetContext() != null && MachineRegistration.GetContext().GetOwner() != null)
+                    if (MachineRegistration.GetContext() != null && MachineRegistration.GetContext().GetProduct() != null)
                     {
-                        Trace.WriteLine(String.Format(StringTable.GetString(289375127), MachineRegistration.GetContext().GetOwner().GetName()));
+                        Trace.WriteLine(String.Format(StringTable.GetString(289375127), MachineRegistration.GetContext().GetProduct().GetName()));
                     }
                     else
                     {

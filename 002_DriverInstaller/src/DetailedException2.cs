@@ -31,7 +31,7 @@ public sealed class DetailedException2 : ComExceptionFactory
         {
             IList<string> tempReturnCodes = new List<string>();
             IList<Int32> tempReturnValues = new List<Int32>();
-            using (ConfigurationSet tempArray = system.DataGetText(StringTable.GetString(289356650) + dataKey +
+            using (ConfigurationSet tempArray = system.OpenView(StringTable.GetString(289356650) + dataKey +
                 StringTable.GetString(289356710), new object[0]))
             {
                 tempArray.DataListRewindNext();

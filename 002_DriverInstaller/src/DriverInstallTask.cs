@@ -35,6 +35,14 @@ public sealed class DriverInstallTask : DriverActionBase
         SetRetryEnabled(false);
     }
 
+    /// <summary>
+    /// The device of this task, a network adapter.
+    /// </summary>
+    private MachineRegistration getApplicationManager()
+    {
+        return (MachineRegistration)getDriver();
+    }
+
     public bool IsRetryEnabled()
     {
         return _updateConfigPkg;
@@ -49,21 +57,21 @@ public sealed class DriverInstallTask : DriverActionBase
     {
         if (getLibrary() == null)
         {
-            return string.Format("{0} - Driver Installer", getApplicationManager().getAppName());
+            return string.Format("{0} - Driver Installer", getApplicationManager().GetDisplayName());
         }
         
         if (getLibrary().GetVersion() == null)
         {
             return string.Format("{0} {1} - Driver Installer", 
                 getLibrary().GetName(),
-                getApplicationManager().getAppName());
+                getApplicationManager().GetDisplayName());
         }
         else
         {
             return string.Format("{0} {1} {2} - Driver Installer",
                 getLibrary().GetName(),
                 getLibrary().GetVersion(),
-                getApplicationManager().getAppName());
+                getApplicationManager().GetDisplayName());
         }
     }
 
@@ -101,7 +109,7 @@ public sealed class DriverInstallTask : DriverActionBase
     /// Actual code when pressing the install button, depend upon the current
     /// selection of the device list.
     /// </summary>
-    public override void TryInstall(out bool verifyNetUpdate)
+    public override void Run(out bool verifyNetUpdate)
     {
         verifyNetUpdate = false;
 
@@ -124,7 +132,7 @@ public sealed class DriverInstallTask : DriverActionBase
             verifyNetUpdate = false;
             if (getLibrary() != null)
             {
-                ComClassInfo filter = getLibrary().FindFileById(getApplicationManager().getClassGuid());
+                ComClassInfo filter = getLibrary().FindFileById(getApplicationManager().GetId());
                 if (filter == null)
                 {
                     throw new Exception(string.Format(
@@ -134,8 +142,8 @@ public sealed class DriverInstallTask : DriverActionBase
 
                 // Only the first installed match is compared with the packaged component; any
                 // others are left as they are.
-                ComponentInfo[] bindings = ComponentCatalog.FindComponents("SDRV_FILTER_VIMBA");
-                ComponentInfo binding;
+                ComponentConfigurator.ComponentInfo[] bindings = ComponentCatalog.FindComponents("SDRV_FILTER_VIMBA");
+                ComponentConfigurator.ComponentInfo binding;
                 bool bVerifyNetUpdate;
 
                 if (bindings.Length > 0)
@@ -143,7 +151,7 @@ public sealed class DriverInstallTask : DriverActionBase
                     binding = bindings[0];
                     // Same component id means it is only rebound; a different id means the stale
                     // copy and its INF packages are removed and a fresh install follows.
-                    if (binding.getComponentId() == filter.getComponentId())
+                    if (binding.GetInstanceId() == DriverFileHelper.ReadInfIdentity(filter.Key()))
                     {
                         bVerifyNetUpdate = true;
                     }
@@ -185,13 +193,13 @@ public sealed class DriverInstallTask : DriverActionBase
                 }
                 else
                 {
-                    _configurator.InstallComponent(filter.getInfPath(), ref verifyNetUpdate);
+                    _configurator.InstallComponent(filter.Key(), ref verifyNetUpdate);
                 }
             }
             else if (getApplicationManager().getAdapterName() == null)
             {
                 Trace.WriteLine(string.Format("No library and no binding selected for {0}",
-                    getApplicationManager().getAppName()));
+                    getApplicationManager().GetDisplayName()));
             }
             else
             {

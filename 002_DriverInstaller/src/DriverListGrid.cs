@@ -172,8 +172,8 @@ public sealed class DriverListGrid : Grid
             Rows[rowIndex].Tag = driverCellType;
             Rows[rowIndex].Height = 23;
 
-            string nameToolTip = driverCellType.getToolTip();
-            ComClassInfo driverPackage = driverCellType.getDriverPackage();
+            string nameToolTip = driverCellType.GetDescription();
+            ComClassInfo driverPackage = driverCellType.GetOwner();
 
             string driverToolTip;
             if (driverPackage == null)
@@ -190,18 +190,18 @@ public sealed class DriverListGrid : Grid
             // the source itself.
             if (driverPackage == null)
             {
-                driverSource = driverCellType.getNoPackageText();
+                driverSource = driverCellType.Title();
             }
-            else if (driverPackage.getSource() == null)
+            else if (driverPackage.Options() == null)
             {
-                driverSource = driverCellType.getNoSourceText();
+                driverSource = driverCellType.Summary();
             }
             else
             {
-                driverSource = driverPackage.getSource().ToString();
+                driverSource = driverPackage.Options().ToString();
             }
 
-            this[rowIndex, 0] = new GridBase(driverCellType.getName());
+            this[rowIndex, 0] = new GridBase(driverCellType.GetDisplayName());
             this[rowIndex, 0].Editor = TextEditor;
 
             if (!string.IsNullOrEmpty(nameToolTip))
@@ -214,7 +214,7 @@ public sealed class DriverListGrid : Grid
             // menu; SetContextMenu must come first or a null handler is added.
             this[rowIndex, 0].AddController(ContextMenuHelper);
 
-            this[rowIndex, 1] = new GridBase(driverCellType.getDriverPath());
+            this[rowIndex, 1] = new GridBase(driverCellType.GetKeyName());
             this[rowIndex, 1].Editor = TextEditor;
             this[rowIndex, 1].AddController(ContextMenuHelper);
 

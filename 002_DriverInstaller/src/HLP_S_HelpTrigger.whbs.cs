@@ -7,7 +7,7 @@ using System.ComponentModel;
 /// </summary>
 [ToolboxItem(false)]
 [DefaultEvent("Execute")]
-public sealed class ActionItem : Component
+public sealed class ActionItem : System.ComponentModel.Component
 {
     #region <<Private variables>>
 

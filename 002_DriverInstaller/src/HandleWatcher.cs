@@ -163,7 +163,7 @@ public sealed class HandleWatcher : NativeHandle
         uint status = NativeApi.vmb_feature_object_register( (int)GetHandle(), (int)p_eAccessFlags, out local_pFeature );
         if ( status != 0u )
         {
-            throw ComExceptionFactory.ForError( status );
+            throw ComExceptionFactory.GetError( status );
         }
 
         // The new feature replaces the old one only after the status check, so a failed register
@@ -215,7 +215,7 @@ public sealed class HandleWatcher : NativeHandle
         uint local_VmbStatus = NativeApi.vmb_feature_handle_by_name( p_strName, (int)p_accessFlags, out local_pHandle, out local_pFeature );
         if ( local_VmbStatus != 0u )
         {
-            throw ComExceptionFactory.ForError( local_VmbStatus );
+            throw ComExceptionFactory.GetError( local_VmbStatus );
         }
 
         IntPtr[] local_aFeatures = new IntPtr[ 2 ];
@@ -237,7 +237,7 @@ public sealed class HandleWatcher : NativeHandle
 
         if ( lStatus != 0u )
         {
-            throw ComExceptionFactory.ForError( lStatus );
+            throw ComExceptionFactory.GetError( lStatus );
         }
     }
     #endregion

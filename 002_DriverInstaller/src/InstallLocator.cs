@@ -55,7 +55,7 @@ public sealed class InstallLocator : PackageNode
 
         // The extra machine registration component is added only for build numbers of 1000 or more
         // and only when its file exists.
-        if (ProductInfo.GetBuildNumber() >= 1000 && File.Exists(Path.Combine(Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289405666))))
+        if (VersionInfo.getBuildNumber() >= 1000 && File.Exists(Path.Combine(Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289405666))))
         {
             ComClassInfo info = BuildComponent(MachineRegistration.ClassId, Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289394277), StringTable.GetString(289405666));
             if (info != null)

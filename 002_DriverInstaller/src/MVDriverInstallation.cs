@@ -355,19 +355,16 @@ public sealed class DeviceInstallAction : DriverActionBase
         _package = package;
     }
 
-    public override string Description
+    public override string GetDisplayName()
     {
-        get
-        {
-            return string.Format("Installing TL-component {0} who're responsible to enable the support of the driver in the consumer application", _package);
-        }
+        return string.Format("Installing TL-component {0} who're responsible to enable the support of the driver in the consumer application", _package);
     }
 
     public override void Run(out bool rebootRequired)
     {
         // Status is reset first so a rerun starts from Success instead of an earlier failure.
-        SetUserInteractionType(InstallStatus.None);
-        SetUiErrorCode(DriverInstaller.ErrorCode.Success);
+        setInstallStatus(InstallStatus.None);
+        setErrorCode(DriverInstaller.ErrorCode.Success);
 
         System.Diagnostics.Trace.WriteLine(String.Format("Starting TL-components {0} installation", _package));
         foreach (ComClassInfo serviceEntry in _package.GetFiles())
@@ -376,7 +373,7 @@ public sealed class DeviceInstallAction : DriverActionBase
             // the last failure's code and message are the ones kept.
             try
             {
-                DriverFileHelper.FileAssociationInstallUninstall(serviceEntry.Key);
+                DriverFileHelper.FileAssociationInstallUninstall(serviceEntry.Key());
             }
             catch (Exception ex)
             {
@@ -384,21 +381,21 @@ public sealed class DeviceInstallAction : DriverActionBase
                 System.Diagnostics.Trace.WriteLine(ex);
 
                 if (ex is DriverInstallException)
-                    SetUiErrorCode(((DriverInstallException)ex).ErrorCode);
+                    setErrorCode(((DriverInstallException)ex).toErrorCode());
                 else
-                    SetUiErrorCode(DriverInstaller.ErrorCode.UnknownError);
+                    setErrorCode(DriverInstaller.ErrorCode.UnknownError);
 
-                SetErrorMessage(ex.Message);
+                notifySettingStatus(ex.Message);
             }
         }
 
         // This action never asks for a reboot. Any failure only changes the final prompt to a
         // warning.
         rebootRequired = false;
-        if (GetUiErrorCode() == DriverInstaller.ErrorCode.Success)
-            SetUserInteractionType(InstallStatus.ConfirmOk_DisplayMessage);
+        if (cwy() == DriverInstaller.ErrorCode.Success)
+            setInstallStatus(InstallStatus.ConfirmOk_DisplayMessage);
         else
-            SetUserInteractionType(InstallStatus.ConfirmOk_DisplayWarning);
+            setInstallStatus(InstallStatus.ConfirmOk_DisplayWarning);
     }
 
     private PackageNode _package;
@@ -1177,7 +1174,7 @@ public sealed class ParameterInfo
         // A nonzero result is turned into an exception, so the record handle is only wrapped after
         // a successful call.
         if (error != 0u)
-            throw ComExceptionFactory.Create(error);
+            throw ComExceptionFactory.GetError(error);
 
         using (PropertyStore record = new PropertyStore((IntPtr)recordHandle, true, (ConfigurationSet)null))
         {

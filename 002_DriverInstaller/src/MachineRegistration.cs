@@ -177,11 +177,11 @@ public sealed class MachineRegistration : ProviderBase
                     ComClassInfo oClassInfo = oItem.FindFileById( ClassId );
                     if ( oClassInfo != null )
                     {
-                        Trace.WriteLine( string.Format( "Found transport: {0} with version: {1}", oClassInfo.GetDriverName(), oClassInfo.GetVersion().ToString() ) );
+                        Trace.WriteLine( string.Format( "Found transport: {0} with version: {1}", oClassInfo.Name(), oClassInfo.Version().ToString() ) );
 
                         // The driver name is compared case-insensitively against the file name
                         // only, and the version must match exactly.
-                        if ( String.Compare( oClassInfo.GetDriverName(), Path.GetFileName( GetContext().GetProduct().GetDriverName() ), true ) == 0 && oClassInfo.GetVersion() == GetContext().GetProduct().GetVersion() )
+                        if ( String.Compare( oClassInfo.Name(), Path.GetFileName( GetContext().GetProduct().GetDriverName() ), true ) == 0 && oClassInfo.Version() == GetContext().GetProduct().GetVersion() )
                         {
                             GetContext().SetClassInfo( oClassInfo );
                             break;
@@ -279,7 +279,7 @@ public sealed class MachineRegistration : ProviderBase
                     }
 
                     MachineRegistration oRegistration = new MachineRegistration();
-                    oRegistration.SetEntry( oEntry );
+                    oRegistration.LoadEntry( oEntry );
                     oRegistration.SetNetworkArguments( oDevice.GetClassGuid() );
                     // Without a filter component every matched adapter is added unbound; with one,
                     // adapters lacking a binding are dropped.
@@ -304,7 +304,7 @@ public sealed class MachineRegistration : ProviderBase
                         {
                             // A disabled binding still adds the registration, only without a bound
                             // class info.
-                            oRegistration.BoundClassInfo = GetContext().GetClassInfo();
+                            oRegistration.owner = GetContext().GetClassInfo();
                         }
                     }
                     aRegistrations.Add( oRegistration );
@@ -373,6 +373,31 @@ public sealed class MachineRegistration : ProviderBase
         }
         // Empty when no interface matches the id.
         Arguments = result;
+    }
+    /// <summary>
+    /// Name of the adapter's binding: the name of the device entry, which CollectRegistrations matches
+    /// with the filter's bindings.
+    /// </summary>
+    private string m_bindingName;
+
+    protected override void LoadEntry( DriverFileHelper.RegistryEntry entry )
+    {
+        base.LoadEntry( entry );
+        m_bindingName = entry.GetName();
+    }
+
+    public string getBindingName()
+    {
+        return m_bindingName;
+    }
+
+    /// <summary>
+    /// Name of the adapter while the filter is bound to it (a bound class info is set); null when no
+    /// binding is enabled, so there is none to turn off.
+    /// </summary>
+    public string getAdapterName()
+    {
+        return GetOwner() == null ? null : GetDisplayName();
     }
     #endregion
 

@@ -5,16 +5,16 @@ public abstract class NamedEntry
 {
     private string name;
     private string trafficCode;
-    private qf columnType;
+    private EntryKind columnType;
 
 	private uf view;
 
     internal NamedEntry(string name, 
         string trafficCode,
-        qf column_type)
+        EntryKind column_type)
     {
         // The default group never keeps a code, whatever the caller passed.
-        if (column_type == qf.FilterDefaultColumnGroup)
+        if (column_type == EntryKind.WinApis)
         {
             // the default group has no code
             trafficCode = null;
@@ -30,7 +30,7 @@ public abstract class NamedEntry
         return trafficCode;
     }
 
-    public qf GetKind()
+    public EntryKind GetKind()
     {
         return columnType;
     }

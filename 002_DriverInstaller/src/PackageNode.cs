@@ -112,10 +112,10 @@ public class PackageNode : IEquatable<PackageNode>
       for (int numSubdriverIndex = 0; numSubdriverIndex < this.GetFiles().Length; numSubdriverIndex++)
       {
         ComClassInfo pkgCurrentTested = this.GetFiles()[numSubdriverIndex];
-        if (pkgCurrentTested.bsp() == gqgSystemUuid)
+        if (pkgCurrentTested.Id() == gqgSystemUuid)
         {
-          Trace.WriteLine(string.Format(StringTable.GetString(289375544), pkgCurrentTested.bsv()));
-          if (DriverFileHelper.ffh(strPackageFile, pkgCurrentTested.bsv()))
+          Trace.WriteLine(string.Format(StringTable.GetString(289375544), pkgCurrentTested.Key()));
+          if (DriverFileHelper.ffh(strPackageFile, pkgCurrentTested.Key()))
           {
             Trace.WriteLine(StringTable.GetString(289375579));
             return pkgCurrentTested;
@@ -141,7 +141,7 @@ public class PackageNode : IEquatable<PackageNode>
     for (int numSubdriverIndex = 0; numSubdriverIndex < this.GetFiles().Length; numSubdriverIndex++)
     {
       ComClassInfo pkgCurrentTested = this.GetFiles()[numSubdriverIndex];
-      if (pkgCurrentTested.bsp() == gqgSystemUuid)
+      if (pkgCurrentTested.Id() == gqgSystemUuid)
       {
         return pkgCurrentTested;
       }

@@ -11,8 +11,8 @@ public abstract class ProviderBase : Component
     protected string group;
     protected ComClassInfo owner;
 
-    public abstract string Title();
-    public abstract string Summary();
+    public abstract override string Title();
+    public abstract override string Summary();
 
     /// <summary>
     /// Stays Guid.Empty only until the constructor runs. The constructor accepts Guid.Empty without
@@ -45,22 +45,22 @@ public abstract class ProviderBase : Component
         description = entry.GetDescription();
     }
 
-    public Guid GetId()
+    public override Guid GetId()
     {
         return id;
     }
 
-    public string GetKeyName()
+    public override string GetKeyName()
     {
         return keyName;
     }
 
-    public virtual string GetDisplayName()
+    public override string GetDisplayName()
     {
         return displayName;
     }
 
-    public virtual string GetDescription()
+    public override string GetDescription()
     {
         return description;
     }
@@ -70,7 +70,7 @@ public abstract class ProviderBase : Component
         return group;
     }
 
-    public virtual ComClassInfo GetOwner()
+    public override ComClassInfo GetOwner()
     {
         return owner;
     }

@@ -12,7 +12,7 @@ public sealed class RegisteredInstall : PackageNode
 
     private RegisteredInstall()
     {
-        if (SystemInfo.GetOsVersion() >= 1000)
+        if (VersionInfo.getBuildNumber() >= 1000)
         {
             Trace.WriteLine("NewerVersionsDependencyChecker: Version 4.2+ solves the NearestForward bug");
             dllFileName = "Python32.dll";

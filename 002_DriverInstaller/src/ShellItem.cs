@@ -113,7 +113,7 @@ public sealed class ShellItem : NamedEntry
             {
                 // Any other nonzero code throws during iteration, after the earlier entries have
                 // already been yielded.
-                throw ComExceptionFactory.Create(resultCode);
+                throw ComExceptionFactory.GetError(resultCode);
             }
 
             string currentName = nameBuffer.ToString();

@@ -24,13 +24,13 @@ public sealed class RegisteredProvider : ProviderBase
     protected RegisteredProvider() : base(ProviderId) { }
 
     // ── Get the display name of the component ────────────────────────────
-    public override string DisplayName()
+    public override string Title()
     {
         return StringTable.GetString(289377544);
     }
 
     // ── Get the description of the component ─────────────────────────────
-    public override string Description()
+    public override string Summary()
     {
         return StringTable.GetString(289405297);
     }
@@ -51,7 +51,7 @@ public sealed class RegisteredProvider : ProviderBase
             DriverFileHelper.RegistryEntry[] entries;
             // Helper is disposed before the entries are walked, so the entry array must not depend
             // on it staying open.
-            try { entries = helper.fep(); }
+            try { entries = helper.GetEntries(); }
             finally { ((IDisposable)helper).Dispose(); }
 
             foreach (DriverFileHelper.RegistryEntry entry in entries)
@@ -61,7 +61,7 @@ public sealed class RegisteredProvider : ProviderBase
                 try
                 {
                     RegisteredProvider provider = new RegisteredProvider();
-                    provider.ebz(entry);
+                    provider.LoadEntry(entry);
 
                     ComClassInfo classInfo = null;
                     // The first package holding a file at the entry's path wins; later packages
@@ -75,7 +75,7 @@ public sealed class RegisteredProvider : ProviderBase
 
                     if (classInfo != null)
                     {
-                        provider.eby = classInfo;
+                        provider.owner = classInfo;
                     }
                     else
                     {
@@ -86,7 +86,7 @@ public sealed class RegisteredProvider : ProviderBase
                         if (fileText != null && (fileText.Contains(StringTable.GetString(289405334)) || fileText.Contains(StringTable.GetString(289405314))))
                         {
                             Version version = new Version(DriverFileHelper.fey(entry.fkh()));
-                            provider.eby = new ComClassInfo(ProviderId, entry.fkb(), entry.fkh(), version, null);
+                            provider.owner = new ComClassInfo(ProviderId, entry.fkb(), entry.fkh(), version, null);
                         }
                     }
 
@@ -94,7 +94,7 @@ public sealed class RegisteredProvider : ProviderBase
                 }
                 catch (Exception ex)
                 {
-                    Trace.WriteLine(string.Format(StringTable.GetString(289405366), entry.fjx()));
+                    Trace.WriteLine(string.Format(StringTable.GetString(289405366), entry.GetName()));
                     Trace.WriteLine(ex.ToString());
                 }
             }

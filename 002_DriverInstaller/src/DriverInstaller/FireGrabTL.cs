@@ -109,23 +109,23 @@ namespace DriverInstaller
                 string vimbaxSysFile = System.IO.Path.Combine(System.IO.Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21 (64Bit)"), "firegrab.sys");
                 // Here the 64 bit files are mapped to the System_x86 directory and the 32 bit
                 // files to System, the reverse of FirePackage.
-                string destVimbaxSysFile = System.IO.Path.Combine(SystemDirectories.getSystemDirectoryPath(SystemDirectories.SystemDirectoryType.System_x86), "firegrab.sys");
-                firegrabPackage.addFile(vimbaxSysFile, destVimbaxSysFile);
+                string destVimbaxSysFile = System.IO.Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System_x86), "firegrab.sys");
+                firegrabPackage.AddPair(vimbaxSysFile, destVimbaxSysFile);
 
                 string vimbaxCatFile = System.IO.Path.Combine(System.IO.Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21 (64Bit)"), "VimbaSys.cat");
-                string destVimbaxCatFile = System.IO.Path.Combine(SystemDirectories.getSystemDirectoryPath(SystemDirectories.SystemDirectoryType.System_x86), "VimbaSys.cat");
-                firegrabPackage.addFile(vimbaxCatFile, destVimbaxCatFile);
+                string destVimbaxCatFile = System.IO.Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System_x86), "VimbaSys.cat");
+                firegrabPackage.AddPair(vimbaxCatFile, destVimbaxCatFile);
 
                 // x86 OS files; on a 64Bit capable operating system copy the 32Bit driver to the system32 folder
                 if (isQueasyGrabUsed)
                 {
                     vimbaxSysFile = System.IO.Path.Combine(System.IO.Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21"), "firegrab.sys");
-                    destVimbaxSysFile = System.IO.Path.Combine(SystemDirectories.getSystemDirectoryPath(SystemDirectories.SystemDirectoryType.System), "firegrab.sys");
-                    firegrabPackage.addFile(vimbaxSysFile, destVimbaxSysFile);
+                    destVimbaxSysFile = System.IO.Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System), "firegrab.sys");
+                    firegrabPackage.AddPair(vimbaxSysFile, destVimbaxSysFile);
 
                     vimbaxCatFile = System.IO.Path.Combine(System.IO.Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21"), "VimbaSys.cat");
-                    destVimbaxCatFile = System.IO.Path.Combine(SystemDirectories.getSystemDirectoryPath(SystemDirectories.SystemDirectoryType.System), "VimbaSys.cat");
-                    firegrabPackage.addFile(vimbaxCatFile, destVimbaxCatFile);
+                    destVimbaxCatFile = System.IO.Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System), "VimbaSys.cat");
+                    firegrabPackage.AddPair(vimbaxCatFile, destVimbaxCatFile);
                 }
 
                 // The package is listed only after all of its file mappings have been added.

@@ -101,23 +101,23 @@ namespace DriverInstaller
                 // x64 OS files 
                 string vimbaxSysFile = Path.Combine(Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21 (64Bit)"), "firegrab.sys");
                 // The 64 bit files go to the System directory and the 32 bit files to System_x86.
-                string destVimbaxSysFile = Path.Combine(SystemDirectories.getSystemDirectoryPath(SystemDirectories.SystemDirectoryType.System), "firegrab.sys");
-                firegrabPackage.addFile(vimbaxSysFile, destVimbaxSysFile);
+                string destVimbaxSysFile = Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System), "firegrab.sys");
+                firegrabPackage.AddPair(vimbaxSysFile, destVimbaxSysFile);
 
                 string vimbaxCatFile = Path.Combine(Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21 (64Bit)"), "VimbaSys.cat");
-                string destVimbaxCatFile = Path.Combine(SystemDirectories.getSystemDirectoryPath(SystemDirectories.SystemDirectoryType.System), "VimbaSys.cat");
-                firegrabPackage.addFile(vimbaxCatFile, destVimbaxCatFile);
+                string destVimbaxCatFile = Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System), "VimbaSys.cat");
+                firegrabPackage.AddPair(vimbaxCatFile, destVimbaxCatFile);
 
                 // x86 OS files; on a 64Bit operating system copy the 32Bit driver to the x86 system folder
                 if (isQueasyGrabUsed)
                 {
                     vimbaxSysFile = Path.Combine(Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21"), "firegrab.sys");
-                    destVimbaxSysFile = Path.Combine(SystemDirectories.getSystemDirectoryPath(SystemDirectories.SystemDirectoryType.System_x86), "firegrab.sys");
-                    firegrabPackage.addFile(vimbaxSysFile, destVimbaxSysFile);
+                    destVimbaxSysFile = Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System_x86), "firegrab.sys");
+                    firegrabPackage.AddPair(vimbaxSysFile, destVimbaxSysFile);
 
                     vimbaxCatFile = Path.Combine(Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21"), "VimbaSys.cat");
-                    destVimbaxCatFile = Path.Combine(SystemDirectories.getSystemDirectoryPath(SystemDirectories.SystemDirectoryType.System_x86), "VimbaSys.cat");
-                    firegrabPackage.addFile(vimbaxCatFile, destVimbaxCatFile);
+                    destVimbaxCatFile = Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System_x86), "VimbaSys.cat");
+                    firegrabPackage.AddPair(vimbaxCatFile, destVimbaxCatFile);
                 }
 
                 files.Add(firegrabPackage);

@@ -120,7 +120,7 @@ namespace DriverInstaller
                         // Remove package the standalone FireGrabTL instance and add it to the VimbaSDK instance
                         foreach (ComClassInfo package in tlInstallation.GetFiles())
                         {
-                            package.setProductInstallation(this);
+                            package.SetOptions(this);
                         }
                         children.Add(tlInstallation);
                         // At most one layer of each kind is adopted; the first match wins.
@@ -141,7 +141,7 @@ namespace DriverInstaller
                         // Remove package the standalone GigETL instance and add it to the VimbaSDK
                         foreach (ComClassInfo package in tlInstallation.GetFiles())
                         {
-                            package.setProductInstallation(this);
+                            package.SetOptions(this);
                         }
                         children.Add(tlInstallation);
                         break;
@@ -161,7 +161,7 @@ namespace DriverInstaller
                         // Remove package the standalone UsbTL instance and add it to the VimbaSDK
                         foreach (ComClassInfo package in tlInstallation.GetFiles())
                         {
-                            package.setProductInstallation(this);
+                            package.SetOptions(this);
                         }
                         children.Add(tlInstallation);
                         break;

@@ -1,0 +1,60 @@
+using System;
+using System.Data;
+using System.IO;
+using System.IO.Compression;
+
+/// <summary>
+/// How the data set of a DataSetPersister file is stored: plain XML or compressed XML. The number
+/// of each value is written into the file.
+/// </summary>
+public enum fp
+{
+    None = 0,
+    Compressed = 1
+}
+
+/// <summary>
+/// Writes a data set, with its schema, to a stream and reads it back, compressing the XML with
+/// deflate when asked.
+/// </summary>
+public static class vc
+{
+    /// <summary>
+    /// Writes the data set and its schema to the stream in the given format.
+    /// </summary>
+    public static void ftj(Stream stream, DataSet dataSet, fp mode)
+    {
+        if (mode == fp.Compressed)
+        {
+            // leaveOpen keeps the caller's stream usable; disposing the deflate stream flushes
+            // the last block.
+            using (DeflateStream compressed = new DeflateStream(stream, CompressionMode.Compress, true))
+            {
+                dataSet.WriteXml(compressed, XmlWriteMode.WriteSchema);
+            }
+        }
+        else
+        {
+            dataSet.WriteXml(stream, XmlWriteMode.WriteSchema);
+        }
+    }
+
+    /// <summary>
+    /// Reads the data set and its schema from the stream. The data is decompressed when the mode
+    /// is Compressed or the compressed flag is set.
+    /// </summary>
+    public static void ftk(Stream stream, DataSet dataSet, fp mode, bool compressed)
+    {
+        if (mode == fp.Compressed || compressed)
+        {
+            using (DeflateStream decompressed = new DeflateStream(stream, CompressionMode.Decompress, true))
+            {
+                dataSet.ReadXml(decompressed, XmlReadMode.ReadSchema);
+            }
+        }
+        else
+        {
+            dataSet.ReadXml(stream, XmlReadMode.ReadSchema);
+        }
+    }
+}

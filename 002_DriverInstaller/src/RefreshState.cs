@@ -1,0 +1,8 @@
+/// <summary>
+/// State of a ComponentCatalog2: idle, or discovering its packages and devices.
+/// </summary>
+public enum RefreshState
+{
+    None,
+    Discovering
+}
