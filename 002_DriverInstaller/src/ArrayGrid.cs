@@ -13,7 +13,7 @@ public sealed class ArrayGrid : GridCell
     private bool selectable;
     private Cell2 headerColumn = new ColumnHeaderCell();
     private Cell2 rowHeaderColumn = new ReadOnlyCell();
-    private Cell2 cornerColumn = new CornerHeaderCell();
+    private Cell2 cornerColumn = new GridHeaderConfig();
 
     #endregion
 

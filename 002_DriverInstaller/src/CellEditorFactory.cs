@@ -110,11 +110,11 @@ public static class CellEditorFactory
         // exclusivity.
         if ( oEditor != null )
         {
-            oEditor.DefaultValue = p_oDefaultValue;
-            oEditor.AllowNull = p_bAllowNull;
-            oEditor.StandardValues = p_collStandardValues;
-            oEditor.StandardValuesExclusive = p_bStandardValuesExclusive;
-            oEditor.TypeConverter = p_oConverter;
+            oEditor.SetConverter(p_oConverter);
+            oEditor.SetDefaultValue(p_oDefaultValue);
+            oEditor.SetAllowNull(p_bAllowNull);
+            oEditor.SetStandardValues(p_collStandardValues);
+            oEditor.SetStandardValuesExclusive(p_bStandardValuesExclusive);
         }
         return oEditor;
     }

@@ -7,10 +7,10 @@ using System;
 public sealed class CellEventArgs : EventArgs
 {
     private GridCell m_Grid;
-    private Cell3 m_Cell;
+    private Cell2 m_Cell;
     private SourceGrid.Range m_Range;
 
-    public CellEventArgs(GridCell grid, Cell3 cell, SourceGrid.Range range)
+    public CellEventArgs(GridCell grid, Cell2 cell, SourceGrid.Range range)
     {
         m_Grid = grid;
         m_Cell = cell;
@@ -19,9 +19,9 @@ public sealed class CellEventArgs : EventArgs
 
     public GridCell Grid() { return m_Grid; }
 
-    public Cell3 Cell() { return m_Cell; }
+    public Cell2 Cell() { return m_Cell; }
 
-    public void SetCell(Cell3 value) { m_Cell = value; }
+    public void SetCell(Cell2 value) { m_Cell = value; }
 
     public SourceGrid.Range Range() { return m_Range; }
 

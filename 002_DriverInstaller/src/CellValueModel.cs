@@ -3,7 +3,7 @@ using System;
 /// <summary>
 /// A model for performing some action on a cell's value.
 /// </summary>
-public sealed class CellValueModel : kq, SourceGrid.Cells.Models.IValueModel
+public sealed class CellValueModel : CellModelBase, SourceGrid.Cells.Models.IValueModel
 {
   #region Fields
 
@@ -62,14 +62,14 @@ public sealed class CellValueModel : kq, SourceGrid.Cells.Models.IValueModel
     // read back from the event, so the handler can replace it.
     ItemState objEvent = new ItemState(this.value, objValue);
 
-    if (objPosition.ebg != null)
-      objPosition.ebg.eiu().abq(objPosition, objEvent);
+    if (objPosition.grid != null)
+      objPosition.grid.GetController().abq(objPosition, objEvent);
     
     // The second notification is sent only after the new value is in place.
     this.value = objEvent.bmf();
 
-    if (objPosition.ebg != null)
-      objPosition.ebg.eiu().acc(objPosition, EventArgs.Empty);
+    if (objPosition.grid != null)
+      objPosition.grid.GetController().acc(objPosition, EventArgs.Empty);
   }
 
   /// <summary>

@@ -19,23 +19,23 @@ public sealed class ContextMenuMouseHandler : ItemPanelBase
 
         if (e.Button == MouseButtons.Right)
         {
-            SelectionModel selection = sender.ParentGrid.GetSelection();
+            SelectionBase selection = sender.grid.GetSelection();
 
             // select the clicked cell if it is not already part of the selection.
-            if (!selection.IsPositionSelected(sender.Position))
+            if (!selection.IsPositionSelected(sender.position))
             {
-                selection.ResetSelection(false);
+                selection.ResetSelection();
 
-                switch (sender.ParentGrid.GetSelectionMode())
+                switch (sender.grid.GetSelectionMode())
                 {
                     case MouseButtonKind.Cell:
-                        selection.SelectCell(sender.Position, false);
+                        selection.SetPositionSelected(sender.position, true);
                         break;
                     case MouseButtonKind.Column:
-                        selection.SelectColumn(sender.Position.Column);
+                        selection.SetColumnSelected(sender.position.Column, true);
                         break;
                     case MouseButtonKind.Row:
-                        selection.SelectRow(sender.Position.Row);
+                        selection.SetRowSelected(sender.position.Row, true);
                         break;
                     default:
                         // Any other selection mode throws before the menu is shown.
@@ -44,7 +44,7 @@ public sealed class ContextMenuMouseHandler : ItemPanelBase
             }
 
             // The menu is placed at the click point in the grid's coordinates.
-            GetContextMenu().Show(sender.ParentGrid, new Point(e.X, e.Y));
+            GetContextMenu().Show(sender.grid, new Point(e.X, e.Y));
         }
     }
 

@@ -13,22 +13,22 @@ public sealed class ContextMouseHandler : ItemPanelBase
         base.OnMouseDown(sender, e);
         // Each mouse event repaints the cell under the mouse so its pressed or hover look is
         // updated.
-        sender.ParentGrid.InvalidateCell(sender.Position);
+        sender.grid.InvalidateCell(sender.position);
     }
 
     public override void OnMouseUp(GridCellContext sender, System.Windows.Forms.MouseEventArgs e)
     {
         base.OnMouseUp(sender, e);
-        sender.ParentGrid.InvalidateCell(sender.Position);
+        sender.grid.InvalidateCell(sender.position);
     }
 
     /// <summary>
     /// Hover effect on the cell
     /// </summary>
-    public override void OnMouseMove(GridCellContext sender, EventArgs e)
+    public override void OnMouseEnter(GridCellContext sender, EventArgs e)
     {
-        base.OnMouseMove(sender, e);
-        sender.ParentGrid.InvalidateCell(sender.Position);
+        base.OnMouseEnter(sender, e);
+        sender.grid.InvalidateCell(sender.position);
     }
 
     /// <summary>
@@ -37,6 +37,6 @@ public sealed class ContextMouseHandler : ItemPanelBase
     public override void OnMouseLeave(GridCellContext sender, EventArgs e)
     {
         base.OnMouseLeave(sender, e);
-        sender.ParentGrid.InvalidateCell(sender.Position);
+        sender.grid.InvalidateCell(sender.position);
     }
 }

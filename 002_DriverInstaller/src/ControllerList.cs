@@ -122,6 +122,14 @@ public sealed class ControllerList : ICellController
         }
     }
 
+    public void OnClick(GridCellContext context, EventArgs e)
+    {
+        foreach (ICellController current in tools)
+        {
+            current.OnClick(context, e);
+        }
+    }
+
     public void OnDoubleClick(GridCellContext context, EventArgs e)
     {
         foreach (ICellController current in tools)

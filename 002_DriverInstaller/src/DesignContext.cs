@@ -11,7 +11,7 @@ public sealed class DesignContext : ITypeDescriptorContext, IServiceProvider
     /// </summary>
     public static readonly DesignContext Empty;
 
-    private ComponentContainer m_container = new ComponentContainer();
+    private Container m_container = new Container();
 
     public IContainer Container
     {

@@ -91,7 +91,7 @@ public sealed class DriverInstallTask : DriverActionBase
         }
 
         // The configurator is created for each install and released in ReleaseResources, so
-        // TryInstall needs BeginInstall to be called first.
+        // Run needs BeginInstall to be called first.
         _configurator = new ComponentConfigurator("Driver Installer", true);
     }
 

@@ -88,7 +88,7 @@ public sealed class DriverListGrid : Grid
         DropDownController.Executed += new EventHandler(delegate(object sender, EventArgs e)
         {
             GridCellContext cellContext = (GridCellContext)sender;
-            Rectangle cellRectangle = cellContext.Grid.RangeToRectangle(cellContext.CellRange);
+            Rectangle cellRectangle = cellContext.grid.RangeToRectangle(cellContext.GetRange());
             Point locationMouse = new Point(cellRectangle.Right, cellRectangle.Top);
             // ContextMenu is null until SetContextMenu has been called, so that call must come
             // before any drop-down click.
@@ -127,13 +127,13 @@ public sealed class DriverListGrid : Grid
     public Component[] GetSelectedProducts()
     {
         // Returns null, not an empty array, when nothing is selected; callers must check for null.
-        if (Selection.IsEmpty())
+        if (!Selection.HasSelection())
         {
             return null;
         }
 
         List<Component> driverList = new List<Component>();
-        RangeRegion rangeRegion = Selection.GetSelectionRegion();
+        RangeRegion rangeRegion = Selection.GetSelectedRegion();
 
         // Each selected row counts once however many of its cells are selected, and its Tag gives
         // back the Component stored by LoadProducts.
@@ -202,7 +202,7 @@ public sealed class DriverListGrid : Grid
             }
 
             this[rowIndex, 0] = new GridBase(driverCellType.GetDisplayName());
-            this[rowIndex, 0].Editor = TextEditor;
+            this[rowIndex, 0].SetEditor(TextEditor);
 
             if (!string.IsNullOrEmpty(nameToolTip))
             {
@@ -215,11 +215,11 @@ public sealed class DriverListGrid : Grid
             this[rowIndex, 0].AddController(ContextMenuHelper);
 
             this[rowIndex, 1] = new GridBase(driverCellType.GetKeyName());
-            this[rowIndex, 1].Editor = TextEditor;
+            this[rowIndex, 1].SetEditor(TextEditor);
             this[rowIndex, 1].AddController(ContextMenuHelper);
 
             DriverSourceCell driverSourceCell = new DriverSourceCell(driverSource);
-            driverSourceCell.View = UiResources.GetLinkView();
+            driverSourceCell.SetView(UiResources.GetLinkView());
             this[rowIndex, 2] = driverSourceCell;
 
             if (!string.IsNullOrEmpty(driverToolTip))
@@ -274,10 +274,10 @@ public sealed class DriverListGrid : Grid
                 }
             }
 
-            this[rowIndex, 0].View = rowEnabled ? cellEnableView : cellDisableView;
-            this[rowIndex, 1].View = rowEnabled ? cellEnableView : cellDisableView;
+            this[rowIndex, 0].SetView(rowEnabled ? cellEnableView : cellDisableView);
+            this[rowIndex, 1].SetView(rowEnabled ? cellEnableView : cellDisableView);
 
-            this[rowIndex, 2].View = rowEnabled ? cellEnableDriverView : cellDisableDriverView;
+            this[rowIndex, 2].SetView(rowEnabled ? cellEnableDriverView : cellDisableDriverView);
 
             // Removing first keeps the button controller from being added twice when this runs
             // again for the same rows.
@@ -308,7 +308,7 @@ public sealed class DriverListGrid : Grid
                 // The range starts at row FixedRows and spans RowsCount minus FixedRows rows, e.g.
                 // 5 rows with 1 header select rows 1 to 4.
                 SourceGrid.Range rangeDriver = SourceGrid.Range.From(new SourceGrid.Position(FixedRows, 0), RowsCount - FixedRows, ColumnsCount);
-                Selection.SelectRange(rangeDriver, true);
+                Selection.SetRangeSelected(rangeDriver, true);
             }
         }
     }

@@ -78,14 +78,14 @@ public class EditableCell : Cell2
             m_controllers = new ControllerList();
         }
 
-        m_controllers.Add(controller);
+        m_controllers.AddTool(controller);
     }
 
     public void RemoveController(ICellController controller)
     {
         if (m_controllers != null)
         {
-            m_controllers.Remove(controller);
+            m_controllers.RemoveTool(controller);
         }
     }
 
@@ -93,7 +93,7 @@ public class EditableCell : Cell2
     {
         if (m_controllers != null)
         {
-            return m_controllers.FindByType(type);
+            return m_controllers.GetTool(type);
         }
 
         return null;

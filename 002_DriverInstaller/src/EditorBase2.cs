@@ -155,7 +155,7 @@ public abstract class EditorBase2 : SourceGrid.Cells.Editors.EditorBase
         if (UseCellViewProperties)
         {
             target.BackColor = context.column.GetView().GetBackColor();
-            target.ForeColor = context.column.GetView().GetForeColor();
+            target.ForeColor = context.column.GetView().ForeColor;
             target.Font = context.column.GetView().GetFont();
         }
     }

@@ -91,7 +91,7 @@ public struct GridCellContext
         grid.GetSelection().OnCellStartingEdit(this, cancel);
         if (cancel.Cancel == false)
         {
-            this.column.GetEditor().BeginEdit(this);
+            this.column.GetEditor().StartEditing(this);
             grid.GetSelection().OnCellStartedEdit(this, EventArgs.Empty);
         }
     }
@@ -111,7 +111,7 @@ public struct GridCellContext
             // The context comes from the editor rather than from this struct, so the ended-edit
             // event names the position that was actually being edited.
             GridCellContext editContext = this.column.GetEditor().EditCellContext;
-            bool endOk = this.column.GetEditor().EndEdit(cancelEditing);
+            bool endOk = this.column.GetEditor().EndEditing(cancelEditing);
 
             // Ended-edit is raised only when the editor's EndEdit returns true.
             if (endOk)
@@ -184,7 +184,7 @@ public struct GridCellContext
                     return val.ToString();
             }
             else
-                return this.column.GetEditor().ConvertValueToString(val);
+                return this.column.GetEditor().FormatValue(val);
         }
         catch (Exception ex)
         {

@@ -353,6 +353,7 @@ public sealed class DeviceInstallAction : DriverActionBase
     public DeviceInstallAction(PackageNode package)
     {
         _package = package;
+        setLibrary(package);
     }
 
     public override string GetDisplayName()
@@ -415,11 +416,11 @@ public sealed class ColumnValueModel : CellModelBase, SourceGrid.Cells.Models.IV
 
     public object GetValue(GridCellContext context)
     {
-        DataSourceContext grid = context.grid as DataSourceContext;
+        OwnerComponent grid = context.grid as OwnerComponent;
         // The grid is transposed: the row chooses the property and the column chooses the data
         // source item.
-        string propertyName = grid.GetColumns().GetAt(context.position.GetRow()).GetPropertyName();
-        int columnIndex = grid.GetRows().IndexToDataSourceIndex(context.position.GetColumn());
+        string propertyName = grid.GetColumns().GetAt(context.position.Row).GetPropertyName();
+        int columnIndex = grid.GetRows().IndexToDataSourceIndex(context.position.Column);
         // Columns beyond the last data item show an empty cell instead of indexing past the end.
         if (columnIndex >= grid.GetDataSource().Count)
             return null;
@@ -457,7 +458,7 @@ public sealed class RowIndexValueModel : CellModelBase, SourceGrid.Cells.Models.
     public object GetValue(GridCellContext context)
     {
         // With one fixed header row, grid row 1 gives index 0.
-        return context.position.GetRow() - context.grid.GetFixedRows();
+        return context.position.Row - context.grid.GetFixedRows();
     }
 
     public void SetValue(GridCellContext context, object value)
@@ -495,7 +496,7 @@ public sealed class TimeEditor : ControlEditorBase
     public System.Windows.Forms.DateTimePicker GetPicker()
     {
         // The cast relies on CreateControl having produced a DateTimePicker.
-        return (System.Windows.Forms.DateTimePicker)GetControl();
+        return (System.Windows.Forms.DateTimePicker)Control();
     }
 }
 #endregion

@@ -5,6 +5,6 @@ public sealed class ObjectConverter : ResizableGrid
     /// </summary>
     public ObjectConverter()
     {
-        GetModel().AddController(new GridDefaultBehavior());
+        AddController(new GridDefaultBehavior());
     }
 }

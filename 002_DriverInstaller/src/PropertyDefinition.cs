@@ -19,7 +19,7 @@ public sealed class PropertyDefinition : PropertyDescriptorBase
         : base(owner)
     {
         m_primaryConverter = new TextLabel(string.Empty);
-        m_fallbackConverter = new ObjectEditorCell();
+        m_fallbackConverter = new ReflectedEditor();
     }
 
     public PropertyDefinition(OwnerComponent owner, Cell2 primaryConverter, Cell2 fallbackConverter, string propertyName)
@@ -33,7 +33,7 @@ public sealed class PropertyDefinition : PropertyDescriptorBase
 
     public static PropertyDefinition CreateDefault(OwnerComponent owner)
     {
-        return new PropertyDefinition(owner, new NullConverter(), new ObjectConverter(), null);
+        return new PropertyDefinition(owner, new GridHeaderConfig(), new ObjectConverter(), null);
     }
 
     public OwnerComponent GetOwner()

@@ -103,7 +103,7 @@ public sealed class RangeList : List<SourceGrid.Range>, IRangeProvider
             SourceGrid.Range region = this[i];
             // Matches only a range whose start position equals the given one. FindRangeAt matches
             // any contained position.
-            if (region.GetStart().IsEqual(position))
+            if (region.GetStart() == position)
                 return region;
         }
 

@@ -17,18 +17,18 @@ public sealed class RangeRowComparer : IComparer<Range>
   }
 
   /// <summary>
-  /// Rows are ordered only by the value read through hiz().hir(); equal values compare as 0, so
+  /// Rows are ordered only by the value read through GetStart().Row; equal values compare as 0, so
   /// their order after sorting is not fixed.
   /// </summary>
   public int Compare(Range x, Range y)
   {
-    if (x.hiz().hir() == y.hiz().hir())
+    if (x.GetStart().Row == y.GetStart().Row)
     {
       return 0;
     }
     else
     {
-      if (x.hiz().hir() > y.hiz().hir())
+      if (x.GetStart().Row > y.GetStart().Row)
       {
         return 1;
       }

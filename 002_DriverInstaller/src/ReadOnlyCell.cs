@@ -2,12 +2,12 @@ using System.Windows.Forms;
 using SourceGrid.Cells.Models;
 using SourceGrid.Cells.Views;
 
-public sealed class ReadOnlyCell : oj
+public sealed class ReadOnlyCell : ResizableGrid
 {
 	public ReadOnlyCell() : base()
 	{
-        this.GetModel().gbq(new kh());
+        this.GetModel().gbq(new RowIndexValueModel());
         // The model is replaced and the flag set to false, which turns off editing for this cell.
-        this.eaq(false);
+        this.SetResizeHeightEnabled(false);
 	}
 }

@@ -26,7 +26,7 @@ public sealed class RichTextEditor : GridBase
     {
         // Finds the rich-text model part among the cell's models; every selection helper below
         // goes through it.
-        return (SourceGrid.Cells.Models.RichTextBox) this.GetModel().gbp(typeof(SourceGrid.Cells.Models.RichTextBox));
+        return (SourceGrid.Cells.Models.RichTextBox) this.GetModel().FindModel(typeof(SourceGrid.Cells.Models.RichTextBox));
     }
 
     public System.Drawing.Font GetSelectionFont2()

@@ -3,14 +3,13 @@ using System.ComponentModel;
 using SourceGrid;
 
 /// <summary>
-/// Base class of the grid selections. It is attached to one grid, keeps the focused cell,
-/// widens a selected range over the spanned cells it touches and redraws the grid when the
-/// selection changes; subclasses decide how the selected cells are stored.
+/// Base class of the grid selections. It is attached to one grid, widens a selected range over
+/// the spanned cells it touches and redraws the grid when the selection changes; subclasses
+/// decide how the selected cells are stored.
 /// </summary>
 public abstract class SelectionBase
 {
     private GridCell m_grid;
-    private Position m_focus = Position.Empty;
 
     protected SelectionBase()
     {
@@ -50,53 +49,22 @@ public abstract class SelectionBase
     public abstract bool ContainsRange(Range range);
 
     /// <summary>
-    /// Deselects every cell; unless keepFocus is set the focused cell is forgotten too.
+    /// Deselects every cell.
     /// </summary>
-    public void ResetSelection(bool keepFocus)
+    public void ResetSelection()
     {
         ClearSelection();
-        if (!keepFocus)
-            SetFocus(Position.Empty);
     }
 
     /// <summary>
-    /// The cell that has the focus, Position.Empty if none.
-    /// </summary>
-    public Position GetFocus()
-    {
-        return m_focus;
-    }
-
-    /// <summary>
-    /// Moves the focus and redraws the cell that loses it and the one that gets it.
-    /// </summary>
-    public void SetFocus(Position position)
-    {
-        Position old = m_focus;
-        m_focus = position;
-        if (m_grid != null && old != position)
-        {
-            if (old != Position.Empty)
-                m_grid.InvalidateCell(old);
-            if (position != Position.Empty)
-                m_grid.InvalidateCell(position);
-        }
-    }
-
-    /// <summary>
-    /// Before a cell is edited it gets the focus and becomes the selection, unless the edit is
-    /// already cancelled.
+    /// Before a cell is edited it becomes the focused cell of the grid and, unless it is
+    /// selected already, the selection; an edit that is already cancelled changes nothing.
     /// </summary>
     public void OnCellStartingEdit(GridCellContext context, CancelEventArgs e)
     {
-        if (e.Cancel)
+        if (e.Cancel || m_grid == null)
             return;
-        if (!IsPositionSelected(context.position))
-        {
-            ResetSelection(true);
-            SetPositionSelected(context.position, true);
-        }
-        SetFocus(context.position);
+        m_grid.SelectPosition(context.position, IsPositionSelected(context.position));
     }
 
     /// <summary>

@@ -15,6 +15,6 @@ public sealed class SelectionHandler : ItemPanelBase
 
         // A click selects the cell's position in the grid selection, after the base handling has
         // run.
-        sender.ebg.egi().bkp(sender.ebe.his(), true);
+        sender.grid.GetSelection().SetColumnSelected(sender.position.Column, true);
     }
 }

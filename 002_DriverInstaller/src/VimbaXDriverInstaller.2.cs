@@ -80,7 +80,7 @@ public sealed class RegisteredProvider : ProviderBase
                     else
                     {
                         // With no package match, the file text is checked for either marker before
-                        // its version is read; entries without a marker are added with eby left
+                        // its version is read; entries without a marker are added with owner left
                         // null.
                         string fileText = DriverFileHelper.fex(entry.fkh());
                         if (fileText != null && (fileText.Contains(StringTable.GetString(289405334)) || fileText.Contains(StringTable.GetString(289405314))))
@@ -114,7 +114,7 @@ public class GridHeaderView : GridBase
     public GridHeaderView(object value) : base(value)
     {
         SetView(Header.Default);
-        AddController(sj.fcg);
+        AddController(HeaderController.Default);
         AddController(ContextMouseHandler.Default);
         SetResizable(true);
     }
@@ -145,7 +145,7 @@ public sealed class BinaryEditorDescriptor : EditorBase2
 
     public static readonly BinaryEditorDescriptor Instance = new BinaryEditorDescriptor();
 
-    protected override Control CreateEditorControl()
+    protected override Control CreateControl()
     {
         BinaryEditorControl control = new BinaryEditorControl();
         control.dot(DevAge.Drawing.BorderStyle.None);
@@ -155,7 +155,7 @@ public sealed class BinaryEditorDescriptor : EditorBase2
 
     public BinaryEditorControl GetEditorControl()
     {
-        return (BinaryEditorControl)bvz();
+        return (BinaryEditorControl)Control();
     }
 
     public override object GetEditedValue()
@@ -192,7 +192,7 @@ public sealed class BinaryEditorDescriptor : EditorBase2
     /// <summary>
     /// Typed characters are ignored, so editing can't start from a key press.
     /// </summary>
-    protected override void OnCharInput(char key) { }
+    protected override void ProcessKeyChar(char key) { }
 }
 [Serializable]
 public sealed class PluginLoadException : BaseException

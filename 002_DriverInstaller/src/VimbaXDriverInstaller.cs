@@ -35,3 +35,24 @@ public class AutoScrollNotSupportedException : ApplicationException
     {
     }
 }
+
+/// <summary>
+/// The program: with arguments it runs the command they give (see InstallerOptions) and returns its
+/// error code as the exit code; without arguments it opens the main window.
+/// </summary>
+public static class VimbaXDriverInstaller
+{
+    [STAThread]
+    public static int Main(string[] args)
+    {
+        if (args.Length > 0)
+        {
+            InstallerOptions options = new InstallerOptions(args);
+            return new CommandDispatcher(options).Execute();
+        }
+
+        System.Windows.Forms.Application.EnableVisualStyles();
+        System.Windows.Forms.Application.Run(new MainWindow());
+        return 0;
+    }
+}

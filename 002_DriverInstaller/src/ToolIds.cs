@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+
+/// <summary>
+/// Device of the driver tool's class, the network (ethernet) adapters, and the ids of the device
+/// classes the products serve besides RegisteredProvider and MachineRegistration. A device's driver is
+/// the package file installed from the device's driver INF.
+/// </summary>
+public sealed class ToolIds : ProviderBase
+{
+    /// <summary>
+    /// Class of the network adapters (GUID_DEVCLASS_NET).
+    /// </summary>
+    public static readonly Guid DriverToolId = new Guid("4d36e972-e325-11ce-bfc1-08002be10318");
+
+    /// <summary>
+    /// Class of the USB devices (GUID_DEVCLASS_USB), served by the USB transport layer.
+    /// </summary>
+    public static readonly Guid UsbClassId = new Guid("36fc9e60-c465-11cf-8056-444553540000");
+
+    static ToolIds()
+    {
+        ComponentCatalog2.SetFriendlyName(DriverToolId, StringTable.GetString(289374677));
+    }
+
+    private ToolIds() : base(DriverToolId) { }
+
+    public override string Title()
+    {
+        return StringTable.GetString(289377544);
+    }
+
+    public override string Summary()
+    {
+        return StringTable.GetString(289374677);
+    }
+
+    /// <summary>
+    /// Detects the present devices of the class and the driver each has from the given packages.
+    /// </summary>
+    public static ToolIds[] ResolveTools(PackageNode[] packages)
+    {
+        List<ToolIds> tools = new List<ToolIds>();
+        try
+        {
+            DriverFileHelper.RegistryEntry[] entries;
+            using (DriverFileHelper helper = new DriverFileHelper(DriverToolId))
+            {
+                entries = helper.GetEntries();
+            }
+
+            foreach (DriverFileHelper.RegistryEntry entry in entries)
+            {
+                // One failing entry is traced and skipped.
+                try
+                {
+                    ToolIds tool = new ToolIds();
+                    tool.LoadEntry(entry);
+                    foreach (PackageNode package in packages)
+                    {
+                        tool.owner = package.FindFileAtPath(DriverToolId, entry.fkh());
+                        if (tool.owner != null)
+                            break;
+                    }
+                    tools.Add(tool);
+                }
+                catch (Exception ex)
+                {
+                    Trace.WriteLine(string.Format("Error reading device {0}", entry.GetName()));
+                    Trace.WriteLine(ex.ToString());
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+            Trace.WriteLine("Error reading the network devices");
+            Trace.WriteLine(ex.ToString());
+        }
+        return tools.ToArray();
+    }
+}
