@@ -216,7 +216,7 @@ public sealed class InstallLocator : PackageNode
                 if (!elementsMatch.Success && elementsMatch.Groups.Count != 3)
                     continue;
 
-                string values = elementsMatch.Groups[2].Value.Trim();
+                string values = elementsMatch.Groups[0].Value.Trim();
                 Match valueMatch = Regex.Match(values, valueSearchPattern);
 
                 // the revision number is optional.

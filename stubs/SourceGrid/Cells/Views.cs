@@ -21,8 +21,6 @@ namespace SourceGrid.Cells.Views
         public static readonly Cell Default = new Cell();
 
         private Color m_foreColor = Color.Empty;
-        private Color m_backColor = Color.Empty;
-        private Font m_font;
         private DevAge.Drawing.Padding m_padding = new DevAge.Drawing.Padding(2f, 2f, 2f, 2f);
         private DevAge.Drawing.ContentAlignment m_textAlignment = DevAge.Drawing.ContentAlignment.MiddleLeft;
         private DevAge.Drawing.ContentAlignment m_imageAlignment = DevAge.Drawing.ContentAlignment.MiddleLeft;
@@ -40,8 +38,6 @@ namespace SourceGrid.Cells.Views
         public Cell(Cell other)
         {
             m_foreColor = other.m_foreColor;
-            m_backColor = other.m_backColor;
-            m_font = other.m_font;
             m_padding = other.m_padding;
             m_textAlignment = other.m_textAlignment;
             m_imageAlignment = other.m_imageAlignment;
@@ -65,12 +61,12 @@ namespace SourceGrid.Cells.Views
 
         public override Color GetBackColor()
         {
-            return m_backColor.IsEmpty ? DefaultBackColor() : m_backColor;
+            return DefaultBackColor();
         }
 
         public override Font GetFont()
         {
-            return m_font == null ? Control.DefaultFont : m_font;
+            return Control.DefaultFont;
         }
 
         public DevAge.Drawing.Padding Padding
@@ -100,7 +96,7 @@ namespace SourceGrid.Cells.Views
         }
 
         /// <summary>
-        /// The background colour used when none is set.
+        /// The background colour of the view.
         /// </summary>
         protected virtual Color DefaultBackColor()
         {
@@ -153,6 +149,14 @@ namespace SourceGrid.Cells.Views
         }
 
         /// <summary>
+        /// The colour of the text: the selection text colour on the selection background.
+        /// </summary>
+        protected virtual Color GetTextColor(bool selected)
+        {
+            return selected ? SystemColors.HighlightText : ForeColor;
+        }
+
+        /// <summary>
         /// Draws the background of the cell.
         /// </summary>
         protected virtual void DrawBackground(GridCellContext context, Graphics graphics, Rectangle area, bool selected)
@@ -186,7 +190,7 @@ namespace SourceGrid.Cells.Views
                 }
                 else if (element is TextElement)
                 {
-                    Color fore = selected ? SystemColors.HighlightText : ForeColor;
+                    Color fore = GetTextColor(selected);
                     TextRenderer.DrawText(graphics, GetDisplayText(context) ?? string.Empty, GetFont(), Rectangle.Round(content), fore, ToTextFormat(m_textAlignment));
                 }
             }
@@ -246,6 +250,11 @@ namespace SourceGrid.Cells.Views
             return SystemColors.Control;
         }
 
+        protected override Color GetTextColor(bool selected)
+        {
+            return ForeColor;
+        }
+
         protected override void DrawBackground(GridCellContext context, Graphics graphics, Rectangle area, bool selected)
         {
             using (SolidBrush brush = new SolidBrush(GetBackColor()))
@@ -276,9 +285,14 @@ namespace SourceGrid.Cells.Views
             return SystemColors.Control;
         }
 
+        protected override Color GetTextColor(bool selected)
+        {
+            return ForeColor;
+        }
+
         protected override void DrawBackground(GridCellContext context, Graphics graphics, Rectangle area, bool selected)
         {
-            // A header shows its selection by a darker face, its text keeps the normal colour.
+            // A header shows its selection by a darker face.
             using (SolidBrush brush = new SolidBrush(selected ? SystemColors.ControlDark : GetBackColor()))
                 graphics.FillRectangle(brush, area);
             ControlPaint.DrawBorder3D(graphics, area, Border3DStyle.RaisedInner);
