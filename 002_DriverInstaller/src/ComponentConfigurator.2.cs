@@ -10,13 +10,5 @@ public sealed partial class ComponentConfigurator
         /// OBO_USER: on behalf of the user.
         /// </summary>
         SPCLASS_ADAPTER = 1,
-        /// <summary>
-        /// OBO_COMPONENT: on behalf of another network component.
-        /// </summary>
-        SPCLASS_COMPONENT = 2,
-        /// <summary>
-        /// OBO_SOFTWARE: on behalf of a software package.
-        /// </summary>
-        SPCLASS_SOFTWARE = 3
     }
 }

@@ -391,11 +391,6 @@ public abstract class GridCell : ScrollHostPanel
         return selectionMode;
     }
 
-    public void SetSelectionMode(MouseButtonKind value)
-    {
-        selectionMode = value;
-    }
-
     /// <summary>
     /// Makes the position the focused cell (the one that gets the keys) and selects it by the
     /// selection mode; with addToSelection the earlier selection stays.
@@ -556,14 +551,6 @@ public abstract class GridCell : ScrollHostPanel
                 return true;
         }
         return base.IsInputKey(keyData);
-    }
-
-    /// <summary>
-    /// The focused cell: the one last clicked or moved to with the keys.
-    /// </summary>
-    internal Position GetFocusPosition()
-    {
-        return focusPosition;
     }
 
     /// <summary>

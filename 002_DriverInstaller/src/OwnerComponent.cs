@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Drawing;
-using System.Windows.Forms;
 
 /// <summary>
 /// Grid that shows the items of a list side by side: one column per item, one row per property
@@ -28,25 +26,6 @@ public class OwnerComponent : GridCell
     protected override GridLayoutBase CreateLayout()
     {
         return new PropertyRows(this);
-    }
-
-    /// <summary>
-    /// Shows the items of the list, with a row for each property of its items.
-    /// </summary>
-    public void SetDataSource(IList items)
-    {
-        PropertyDescriptorCollection properties = items == null ? null : ListBindingHelper.GetListItemProperties(items);
-        dataSource = new DataSource(items, properties);
-        definitions.Clear();
-        if (properties != null)
-        {
-            foreach (PropertyDescriptor property in properties)
-            {
-                if (property.IsBrowsable)
-                    definitions.Add(new PropertyDefinition(this, new TextLabel(property.DisplayName), new ReflectedEditor(), property.Name));
-            }
-        }
-        GetCurrentView().RefreshView();
     }
 
     public DataSource GetDataSource()
