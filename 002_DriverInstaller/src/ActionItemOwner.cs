@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
@@ -9,10 +10,46 @@ public class ActionItemOwner
 {
     private List<ActionItem> items = new List<ActionItem>();
     private Dictionary<ActionItem, ToolStripMenuItem> entries = new Dictionary<ActionItem, ToolStripMenuItem>();
+    private ToolStrip strip;
+
+    public ActionItemOwner(ToolStrip strip)
+    {
+        this.strip = strip;
+    }
 
     public List<ActionItem> GetItems()
     {
         return items;
+    }
+
+    /// <summary>
+    /// Takes the item over: it reports its changes here from now on and gets an entry in the strip.
+    /// </summary>
+    public void Add(ActionItem item)
+    {
+        item.owner = this;
+        items.Add(item);
+
+        ToolStripMenuItem entry = new ToolStripMenuItem();
+        entry.Click += delegate(object sender, EventArgs e)
+        {
+            if (item.Execute != null)
+                item.Execute(item, e);
+        };
+        entries.Add(item, entry);
+        // A disposed item removes itself from the list; its entry goes with it.
+        item.Disposed += delegate(object sender, EventArgs e)
+        {
+            strip.Items.Remove(entry);
+            entries.Remove(item);
+        };
+        strip.Items.Add(entry);
+
+        OnItemTextChanged(item);
+        OnItemImageChanged(item);
+        OnItemColorChanged(item);
+        OnItemCheckedChanged(item);
+        OnItemEnabledChanged(item);
     }
 
     private ToolStripMenuItem GetEntry(ActionItem item)
