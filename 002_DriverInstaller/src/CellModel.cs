@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using SourceGrid.Cells.Models;
 
 /// <summary>
@@ -49,7 +48,7 @@ public abstract class CellModelBase
 public class CellModel
 {
     private IValueModel valueModel = new CellValueModel();
-    private List<object> models = new List<object>();
+    private TrackedList<object> models = new TrackedList<object>();
     private CellFlags flags;
 
     public CellModel()
@@ -86,12 +85,7 @@ public class CellModel
     {
         if (type.IsInstanceOfType(valueModel))
             return valueModel;
-        foreach (object model in models)
-        {
-            if (type.IsInstanceOfType(model))
-                return model;
-        }
-        return null;
+        return models.FindByType(type);
     }
 
     public CellFlags GetFlags()

@@ -3,9 +3,8 @@ using System;
 /// <summary>
 /// Base class of the devices the catalog discovers (one per device of a provider's class); the
 /// providers implement the members from the registry entry and the driver they found for the device.
-/// It stays a System.ComponentModel.Component, so a device can be held wherever a component is.
 /// </summary>
-public abstract class Component : System.ComponentModel.Component
+public abstract class Component
 {
     /// <summary>
     /// Command line arguments of the device; empty or null unless its provider builds them (the network

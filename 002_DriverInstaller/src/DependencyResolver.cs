@@ -19,10 +19,6 @@ public sealed class DependencyResolver
     /// </summary>
     public void gdi(ResolvedReference operation)
     {
-        if (operation == null)
-        {
-            throw new ArgumentNullException("operation");
-        }
         operations.Add(operation);
     }
 

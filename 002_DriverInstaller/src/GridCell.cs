@@ -268,7 +268,8 @@ public abstract class GridCell : ScrollHostPanel
     }
 
     /// <summary>
-    /// The cells that can be seen now: the fixed ones and the scrolling ones in the viewport.
+    /// The cells from the first one to the last that can be seen now (at the bottom right of the
+    /// viewport); rows and columns scrolled out of view above or left of it are in the range too.
     /// </summary>
     public Range DisplayRange
     {
@@ -499,12 +500,6 @@ public abstract class GridCell : ScrollHostPanel
         if (e.Button == MouseButtons.Left && position == mouseDownPosition)
             Dispatch(position, delegate(ICellController c, GridCellContext context) { c.OnClick(context, EventArgs.Empty); });
         mouseDownPosition = Position.Empty;
-    }
-
-    protected override void OnMouseClick(MouseEventArgs e)
-    {
-        base.OnMouseClick(e);
-        Dispatch(PointToPosition(e.Location), delegate(ICellController c, GridCellContext context) { c.OnClick(context, e); });
     }
 
     protected override void OnDoubleClick(EventArgs e)

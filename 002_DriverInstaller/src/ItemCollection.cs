@@ -38,7 +38,7 @@ public sealed class ItemCollection : IEnumerable<FieldDescriptor>
         int recordHandle;
         uint result = NativeMethods.ViewGetColumnInfo((int) view.GetHandle(), kind, out recordHandle);
         if (result != 0) throw ComExceptionFactory.GetError(result);
-        return new PropertyStore((IntPtr) recordHandle, true, null);
+        return PropertyStore.FromHandle((IntPtr) recordHandle, true);
     }
 
     public int Count

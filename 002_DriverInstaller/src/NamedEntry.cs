@@ -13,10 +13,10 @@ public abstract class NamedEntry
         string trafficCode,
         EntryKind column_type)
     {
-        // The default group never keeps a code, whatever the caller passed.
+        // The machine group (WinApis) never keeps a code, whatever the caller passed.
         if (column_type == EntryKind.WinApis)
         {
-            // the default group has no code
+            // the machine group has no code
             trafficCode = null;
         }
 

@@ -19,7 +19,8 @@ public class PropertyDescriptorBase
     }
 
     /// <summary>
-    /// Width in pixels; a grid that owns the column is redrawn when it changes.
+    /// Width in pixels; a grid that owns the column is laid out (scroll bars) and redrawn when it
+    /// changes, as it is when a row height changes.
     /// </summary>
     public int Width
     {
@@ -31,9 +32,9 @@ public class PropertyDescriptorBase
             if (m_width == value)
                 return;
             m_width = value;
-            System.Windows.Forms.Control owner = m_owner as System.Windows.Forms.Control;
+            GridCell owner = m_owner as GridCell;
             if (owner != null)
-                owner.Invalidate();
+                owner.UpdateGridLayout();
         }
     }
 

@@ -87,7 +87,7 @@ public abstract class ResolvedReference
     }
 
     /// <summary>
-    /// Records an exception that ended the operation: the code of a DriverInstallException, else
+    /// Records an exception as the result of the operation: the code of a DriverInstallException, else
     /// UnknownError.
     /// </summary>
     internal void SetFailure(Exception ex)

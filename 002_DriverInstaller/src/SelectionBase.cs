@@ -20,8 +20,6 @@ public abstract class SelectionBase
     /// </summary>
     public virtual void Attach(GridCell cell)
     {
-        if (m_grid != null)
-            throw new InvalidOperationException("Selection already attached to a grid.");
         m_grid = cell;
     }
 

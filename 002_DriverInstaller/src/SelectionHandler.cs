@@ -13,7 +13,7 @@ public sealed class SelectionHandler : ItemPanelBase
     {
         base.OnClick(sender, e);
 
-        // A click selects the cell's position in the grid selection, after the base handling has
+        // A click selects the cell's column in the grid selection, after the base handling has
         // run.
         sender.grid.GetSelection().SetColumnSelected(sender.position.Column, true);
     }

@@ -104,7 +104,6 @@ public class ValueFormatter
     private Type valueType;
     private CultureInfo culture = CultureInfo.CurrentCulture;
     private bool displayNull;
-    private string nullText = string.Empty;
 
     /// <summary>
     /// Raised when a value is turned into the text shown for it.
@@ -178,11 +177,11 @@ public class ValueFormatter
     }
 
     /// <summary>
-    /// True for the text that stands for no value: null, blanks only, or the null text.
+    /// True for the text that stands for no value: null or blanks only.
     /// </summary>
     public bool IsNullString(string text)
     {
-        return text == null || text.Trim().Length == 0 || text == nullText;
+        return text == null || text.Trim().Length == 0;
     }
 
     /// <summary>
@@ -256,13 +255,13 @@ public class ValueFormatter
     }
 
     /// <summary>
-    /// Text shown for a value: the null text for null, else the ConvertingValueToDisplay handlers'
-    /// text, else the value's text.
+    /// Text shown for a value: empty for null, else the ConvertingValueToDisplay handlers' text,
+    /// else the value's text.
     /// </summary>
     public string GetDisplay(object value)
     {
         if (value == null)
-            return nullText;
+            return string.Empty;
 
         ConvertEventArgs e = new ConvertEventArgs(value, typeof(string));
         if (ConvertingValueToDisplay != null)

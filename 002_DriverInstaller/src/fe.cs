@@ -69,11 +69,7 @@ public sealed class fe : DriverActionBase
             {
                 Trace.WriteLine(string.Format("Removing {0} failed.", file));
                 Trace.WriteLine(ex);
-                if (ex is DriverInstallException)
-                    setErrorCode(((DriverInstallException)ex).toErrorCode());
-                else
-                    setErrorCode(DriverInstaller.ErrorCode.UnknownError);
-                notifySettingStatus(ex.Message);
+                SetFailure(ex);
             }
         }
 

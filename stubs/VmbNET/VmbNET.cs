@@ -76,6 +76,7 @@ namespace VmbNET
         long MaxLength { get; }
     }
 
+    /// <summary>Extension methods on Type that the completer calls.</summary>
     public static class TypeExtensions
     {
         /// <summary>

@@ -127,7 +127,6 @@ namespace SourceGrid.Cells.Controllers
                     grid.Rows[range.End.Row].Height = Math.Max(MinimumSize, e.Y - grid.RangeToRectangle(new Range(range.End, range.End)).Top);
                 else
                     grid.Columns[range.End.Column].Width = Math.Max(MinimumSize, e.X - grid.RangeToRectangle(new Range(range.End, range.End)).Left);
-                grid.Invalidate();
                 return;
             }
             if (NearBottom(bounds, e.Location))

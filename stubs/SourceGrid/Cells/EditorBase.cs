@@ -104,37 +104,23 @@ namespace SourceGrid.Cells.Editors
         }
 
         /// <summary>
-        /// Starts editing the cell: the editor remembers it. Editors with a control show it.
+        /// Starts editing the cell (GridCellContext.BeginEdit has checked it is in a grid);
+        /// editors with a control (EditorBase2) remember the cell and show the control.
         /// </summary>
         internal virtual void StartEditing(GridCellContext context)
         {
-            if (context.column == null || context.grid == null)
-                throw new ArgumentException("Cell not in a valid grid.");
         }
 
         /// <summary>
         /// Ends editing, storing the edited value unless cancel is set; false when the edit
         /// stays open.
         /// </summary>
-        internal virtual bool EndEditing(bool cancel)
-        {
-            if (!IsEditing)
-                return true;
-            bool success = cancel || ApplyEdit();
-            if (success)
-                SetEditCell(GridCellContext.Empty);
-            return success;
-        }
+        internal abstract bool EndEditing(bool cancel);
 
         /// <summary>
         /// Stores the edited value in the cell being edited.
         /// </summary>
-        public virtual bool ApplyEdit()
-        {
-            if (!IsEditing)
-                return true;
-            return SetCellValue(EditCellContext, GetEditedValue());
-        }
+        public abstract bool ApplyEdit();
 
         public abstract object GetEditedValue();
 
