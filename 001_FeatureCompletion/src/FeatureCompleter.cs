@@ -159,8 +159,10 @@ namespace FeatureCompletion
 				var structuralNode = priorNode.Parent.Ancestors().Last(ancestor => ancestor is LineDirectiveTriviaSyntax || ancestor is DocumentationCommentTriviaSyntax || ancestor is IfDirectiveTriviaSyntax || ancestor is EndIfDirectiveTriviaSyntax || ancestor is PragmaWarningDirectiveTriviaSyntax);
 				if (structuralNode is DocumentationCommentTriviaSyntax) return false;
 			}
-			// Throws if the caret is not inside any statement.
-			var nodeStatement = priorNode.Parent.Ancestors().First(ancestor => ancestor is StatementSyntax);
+			// Outside any statement (a field initializer or an expression-bodied member) there is
+			// no statement to resolve the chain in, so completion is not offered.
+			var nodeStatement = priorNode.Parent.Ancestors().FirstOrDefault(ancestor => ancestor is StatementSyntax);
+			if (nodeStatement == null) return false;
 			
 			var firstSectionCaptureStartIndex = regex.Groups[1].Captures[0].Index;
 			var lastSectionCaptureEndIndex = (regex.Groups[1].Captures[sections.Length-1].Index+ regex.Groups[1].Captures[sections.Length-1].Length);
@@ -168,7 +170,7 @@ namespace FeatureCompletion
 			Type type;
 			// A single Command feature in a statement ending with "Execute();" resolves to the
 			// Task returned by execution.
-			if (nodeStatement.ToString().EndsWith("Execute();") && sections.Length == 1 && _sfncLoader.FeatureNameToSfncTypeAndDescription[sections[0]].Item1 == "Command")
+			if (nodeStatement.ToString().EndsWith("Execute();") && sections.Length == 1 && _sfncLoader.FeatureNameToSfncTypeAndDescription.TryGetValue(sections[0], out var commandFeature) && commandFeature.Item1 == "Command")
 			{
 				_useCommandExecutionCompletion = true;
 				type = typeof(Task);
@@ -197,12 +199,13 @@ namespace FeatureCompletion
 			}
 			else
 			{
-				// Takes the last sections.Length + 1 dot-separated pieces, so the first piece is
-				// the feature name preceding the chain; for "A.B.C." with two sections this is A,
-				// B, C.
+				// Takes the last sections.Length + 1 dot-separated pieces, the sections and the
+				// filter, so the first piece is the first section, the feature name that
+				// GetCompletionContext starts from; for "x.B.C." with two sections this is B, C and
+				// the empty filter.
 				var sectionTextParts = textBeforeCaret.Split('.').Reverse().Take(sections.Length + 1).Reverse().ToArray();
-				// Throws KeyNotFoundException if that piece is not a known feature name.
-				var featureNameToType2 = _sfncLoader.FeatureNameToSfncTypeAndDescription[sectionTextParts[0]];
+				// A piece that is not a known feature name gives no completion.
+				if (!_sfncLoader.FeatureNameToSfncTypeAndDescription.TryGetValue(sectionTextParts[0], out var featureNameToType2)) return false;
 				type = _sfncFeatureTypeToFeatureType[featureNameToType2.Item1];
 				for (var sectionIndex = 0; sectionIndex < sections.Length; sectionIndex++)
 				{
@@ -217,7 +220,7 @@ namespace FeatureCompletion
 
 			// For delegate types, members of the delegate's return type are offered instead of the
 			// delegate's own.
-			if (typeof(MulticastDelegate).IsAssignableFrom(type) && typeof(MulticastDelegate).GetMembers().Any(member => member.Name == type.Name))
+			if (typeof(MulticastDelegate).IsAssignableFrom(type) && type.GetMembers().Any(member => member.Name == "Invoke"))
 			{
 				type = (type.GetMembers().First(member => member.Name == "Invoke") as MethodInfo).ReturnType;
 			}
@@ -320,9 +323,10 @@ namespace FeatureCompletion
 			}
 
 			var currentCompletions = new List<CompletionItem>();
-			// Throws if the first section is not a known feature name or its SFNC type is not in
-			// the type map.
-			Type type = _sfncFeatureTypeToFeatureType[_sfncLoader.FeatureNameToSfncTypeAndDescription[sections[0]].Item1];
+			// A first section that is not a known feature name (a chain that start resolved through
+			// the semantic model) gives no items.
+			if (!_sfncLoader.FeatureNameToSfncTypeAndDescription.TryGetValue(sections[0], out var firstFeature)) return new CompletionContext(ImmutableArray<CompletionItem>.Empty);
+			Type type = _sfncFeatureTypeToFeatureType[firstFeature.Item1];
 			var sectionIndex = 1;
 			for (; sectionIndex < sections.Length; sectionIndex++)
 			{

@@ -73,7 +73,10 @@ namespace FeatureCompletion
 
         public async Task<QuickInfoItem> GetQuickInfoItemAsync(IAsyncQuickInfoSession session, CancellationToken cancellationToken)
         {
-            var text = new Lazy<string>(() => _textBuffer.CurrentSnapshot.GetText());
+            // One snapshot is parsed and positioned in, so an edit made meanwhile cannot shift the
+            // trigger point away from the parsed tree.
+            ITextSnapshot snapshot = _textBuffer.CurrentSnapshot;
+            var text = new Lazy<string>(() => snapshot.GetText());
             SyntaxTree newTree = SyntaxFactory.ParseSyntaxTree(text.Value);
             // The compilation holds at most one tree. The first call adds it and later calls
             // replace it, so Single never sees more than one.
@@ -82,7 +85,6 @@ namespace FeatureCompletion
                 : _compilation.ReplaceSyntaxTree(_compilation.SyntaxTrees.Single(), newTree);
             SemanticModel _ = _compilation.GetSemanticModel(newTree);
 
-            ITextSnapshot snapshot = _textBuffer.CurrentSnapshot;
             // Assumes the session has a trigger point in the current snapshot. Otherwise Value
             // throws.
             int position = session.GetTriggerPoint(snapshot).Value.Position;

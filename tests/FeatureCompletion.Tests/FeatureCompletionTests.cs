@@ -120,7 +120,12 @@ public class FeatureCompletionTests
         Assert.Contains("{Type: IIntFeature}", Complete("camera.Width(\"a=b\").|Value;"));
         // Completion takes part only where the line before the caret is a bare dotted chain.
         Assert.Null(Complete("int x = camera.|Width;"));
-        // A name that the data does not hold has no type to resolve.
-        Assert.Throws<KeyNotFoundException>(() => Complete("camera.Unknown.|"));
+        // A name that the data does not hold has no type to resolve, also before "Execute();".
+        Assert.Null(Complete("camera.Unknown.|"));
+        Assert.Null(Complete("camera.Unknown.|Execute();"));
+        // A chain that the semantic model resolves but that starts with no feature name.
+        Assert.Empty(Complete("DateTime.Now.Date.|AddDays(1);"));
+        // A field initializer is in no statement.
+        Assert.Null(Complete("}\n    object Field =\n        Foo.Width.|Value;\n    void Other()\n    {"));
     }
 }
