@@ -183,12 +183,12 @@ namespace FeatureCompletion
 			else if (semanticModel.GetSymbolInfo(nodeStatement.DescendantNodes().First()).Symbol?.ContainingSymbol != null)
 			{
 				ITypeSymbol typeSymbol = (ITypeSymbol)semanticModel.GetSymbolInfo(nodeStatement.DescendantNodes().First()).Symbol.ContainingSymbol;
-				// Events are tried first, then methods, then properties; First throws if the type
-				// has no member with that name.
-				type = GetClosedConstructedType(typeSymbol.GetMembers(sections[0]).First() as IEventSymbol ?? (ISymbol)(typeSymbol.GetMembers(sections[0]).First() as IMethodSymbol) ?? typeSymbol.GetMembers(sections[0]).First() as IPropertySymbol);
+				// Events are tried first, then methods, then properties; a type with no member of
+				// that name leaves the type null, and the chain unresolved.
+				type = GetClosedConstructedType(typeSymbol.GetMembers(sections[0]).FirstOrDefault() as IEventSymbol ?? (ISymbol)(typeSymbol.GetMembers(sections[0]).FirstOrDefault() as IMethodSymbol) ?? typeSymbol.GetMembers(sections[0]).FirstOrDefault() as IPropertySymbol);
 				for (var sectionIndex = 1; sectionIndex < sections.Length; sectionIndex++)
 				{
-					var member = type.GetMember(sections[sectionIndex]).FirstOrDefault();
+					var member = type?.GetMember(sections[sectionIndex]).FirstOrDefault();
 					if (member == null) break;
 					type = GetClosedConstructedType((member as EventInfo)?.EventHandlerType ?? (member as MethodInfo)?.ReturnType ?? (member as PropertyInfo)?.PropertyType);
 				}

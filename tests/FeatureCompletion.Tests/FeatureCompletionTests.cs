@@ -125,6 +125,9 @@ public class FeatureCompletionTests
         Assert.Null(Complete("camera.Unknown.|Execute();"));
         // A chain that the semantic model resolves but that starts with no feature name.
         Assert.Empty(Complete("DateTime.Now.Date.|AddDays(1);"));
+        // ... and one whose first section the called member's type does not declare.
+        Assert.Null(Complete("Console.Out.|WriteLine(\"x\");"));
+        Assert.Null(Complete("Console.Out.Encoding.|WebName.Trim();"));
         // A field initializer is in no statement.
         Assert.Null(Complete("}\n    object Field =\n        Foo.Width.|Value;\n    void Other()\n    {"));
     }
