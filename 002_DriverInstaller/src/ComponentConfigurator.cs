@@ -12,8 +12,8 @@ public sealed partial class ComponentConfigurator : IDisposable
     {
         static internal Guid ConfigRootClassId = new Guid("{5b35af30-265d-11d3-bf2a-0000f803b47f}");
         static internal Guid ConfigRootInterfaceId = new Guid("{C0E8AE93-306E-11D1-AACF-00805FC1270E}");
-        static internal Guid QueryInterfaceId = new Guid("{C0E8AE98-306E-11D1-AACF-00805FC1270E}");
-        static internal Guid InstallerInterfaceId = new Guid("{C0E8AE98-306E-11D1-AACF-00805FC1270E}");
+        static internal Guid QueryInterfaceId = new Guid("{C0E8AE97-306E-11D1-AACF-00805FC1270E}");
+        static internal Guid InstallerInterfaceId = new Guid("{C0E8AE9D-306E-11D1-AACF-00805FC1270E}");
         static internal Guid ComponentListServiceId = new Guid(0x4d36e972, 0xe325, 0x11ce, 0xbf, 0xc1, 0x08, 0x00, 0x2b, 0xe1, 0x03, 0x18);
         static internal Guid ClassificationServiceId = new Guid(0x4d36e973, 0xe325, 0x11ce, 0xbf, 0xc1, 0x08, 0x00, 0x2b, 0xe1, 0x03, 0x18);
         static internal Guid InstallServiceId = new Guid(0x4d36e974, 0xe325, 0x11ce, 0xbf, 0xc1, 0x08, 0x00, 0x2b, 0xe1, 0x03, 0x18);
@@ -97,9 +97,9 @@ public sealed partial class ComponentConfigurator : IDisposable
         object cfg;
         lock (CS_COUNTER)
         {
-            counter++;
             // The COM root and its write lock are process-wide and shared by every instance; the
-            // counter tracks live instances so only the last Dispose releases them.
+            // counter tracks live instances so only the last Dispose releases them, and is raised
+            // only once the root is ready, so a failed constructor leaves it unchanged.
             if (pNetCFG == null)
             {
                 Trace.WriteLine("VimbaXDriverInstaller: Initialize CLR Helper");
@@ -107,8 +107,8 @@ public sealed partial class ComponentConfigurator : IDisposable
                 int rval = CoCreateInstance(ref ClassIds.ConfigRootClassId, null, ClsContext, ref ClassIds.ConfigRootInterfaceId, out cfg);
                 if (rval != 0)
                 {
-                    // Thrown while the counter is already incremented and pNetCFG is still null,
-                    // so the next constructor retries creation.
+                    // Thrown before the counter is raised and while pNetCFG is still null, so the
+                    // next constructor retries creation.
                     throw new Win32Exception(rval);
                 }
                 pNetCFG = (IConfigRoot)cfg;
@@ -123,11 +123,19 @@ public sealed partial class ComponentConfigurator : IDisposable
                         // names the current holder.
                         pLock.AcquireLock(5000, logPath, out pszwLock);
                     }
+                    catch
+                    {
+                        // Without the lock the root is dropped, so no later instance runs unlocked
+                        // and the next constructor creates it and asks for the lock again.
+                        Marshal.ReleaseComObject(pNetCFG);
+                        pNetCFG = null;
+                        throw;
+                    }
                     finally
                     {
                         // Runs in finally so the holder is logged even when AcquireLock throws
                         // because the lock is taken; the exception still propagates out of the
-                        // constructor.
+                        // constructor, with the counter unchanged.
                         if (!string.IsNullOrEmpty(pszwLock))
                         {
                             Trace.WriteLine(string.Format("VimbaX: Failed to acquire lock, already locked by: \"{0}\"", pszwLock));
@@ -137,6 +145,7 @@ public sealed partial class ComponentConfigurator : IDisposable
                 // IntPtr.Zero means no owner window for any UI the configuration object shows.
                 pNetCFG.SetWindowHandle(IntPtr.Zero);
             }
+            counter++;
             Trace.WriteLine(string.Format("VimbaX: Reference existing CLR Helper ({0})", counter));
         }
     }
@@ -1176,10 +1185,10 @@ public sealed partial class ComponentConfigurator : IDisposable
     {
 
         /// <summary>
-        /// The timeout is marshalled as a 64-bit value; the caller passes milliseconds.
+        /// The timeout is a 32-bit value (the native DWORD); the caller passes milliseconds.
         /// </summary>
         void AcquireLock(
-            [In][MarshalAs(UnmanagedType.I8)] UInt64 cmsTimeout,
+            [In][MarshalAs(UnmanagedType.U4)] UInt32 cmsTimeout,
             [In][MarshalAs(UnmanagedType.LPWStr)] string pszwClientDescription,
             [MarshalAs(UnmanagedType.LPWStr)]out String ppszwClientDescription);
 

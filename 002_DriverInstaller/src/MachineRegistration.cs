@@ -194,7 +194,7 @@ public sealed class MachineRegistration : ProviderBase
                     // The placeholder keeps GetClassInfo non-null so bound registrations below
                     // always have a class info.
                     GetContext().SetClassInfo( new ComClassInfo( ClassId, GetContext().GetProduct().GetName(), null, GetContext().GetProduct().GetVersion(), null ) );
-                    Trace.WriteLine( string.Format( "Driver not found in trasport layers retrived from vimba! Wrong version?: {0} with version: {1}", "VimbaGigETL.cti", GetContext().GetProduct().GetDriverName(), GetContext().GetProduct().GetVersion() ) );
+                    Trace.WriteLine( string.Format( "Driver not found in trasport layers retrived from vimba! Wrong version?: {0} ({1}) with version: {2}", "VimbaGigETL.cti", GetContext().GetProduct().GetDriverName(), GetContext().GetProduct().GetVersion() ) );
                 }
                 else
                 {
@@ -203,8 +203,8 @@ public sealed class MachineRegistration : ProviderBase
             }
             else
             {
-                // With no driver the context is null; the scan continues, and GetContext() below
-                // is only reached when a filter binding is enabled.
+                // With no driver the context is null; the scan continues, and adapters with an
+                // enabled filter binding are then added without a bound class info.
                 SetContext( null );
                 Trace.WriteLine( string.Format( "Driver {0} not found!", "VimbaGigETL.cti" ) );
             }
@@ -228,7 +228,7 @@ public sealed class MachineRegistration : ProviderBase
             SetRegisteredCount( 0 );
             foreach ( ComponentConfigurator.ComponentInfo oComponent in aComponents )
             {
-                if ( oComponent.GetInstanceId() == "FilterComponent" )
+                if ( String.Compare( oComponent.GetInstanceId(), "SDRV_FILTER_VIMBA", true ) == 0 )
                 {
                     if ( oFilter == null )
                     {
@@ -300,10 +300,10 @@ public sealed class MachineRegistration : ProviderBase
                             continue;
                         }
                         Trace.WriteLine( string.Format( "{0} binding to {1} is {2}", oEntry, oFilter, oBinding.IsEnabled() ? "enabled" : "disabled" ) );
-                        if ( oBinding.IsEnabled() )
+                        if ( oBinding.IsEnabled() && GetContext() != null )
                         {
-                            // A disabled binding still adds the registration, only without a bound
-                            // class info.
+                            // A disabled binding, or one with no driver installed, still adds the
+                            // registration, only without a bound class info.
                             oRegistration.owner = GetContext().GetClassInfo();
                         }
                     }
@@ -334,9 +334,9 @@ public sealed class MachineRegistration : ProviderBase
 
         foreach ( NetworkInterface networkInterface in NetworkInterface.GetAllNetworkInterfaces() )
         {
-            // The "P" format gives the braced, parenthesized form matched against
-            // NetworkInterface.Id, case-insensitively.
-            string shouldInterfaceID = p_adapterId.ToString( "P" );
+            // The "B" format gives the braced form matched against NetworkInterface.Id,
+            // case-insensitively.
+            string shouldInterfaceID = p_adapterId.ToString( "B" );
             if ( String.Compare( networkInterface.Id, shouldInterfaceID, true ) == 0 )
             {
                 PhysicalAddress physicalAddress = networkInterface.GetPhysicalAddress();
