@@ -81,11 +81,12 @@ public sealed class ComponentCatalog2
     {
         m_status = value;
 
-        // The handler list is read once for the null test and again for the call, so a handler
-        // removed between the two reads is still invoked.
-        if ((m_changeEvent != null))
+        // The handler list is read once, so a handler removed meanwhile cannot leave a null to
+        // call; one removed after the read is still invoked.
+        EventHandler changeEvent = m_changeEvent;
+        if ((changeEvent != null))
         {
-            m_changeEvent(this, EventArgs.Empty);
+            changeEvent(this, EventArgs.Empty);
         }
     }
 

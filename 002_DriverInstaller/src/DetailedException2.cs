@@ -55,8 +55,9 @@ public sealed class DetailedException2 : ComExceptionFactory
     {
         if (info == null)
             throw new ArgumentNullException(StringTable.GetString(289356632));
-        this.m_exAPITraceReturnCodes = (string[])info.GetValue(StringTable.GetString(289356718), typeof(string[]));
-        this.m_exAPITraceValues = (int[])info.GetValue(StringTable.GetString(289356736), typeof(int[]));
+        // Read back as the lists GetObjectData stored (null when no data key was given).
+        this.m_exAPITraceReturnCodes = (IList<string>)info.GetValue(StringTable.GetString(289356718), typeof(IList<string>));
+        this.m_exAPITraceValues = (IList<int>)info.GetValue(StringTable.GetString(289356736), typeof(IList<int>));
     }
 
     public IList<int> GetErrorCodes()

@@ -12,10 +12,10 @@ public sealed class FormatHelper {
 
 	#region Functions
 	/// <summary>
-	/// Dates are quoted in year-first order, e.g. 2020/03/05 14:07:09 becomes '2020/03/05
-	/// 14:07:09'.
+	/// Dates are written as invariant date literals, e.g. 2020/03/05 14:07:09 becomes #03/05/2020
+	/// 14:07:09#, which the expression parser reads the same under any culture.
 	/// </summary>
-	public static string FormatDate(DateTime pValue) {return "'" + pValue.ToString("yyyy/MM/dd HH:mm:ss") + "'";}
+	public static string FormatDate(DateTime pValue) {return "#" + pValue.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "#";}
 	public static string FormatInt(int pValue) {return pValue.ToString(System.Globalization.CultureInfo.InvariantCulture.NumberFormat);}
 	public static string FormatLong(long pValue) {return pValue.ToString(System.Globalization.CultureInfo.InvariantCulture.NumberFormat);}
 	public static string FormatFloat(float pValue) {return pValue.ToString(System.Globalization.CultureInfo.InvariantCulture.NumberFormat);}
@@ -49,13 +49,12 @@ public sealed class FormatHelper {
 	}
 
 	public static string FormatLike(string pColumn, string pValue) {
-		// Wildcards in pValue itself are not escaped, so a % or * typed by the user widens the
-		// match.
-		string s = "%" + pValue + "%";
+		// Wildcards and brackets in pValue itself are bracketed, so they match literally.
+		string s = "%" + Regex.Replace(pValue, @"[*%\[\]]", "[$0]") + "%";
 		return pColumn + " Like " + FormatString(s);
 	}
 	public static string FormatStartsWith(string pColumn, string pValue) {
-		string s = pValue + "%";
+		string s = Regex.Replace(pValue, @"[*%\[\]]", "[$0]") + "%";
 		return pColumn + " Like " + FormatString(s);
 	}
 	public static string FormatEquals(string pColumn, object pValue) {return pColumn + " = " + FormatValue(pValue);}
@@ -81,9 +80,9 @@ public sealed class FormatHelper {
 		if (pAddSelectAll) {
 			mTable.Rows.Add(new object[] {pSelectAllValue});
 		}
-		// Seeding with the select-all value drops a data row equal to it, so it is not listed
+		// Seeding with the added select-all value drops a data row equal to it, so it is not listed
 		// twice.
-		object mLastValue = pSelectAllValue;
+		object mLastValue = pAddSelectAll ? pSelectAllValue : null;
 		// Sorting by pField makes equal values adjacent, so comparing with the last kept value is
 		// enough to skip duplicates.
 		foreach(DataRow mRow in pTable.Select(string.Empty, pField)) {
@@ -177,13 +176,12 @@ public sealed class FormatHelper {
 			string mName;
 			mName = Regex.Escape("<" + pRow.Table.Columns[i].ColumnName + ">");
 			if (Regex.IsMatch(mText, mName, RegexOptions.IgnoreCase)) {
-				// The replacement text is taken as a Regex replacement pattern, so a $ in a value
-				// is read as a substitution.
-				mText = Regex.Replace(mText, mName, FormatValue(pRow[i]), RegexOptions.IgnoreCase);
+				// $ is doubled, so a $ in a value is kept as it is and not read as a substitution.
+				mText = Regex.Replace(mText, mName, FormatValue(pRow[i]).Replace("$", "$$"), RegexOptions.IgnoreCase);
 			}
 				mName = @"\[" + Regex.Escape(pRow.Table.Columns[i].ColumnName) + @"\]";
 				if (Regex.IsMatch(mText, mName, RegexOptions.IgnoreCase)) {
-					mText = Regex.Replace(mText, mName, FormatValue(pRow[i]), RegexOptions.IgnoreCase);
+					mText = Regex.Replace(mText, mName, FormatValue(pRow[i]).Replace("$", "$$"), RegexOptions.IgnoreCase);
 				}
 		}
 	

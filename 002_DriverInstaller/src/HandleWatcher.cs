@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Threading;
 
 /// <summary>
@@ -96,13 +97,17 @@ public sealed class HandleWatcher : NativeHandle
     /// <param name="p_eventHandler">Listener to register</param>
     public void Subscribe( EventHandler<EventArgs> p_eventHandler )
     {
-        // Duplicates are allowed; the same handler added twice is called twice per notification.
-        m_collHandlerList.Add( p_eventHandler );
-        // Only the first subscriber starts a thread, so at most one listen thread is started by
-        // Subscribe; later subscribers share its single notification.
-        if ( m_pFeature != System.IntPtr.Zero && m_collHandlerList.Count == 1 )
+        // The list is locked, since the listen thread reads it while callbacks fire.
+        lock ( m_collHandlerList )
         {
-            new Thread( ListenProcedure ).Start();
+            // Duplicates are allowed; the same handler added twice is called twice per notification.
+            m_collHandlerList.Add( p_eventHandler );
+            // Only the first subscriber starts a thread, so at most one listen thread is started by
+            // Subscribe; later subscribers share its single notification.
+            if ( m_pFeature != System.IntPtr.Zero && m_collHandlerList.Count == 1 )
+            {
+                new Thread( ListenProcedure ).Start();
+            }
         }
     }
 
@@ -114,7 +119,10 @@ public sealed class HandleWatcher : NativeHandle
     {
         // Removing a handler that was never added does nothing; the running listen thread is not
         // stopped even when the list becomes empty.
-        m_collHandlerList.Remove( p_eventHandler );
+        lock ( m_collHandlerList )
+        {
+            m_collHandlerList.Remove( p_eventHandler );
+        }
     }
 
     /// <summary>
@@ -123,9 +131,15 @@ public sealed class HandleWatcher : NativeHandle
     private void FireCallback()
     {
         EventArgs eventArgs = new EventArgs();
+        // A copy is taken under the lock, so Subscribe and Unsubscribe may run while it is called.
+        List<EventHandler<EventArgs> > handlers;
+        lock ( m_collHandlerList )
+        {
+            handlers = new List<EventHandler<EventArgs> >( m_collHandlerList );
+        }
         // Runs on the listen thread, so handlers are called off the UI thread and must marshal any
         // control access themselves.
-        foreach ( EventHandler<EventArgs> handler in m_collHandlerList )
+        foreach ( EventHandler<EventArgs> handler in handlers )
         {
             handler( this, eventArgs );
         }
@@ -146,8 +160,9 @@ public sealed class HandleWatcher : NativeHandle
         }
         else
         {
-            // This throws on the background thread, where no caller can catch it.
-            throw new ComExceptionFactory();
+            // Written to the trace: thrown here, on the listen thread, where no caller can catch
+            // it, the failure would end the process.
+            Trace.WriteLine( ComExceptionFactory.GetError( unchecked( (uint)status ) ).Message );
         }
     }
 

@@ -15,8 +15,8 @@ public sealed class ParsedDictionary : StringDictionary {
 		}
 		Regex OutputRegex = new Regex(SystemConst.REGOUTFORMAT, RegexOptions.IgnoreCase | RegexOptions.Compiled);
 		MatchCollection MyMatches = OutputRegex.Matches(pFormat);
-		// With no match at all, Count - 1 is -1 and the array allocation throws.
-		string[] Outpu = new string[MyMatches.Count - 1];
+		// With no match at all there are no parts.
+		string[] Outpu = new string[Math.Max(MyMatches.Count - 1, 0)];
 		for(int i = 1; i < MyMatches.Count; i++) {
 			Outpu[i - 1] = MyMatches[i].Value.Trim();
 		}
@@ -41,8 +41,8 @@ public sealed class ParsedDictionary : StringDictionary {
 				}
 			} else {
 				CurrentKey = MatchPart.Groups["name"].Value;
-				// Add throws on a repeated key, unlike the indexer above.
-				this.Add(CurrentKey, MatchPart.Groups["value"].Value.Trim(Quotes));
+				// A repeated key replaces the earlier value, as the indexer above does.
+				this[CurrentKey] = MatchPart.Groups["value"].Value.Trim(Quotes);
 			}
 		}
 	}

@@ -77,9 +77,9 @@ public sealed class PropertyStore : NativeHandle {
 				SetNullableInt(pIndex, null);
 			} else {
 				Type mType = pValue.GetType();
-				// A boxed short makes the (int) unbox throw InvalidCastException.
+				// Convert widens a boxed short, which an (int) unbox would reject.
 				if (mType == typeof(int) || mType == typeof(short)) {
-					SetInt(pIndex, (int) pValue);
+					SetInt(pIndex, Convert.ToInt32(pValue));
 				} else if (mType.IsSubclassOf(typeof(System.IO.Stream))) {
 					SetStream(pIndex, (System.IO.Stream) pValue);
 				} else {
@@ -91,9 +91,10 @@ public sealed class PropertyStore : NativeHandle {
 
 	public static PropertyStore FromHandle(IntPtr pOU, bool pOwner) {return new PropertyStore(pOU, pOwner, null);}
 	public void ThrowIfError() {
-		// This calls the destroy routine, not an error query; the handle must not be used
-		// afterwards.
+		// This calls the destroy routine, not an error query; the handle is forgotten, so no later
+		// use or Dispose touches the freed handle.
 		uint mResult = NativeMethods.OuDestroy((int) this.handle);
+		this.handle = IntPtr.Zero;
 		if (mResult != 0) throw ComExceptionFactory.GetError(mResult);
 	}
 

@@ -34,8 +34,8 @@ public sealed class RegistryHandles
         int access = 0x20019;
         if (writable)
         {
-            // KEY_WRITE
-            access = 0x20006;
+            // KEY_READ | KEY_WRITE
+            access |= 0x20006;
         }
 
         IntPtr result;

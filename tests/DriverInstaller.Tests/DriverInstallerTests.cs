@@ -446,4 +446,50 @@ public class DriverInstallerTests : IClassFixture<SeededMachine>
             Assert.NotEqual(SystemColors.GrayText, grid[camera0, (int)DriverListGrid.Column.Name].GetView().ForeColor);
         }
     }
+
+    [Fact]
+    public void DetailedException2_KeepsItsTraceThroughSerialization()
+    {
+        DetailedException2 error = new DetailedException2("failed");
+        // Set as the constructor with a data key sets them (it reads them from an installer database).
+        typeof(DetailedException2).GetField("m_exAPITraceReturnCodes", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(error, new System.Collections.Generic.List<string> { "name" });
+        typeof(DetailedException2).GetField("m_exAPITraceValues", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(error, new System.Collections.Generic.List<int> { 5 });
+        System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+        MemoryStream stream = new MemoryStream();
+        formatter.Serialize(stream, error);
+        stream.Position = 0;
+        DetailedException2 copy = (DetailedException2)formatter.Deserialize(stream);
+        Assert.Equal(new[] { "name" }, copy.GetErrorNames());
+        Assert.Equal(new[] { 5 }, copy.GetErrorCodes());
+    }
+
+    [Fact]
+    public void FormatHelper_FilterLiteralsMatchUnderAnyCultureAndMatchSearchTextLiterally()
+    {
+        System.Data.DataTable table = new System.Data.DataTable { Locale = System.Globalization.CultureInfo.InvariantCulture };
+        table.Columns.Add("D", typeof(DateTime));
+        table.Columns.Add("C");
+        DateTime date = new DateTime(2020, 3, 5, 14, 7, 9);
+        table.Rows.Add(date, "a*b[1]");
+        System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        // Finnish separates the parts of dates and times with dots.
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fi-FI");
+        try
+        {
+            Assert.Single(table.Select(FormatHelper.FormatEquals("D", date)));
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        }
+        // An asterisk in the middle and an unmatched bracket are searched for as they are.
+        Assert.Single(table.Select(FormatHelper.FormatLike("C", "*b[")));
+        Assert.Single(table.Select(FormatHelper.FormatStartsWith("C", "a*b[")));
+    }
+
+    [Fact]
+    public void ParsedDictionary_ReadsAFormatWithoutPiecesAsEmpty()
+    {
+        Assert.Equal(0, new ParsedDictionary(" ").Count);
+    }
 }
