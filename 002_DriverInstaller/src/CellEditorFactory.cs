@@ -27,8 +27,8 @@ public static class CellEditorFactory
         // so this branch normally runs.
         if (converter != null)
         {
-            // An empty collection is kept as is and still selects the list editor below, because
-            // only null is tested there.
+            // An empty collection is dropped below, so it does not select a list editor with no
+            // choices.
             standardValues = converter.GetStandardValues();
 
             // does it support standard values (aka lists)?
@@ -42,6 +42,7 @@ public static class CellEditorFactory
             }
             else
             {
+                standardValues = null;
                 bStandardValuesExclusive = false;
             }
         }

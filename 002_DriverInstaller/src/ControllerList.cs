@@ -9,19 +9,14 @@ using System.Windows.Forms;
 public sealed class ControllerList : ICellController
 {
     /// <summary>
-    /// Created lazily by GetTool or AddTool. The event methods iterate it directly, so one of those
-    /// must have run before any event arrives.
+    /// Made with the list, so the event methods can iterate it before any tool is added.
     /// </summary>
-    private ControllerList.ToolList tools;
+    private ControllerList.ToolList tools = new ControllerList.ToolList();
 
     public ControllerList()
     {
     }
 
-    /// <summary>
-    /// This also creates the list, so a lookup made before any AddTool leaves event dispatch
-    /// working with no tools.
-    /// </summary>
     public ICellController GetTool(Type type)
     {
         if (tools == null)
@@ -40,9 +35,6 @@ public sealed class ControllerList : ICellController
         tools.Add(controller);
     }
 
-    /// <summary>
-    /// Does nothing while the list has not been created yet.
-    /// </summary>
     public void RemoveTool(ICellController controller)
     {
         if (tools != null)

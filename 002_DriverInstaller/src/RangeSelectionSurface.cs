@@ -102,13 +102,12 @@ public sealed class RangeSelectionSurface : SelectionBase
         SourceGrid.Range newrange = GetGrid().NormalizeRange(range);
         if (value)
         {
-            // Selecting adds the range through RecursiveRange, but deselecting removes only the
-            // normalized range itself.
+            // Selecting and deselecting both widen the range through RecursiveRange.
             m_rangeresgion.Union(RecursiveRange(newrange));
             return;
         }
 
-        m_rangeresgion.Remove(newrange);
+        m_rangeresgion.Remove(RecursiveRange(newrange));
     }
 
     protected override void ClearSelection()

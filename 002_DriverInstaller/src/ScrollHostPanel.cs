@@ -737,11 +737,10 @@ public abstract class ScrollHostPanel : Panel
     {
         if (IsVerticalScrollBarVisible())
         {
-            // Page down stops at Maximum - LargeChange, one below GetVerticalMaxScrollValue, so it
-            // never reaches the last position.
+            // Page down stops at GetVerticalMaxScrollValue, the last position a full page fits.
             scrollVerticalBar.Value = Math.Min(scrollVerticalBar.Value +
                 scrollVerticalBar.LargeChange,
-                scrollVerticalBar.Maximum - scrollVerticalBar.LargeChange);
+                GetVerticalMaxScrollValue());
         }
     }
 
@@ -754,8 +753,9 @@ public abstract class ScrollHostPanel : Panel
         {
             if (scrollVerticalBar.Value != page)
             {
-                // Only the top is clamped here; a negative page is passed to the bar as given.
-                scrollVerticalBar.Value = Math.Min(page, scrollVerticalBar.Maximum);
+                // Only the top is clamped here, to GetVerticalMaxScrollValue; a negative page is
+                // passed to the bar as given.
+                scrollVerticalBar.Value = Math.Min(page, GetVerticalMaxScrollValue());
             }
         }
     }
@@ -765,9 +765,9 @@ public abstract class ScrollHostPanel : Panel
     /// </summary>
     public virtual bool IsVerticalScrolledToEnd()
     {
-        // Compares with Maximum, which the page and wheel methods never reach once LargeChange is
-        // above one.
-        return (scrollVerticalBar.Value == scrollVerticalBar.Maximum);
+        // Compares with GetVerticalMaxScrollValue, the largest value the bar and the page, line and
+        // wheel methods reach; a hidden bar (all content shown) counts as at the end.
+        return (scrollVerticalBar.Value >= GetVerticalMaxScrollValue());
     }
 
     /// <summary>
@@ -789,11 +789,10 @@ public abstract class ScrollHostPanel : Panel
     {
         if (IsHorizontalScrollBarVisible())
         {
-            // The unary plus before the last argument has no effect; the limit is Maximum -
-            // LargeChange.
+            // The limit is GetHorizontalMaxScrollValue, the last position a full page fits.
             scrollHorizontalBar.Value = Math.Min(scrollHorizontalBar.Value +
-                scrollHorizontalBar.LargeChange, +
-                scrollHorizontalBar.Maximum - scrollHorizontalBar.LargeChange);
+                scrollHorizontalBar.LargeChange,
+                GetHorizontalMaxScrollValue());
         }
     }
 
@@ -850,10 +849,9 @@ public abstract class ScrollHostPanel : Panel
         // Scroll one increment.
         if (IsVerticalScrollBarVisible())
         {
-            // Line scrolling clamps to Maximum, not to the page limit, so it can move past the
-            // point where the page methods stop.
+            // Line scrolling stops where the page methods stop.
             scrollVerticalBar.Value = Math.Min(scrollVerticalBar.Value +
-                scrollVerticalBar.SmallChange, scrollVerticalBar.Maximum);
+                scrollVerticalBar.SmallChange, GetVerticalMaxScrollValue());
         }
     }
 
@@ -873,7 +871,7 @@ public abstract class ScrollHostPanel : Panel
         if (IsHorizontalScrollBarVisible())
         {
             scrollHorizontalBar.Value = Math.Min(scrollHorizontalBar.Value +
-                scrollHorizontalBar.SmallChange, scrollHorizontalBar.Maximum);
+                scrollHorizontalBar.SmallChange, GetHorizontalMaxScrollValue());
         }
     }
 

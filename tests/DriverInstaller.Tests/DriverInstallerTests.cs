@@ -446,4 +446,60 @@ public class DriverInstallerTests : IClassFixture<SeededMachine>
             Assert.NotEqual(SystemColors.GrayText, grid[camera0, (int)DriverListGrid.Column.Name].GetView().ForeColor);
         }
     }
+
+    private enum NoValues { }
+
+    [Fact]
+    public void CellEditorFactory_EmptyStandardValuesGiveTheConverterEditor()
+    {
+        Assert.IsType<ConverterCellEditor>(CellEditorFactory.CreateDefaultEditor(typeof(NoValues)));
+    }
+
+    [Fact]
+    public void ControllerList_PassesEventsOnBeforeAnyToolIsAdded()
+    {
+        Assert.True(new ControllerList().CanDeactivate(default(GridCellContext), EventArgs.Empty));
+    }
+
+    [Fact]
+    public void GridRangeSelector_NoRowsBelowTheFixedRowsGiveNoRange()
+    {
+        using (SourceGrid.Grid grid = new SourceGrid.Grid())
+        {
+            grid.ColumnsCount = 3;
+            grid.Rows.Insert(0);
+            grid.FixedRows = 1;
+            Assert.True(new GridRangeSelector().GetSelectionRange(grid).IsEmpty());
+        }
+    }
+
+    [Fact]
+    public void ScrollHostPanel_PageLineAndToStopAtTheLastReachableValue()
+    {
+        using (SourceGrid.Grid grid = new SourceGrid.Grid())
+        {
+            grid.Size = new Size(100, 100);
+            grid.ColumnsCount = 5;
+            for (int i = 0; i < 30; i++)
+                grid.Rows.Insert(0);
+            VScrollBar v = grid.GetVerticalScrollBar();
+            HScrollBar h = grid.GetHorizontalScrollBar();
+            // What a user reaches with the bars: Maximum - LargeChange + 1.
+            int lastV = v.Maximum - v.LargeChange + 1, lastH = h.Maximum - h.LargeChange + 1;
+            for (int i = 0; i < 20; i++)
+            {
+                grid.ScrollVerticalPageDown();
+                grid.ScrollHorizontalPageRight();
+            }
+            Assert.Equal(lastV, v.Value);
+            Assert.Equal(lastH, h.Value);
+            Assert.True(grid.IsVerticalScrolledToEnd());
+            grid.ScrollVerticalLineDown();
+            grid.ScrollHorizontalLineRight();
+            Assert.Equal(lastV, v.Value);
+            Assert.Equal(lastH, h.Value);
+            grid.ScrollVerticalTo(v.Maximum);
+            Assert.Equal(lastV, v.Value);
+        }
+    }
 }
