@@ -137,9 +137,7 @@ public sealed class InstallLocator : PackageNode
 
         if (!File.Exists(defaultdriverdll))
         {
-            // This message prints the exchange path, not the driver path that was checked, and
-            // that path is null when no exchange file is given.
-            Trace.WriteLine(String.Format("Could not find a driver DLL '{0}'.", exchangeDLLPath));
+            Trace.WriteLine(String.Format("Could not find a driver DLL '{0}'.", defaultdriverdll));
             return null;
         }
 
@@ -228,11 +226,10 @@ public sealed class InstallLocator : PackageNode
                 string pointText = valueMatch.Groups[3].Value.Trim();
                 string tweakText = "0";
 
-                // A four-group pattern always reports 6 groups, so this branch never runs and the
-                // revision stays 0.
-                if (valueMatch.Groups.Count == 5)
+                // The revision is the optional fourth part (group 5); without it the revision stays 0.
+                if (valueMatch.Groups[5].Success)
                 {
-                    tweakText = valueMatch.Groups[4].Value.Trim();
+                    tweakText = valueMatch.Groups[5].Value.Trim();
                 }
 
                 // TryParse reads decimal only; a hex value such as "0x1A" fails and leaves that

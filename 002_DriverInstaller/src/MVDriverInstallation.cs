@@ -925,7 +925,8 @@ public class ImageByteConverter : TypeEditorBase
             // A string that already fits the destination type is passed through unchanged.
             if (e.GetDestinationType().IsAssignableFrom(e.GetValue().GetType()))
                 return;
-            if (CanConvertFromString())
+            // Without a converter the text cannot be parsed, and the refusal below is thrown.
+            if (CanConvertFromString() && _converter != null)
             {
                 e.SetValue(_converter.ConvertFromString(DesignContext.Empty, GetCultureInfo(), text));
                 return;

@@ -330,12 +330,12 @@ public class DriverInstallerTests : IClassFixture<SeededMachine>
         Assert.Equal(ToolIds.DriverToolId, file.Id());
 
         // Without an exchange file the version is read from the driver file's text: the first entry
-        // after a product version line, comments skipped; the revision is left at 0.
+        // after a product version line, comments skipped, with its optional revision.
         plugins = Path.Combine(machine.Root, "textlocator", "Protocol_Plugins");
         Directory.CreateDirectory(plugins);
         File.WriteAllText(Path.Combine(plugins, key(289394213)), "Product Version\n// 1:1:1:1\n\"= 2:5:7:9\"\n");
         file = Assert.Single(new InstallLocator(Path.GetDirectoryName(plugins)).GetFiles());
-        Assert.Equal(new Version(2, 5, 7, 0), file.Version());
+        Assert.Equal(new Version(2, 5, 7, 9), file.Version());
     }
 
     private sealed class FailingPackage : PackageNode
@@ -445,5 +445,43 @@ public class DriverInstallerTests : IClassFixture<SeededMachine>
             Assert.Equal(SystemColors.GrayText, grid[camera1, (int)DriverListGrid.Column.Name].GetView().ForeColor);
             Assert.NotEqual(SystemColors.GrayText, grid[camera0, (int)DriverListGrid.Column.Name].GetView().ForeColor);
         }
+    }
+
+    [Fact]
+    public void GigETLAndUsbTL_ChooseTheDriverOfTheOperatingSystemNotOfTheProcess()
+    {
+        // A 32 bit process on 64 bit Windows sees x86 here; the OS of the test machine is 64 bit, and
+        // only the 64 bit driver files exist.
+        string architecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
+        PackageRecord record = Assert.Single(PackageRecord.aud(SeededMachine.GigE.ToString()));
+        string folder = record.getInstallDir(), gige = Path.Combine(folder, @"Drivers\queasyGrab 0.2.6.21 (64Bit)\FireGrab.inf");
+        try
+        {
+            Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", "x86");
+            foreach (string file in new[] { Path.Combine(gige, @"1_7_0\GARVIDEX_IP_Driver.inf"), Path.Combine(gige, @"Disable_VimbaXIPDriver\GARVIDEX_IP_Driver.inf"),
+                Path.Combine(folder, "Disable_VimbaX_CLDriver", @"Drivers\cl\ObtaTecClDriver.inf"), Path.Combine(folder, "Disable_VimbaX_CLDriver", "ObtaTecLegacyDevice_0") })
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                File.WriteAllText(file, "driver");
+            }
+            MethodInfo add = typeof(ProductDriver).GetMethod("AddDriverPackages", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (ProductDriver layer in new ProductDriver[] { new DriverInstaller.GigETL(record, DateTime.Now), new DriverInstaller.UsbTL(record, DateTime.Now) })
+            {
+                add.Invoke(layer, null);
+                Assert.Single(layer.GetFiles());
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", architecture);
+            Directory.Delete(Path.GetDirectoryName(folder), true);
+        }
+    }
+
+    [Fact]
+    public void ImageByteConverter_RefusesTextWithoutATypeConverter()
+    {
+        // Without a type converter, text for an int value is refused, not handed to a null converter.
+        Assert.Throws<ApplicationException>(() => new ImageByteConverter(typeof(int), null).ObjectToValue("5"));
     }
 }

@@ -81,12 +81,9 @@ namespace DriverInstaller
         /// </summary>
         protected override void AddDriverPackages()
         {
-            // decide whether the current os is 64Bit or not
-            string environmentProcessorArchitecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
-
-            // Only the value "AMD64" counts as 64 bit; any other or missing value takes the 32 bit
-            // path.
-            bool isQueasyGrabUsed = environmentProcessorArchitecture == "AMD64";
+            // decide whether the current os is 64Bit or not; asked of the os, because a 32 bit process
+            // on a 64 bit os sees "x86" in PROCESSOR_ARCHITECTURE
+            bool isQueasyGrabUsed = Environment.Is64BitOperatingSystem;
 
             string drivefileName;
 
@@ -105,26 +102,26 @@ namespace DriverInstaller
             {
 
 
-                // x64 OS files
+                // x64 OS files go to the native system folder, which a 32 bit process on a 64 bit os
+                // reaches through Sysnative (its System32 is redirected to the x86 system folder)
+                string nativeSystemFolder = isQueasyGrabUsed && !Environment.Is64BitProcess ? System.IO.Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.Windows), "Sysnative") : SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System);
                 string vimbaxSysFile = System.IO.Path.Combine(System.IO.Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21 (64Bit)"), "firegrab.sys");
-                // Here the 64 bit files are mapped to the System_x86 directory and the 32 bit
-                // files to System, the reverse of FirePackage.
-                string destVimbaxSysFile = System.IO.Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System_x86), "firegrab.sys");
+                string destVimbaxSysFile = System.IO.Path.Combine(nativeSystemFolder, "firegrab.sys");
                 firegrabPackage.AddPair(vimbaxSysFile, destVimbaxSysFile);
 
                 string vimbaxCatFile = System.IO.Path.Combine(System.IO.Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21 (64Bit)"), "VimbaSys.cat");
-                string destVimbaxCatFile = System.IO.Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System_x86), "VimbaSys.cat");
+                string destVimbaxCatFile = System.IO.Path.Combine(nativeSystemFolder, "VimbaSys.cat");
                 firegrabPackage.AddPair(vimbaxCatFile, destVimbaxCatFile);
 
-                // x86 OS files; on a 64Bit capable operating system copy the 32Bit driver to the system32 folder
+                // x86 OS files; on a 64Bit capable operating system copy the 32Bit driver to the x86 system folder
                 if (isQueasyGrabUsed)
                 {
                     vimbaxSysFile = System.IO.Path.Combine(System.IO.Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21"), "firegrab.sys");
-                    destVimbaxSysFile = System.IO.Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System), "firegrab.sys");
+                    destVimbaxSysFile = System.IO.Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System_x86), "firegrab.sys");
                     firegrabPackage.AddPair(vimbaxSysFile, destVimbaxSysFile);
 
                     vimbaxCatFile = System.IO.Path.Combine(System.IO.Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21"), "VimbaSys.cat");
-                    destVimbaxCatFile = System.IO.Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System), "VimbaSys.cat");
+                    destVimbaxCatFile = System.IO.Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System_x86), "VimbaSys.cat");
                     firegrabPackage.AddPair(vimbaxCatFile, destVimbaxCatFile);
                 }
 

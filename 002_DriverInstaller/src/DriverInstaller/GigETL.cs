@@ -88,11 +88,11 @@ namespace DriverInstaller
         /// </summary>
         protected override void AddDriverPackages()
         {
-            // decide whether the current os is 64Bit or not
-            string environmentProcessorArchitecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
-            bool is64Bit = environmentProcessorArchitecture == "AMD64";
+            // decide whether the current os is 64Bit or not; asked of the os, because a 32 bit process
+            // on a 64 bit os sees "x86" in PROCESSOR_ARCHITECTURE
+            bool is64Bit = Environment.Is64BitOperatingSystem;
 
-            // Only "AMD64" picks the 64 bit path; the two field values are passed as the last two
+            // Only a 64 bit os picks the 64 bit path; the two field values are passed as the last two
             // arguments below.
             string drivefileName = is64Bit ? @"Drivers\queasyGrab 0.2.6.21 (64Bit)\FireGrab.inf" : @"Drivers\queasyGrab 0.2.6.21\FireGrab.inf";
 

@@ -70,9 +70,9 @@ namespace DriverInstaller
         /// </summary>
         protected override void AddDriverPackages()
         {
-            // decide whether the current os is 64Bit or not
-            string environmentProcessorArchitecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
-            bool is64Bit = environmentProcessorArchitecture == "AMD64";
+            // decide whether the current os is 64Bit or not; asked of the os, because a 32 bit process
+            // on a 64 bit os sees "x86" in PROCESSOR_ARCHITECTURE
+            bool is64Bit = Environment.Is64BitOperatingSystem;
 
             // OS dependent driver name for USB driver
             string driverFileName = is64Bit ? @"Drivers\cl\ObtaTecClDriver.inf" : @"Driver for Win 7_0_RC7 (0_8_9_1 API)\AlliedVisionClDriver.inf";

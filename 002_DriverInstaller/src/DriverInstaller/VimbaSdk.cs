@@ -27,7 +27,7 @@ namespace DriverInstaller
             // Check if install location exists
             description = productInstallation.getInstallDir();
             // The directory must be set before the transport layers are searched, because the
-            // match below is a prefix of it.
+            // match below takes the layers that lie in it.
             if (string.IsNullOrEmpty(description))
             {
                 throw new Exception(StringTable.GetString(289393328));
@@ -107,6 +107,10 @@ namespace DriverInstaller
 
             try
             {
+                // A layer belongs here when its folder lies in this one, not in a sibling named alike.
+                char separator = System.IO.Path.DirectorySeparatorChar;
+                string sdkFolder = GetDescription().TrimEnd(separator) + separator;
+
                 // Check if FireGrab is installed with Vimba
                 PackageNode[] tlInstallationFG = FireGrabTL.GetInstalledProducts(RegisteredProvider.ProviderId);
                 foreach (PackageNode tlInstallation in tlInstallationFG)
@@ -114,7 +118,7 @@ namespace DriverInstaller
                     Trace.WriteLine(string.Format(@"tl {0} vs. {1}", tlInstallation.GetDescription(), GetDescription()));
 
                     // Add Fire grabber driver package if it has been used within current installation
-                    if (tlInstallation.GetDescription().StartsWith(GetDescription()))
+                    if ((tlInstallation.GetDescription() + separator).StartsWith(sdkFolder))
                     {
                         Trace.WriteLine(@"ADDED TL FireGrab " );
                         // Remove package the standalone FireGrabTL instance and add it to the VimbaSDK instance
@@ -135,7 +139,7 @@ namespace DriverInstaller
                     Trace.WriteLine(string.Format(@"tl {0} vs. {1}", tlInstallation.GetDescription(), GetDescription()));
 
                     // Add GigE driver package if it has been used within current installation
-                    if (tlInstallation.GetDescription().StartsWith(GetDescription()))
+                    if ((tlInstallation.GetDescription() + separator).StartsWith(sdkFolder))
                     {
                         Trace.WriteLine(@"ADDED TL GiGE ");
                         // Remove package the standalone GigETL instance and add it to the VimbaSDK
@@ -155,7 +159,7 @@ namespace DriverInstaller
                     Trace.WriteLine(string.Format(@"tl {0} vs. {1}", tlInstallation.GetDescription(), GetDescription()));
 
                     // Add USB driver package if it has been used within current installation
-                    if (tlInstallation.GetDescription().StartsWith(GetDescription()))
+                    if ((tlInstallation.GetDescription() + separator).StartsWith(sdkFolder))
                     {
                         Trace.WriteLine(@"ADDED TL USB ");
                         // Remove package the standalone UsbTL instance and add it to the VimbaSDK
