@@ -557,11 +557,12 @@ public class DriverInstallerTests : IClassFixture<SeededMachine>
         string architecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
         PackageRecord record = Assert.Single(PackageRecord.aud(SeededMachine.GigE.ToString()));
         string folder = record.getInstallDir(), gige = Path.Combine(folder, @"Drivers\queasyGrab 0.2.6.21 (64Bit)\FireGrab.inf");
+        string[] files = { Path.Combine(gige, @"1_7_0\GARVIDEX_IP_Driver.inf"), Path.Combine(gige, @"Disable_VimbaXIPDriver\GARVIDEX_IP_Driver.inf"),
+            Path.Combine(folder, "Disable_VimbaX_CLDriver", @"Drivers\cl\ObtaTecClDriver.inf"), Path.Combine(folder, "Disable_VimbaX_CLDriver", "ObtaTecLegacyDevice_0") };
         try
         {
             Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", "x86");
-            foreach (string file in new[] { Path.Combine(gige, @"1_7_0\GARVIDEX_IP_Driver.inf"), Path.Combine(gige, @"Disable_VimbaXIPDriver\GARVIDEX_IP_Driver.inf"),
-                Path.Combine(folder, "Disable_VimbaX_CLDriver", @"Drivers\cl\ObtaTecClDriver.inf"), Path.Combine(folder, "Disable_VimbaX_CLDriver", "ObtaTecLegacyDevice_0") })
+            foreach (string file in files)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(file));
                 File.WriteAllText(file, "driver");
@@ -576,8 +577,8 @@ public class DriverInstallerTests : IClassFixture<SeededMachine>
         finally
         {
             Environment.SetEnvironmentVariable("PROCESSOR_ARCHITECTURE", architecture);
-            Directory.Delete(Path.Combine(folder, "Drivers"), true);
-            Directory.Delete(Path.Combine(folder, "Disable_VimbaX_CLDriver"), true);
+            foreach (string file in files)
+                File.Delete(file);
         }
     }
 

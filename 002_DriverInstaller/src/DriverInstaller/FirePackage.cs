@@ -75,11 +75,9 @@ namespace DriverInstaller
         /// </summary>
         protected override void AddDriverPackages()
         {
-            // decide whether the current os is 64Bit or not
-            string environmentProcessorArchitecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
-
-            // Only "AMD64" selects the 64 bit driver folder.
-            bool isQueasyGrabUsed = environmentProcessorArchitecture == "AMD64";
+            // decide whether the current os is 64Bit or not; asked of the os, because a 32 bit process
+            // on a 64 bit os sees "x86" in PROCESSOR_ARCHITECTURE
+            bool isQueasyGrabUsed = Environment.Is64BitOperatingSystem;
 
             string drivefileName;
 
@@ -100,12 +98,14 @@ namespace DriverInstaller
 
                 // x64 OS files 
                 string vimbaxSysFile = Path.Combine(Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21 (64Bit)"), "firegrab.sys");
-                // The 64 bit files go to the System directory and the 32 bit files to System_x86.
-                string destVimbaxSysFile = Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System), "firegrab.sys");
+                // The 64 bit files go to the native system directory (Sysnative from a 32 bit process on
+                // a 64 bit os, whose System32 is redirected) and the 32 bit files to System_x86.
+                string nativeSystemFolder = isQueasyGrabUsed && !Environment.Is64BitProcess ? Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.Windows), "Sysnative") : SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System);
+                string destVimbaxSysFile = Path.Combine(nativeSystemFolder, "firegrab.sys");
                 firegrabPackage.AddPair(vimbaxSysFile, destVimbaxSysFile);
 
                 string vimbaxCatFile = Path.Combine(Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21 (64Bit)"), "VimbaSys.cat");
-                string destVimbaxCatFile = Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System), "VimbaSys.cat");
+                string destVimbaxCatFile = Path.Combine(nativeSystemFolder, "VimbaSys.cat");
                 firegrabPackage.AddPair(vimbaxCatFile, destVimbaxCatFile);
 
                 // x86 OS files; on a 64Bit operating system copy the 32Bit driver to the x86 system folder
