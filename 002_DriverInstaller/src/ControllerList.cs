@@ -19,28 +19,17 @@ public sealed class ControllerList : ICellController
 
     public ICellController GetTool(Type type)
     {
-        if (tools == null)
-        {
-            tools = new ControllerList.ToolList();
-        }
         return tools.FindByType(type);
     }
 
     public void AddTool(ICellController controller)
     {
-        if (tools == null)
-        {
-            tools = new ControllerList.ToolList();
-        }
         tools.Add(controller);
     }
 
     public void RemoveTool(ICellController controller)
     {
-        if (tools != null)
-        {
-            tools.Remove(controller);
-        }
+        tools.Remove(controller);
     }
 
     /// <summary>

@@ -10,7 +10,7 @@ public sealed class DriverInstallTask : DriverActionBase
     /// Component id used for lookup, uninstall, binding and for matching the identities of INF
     /// files.
     /// </summary>
-    private const string FilterComponentId = "SDRV_FILTER_VIMBA";
+    internal const string FilterComponentId = "SDRV_FILTER_VIMBA";
     /// <summary>
     /// NetCfg HRESULTs; they are matched against the inner COMException of a failure to choose the
     /// error code that is reported.

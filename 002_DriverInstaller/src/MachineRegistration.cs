@@ -228,7 +228,7 @@ public sealed class MachineRegistration : ProviderBase
             SetRegisteredCount( 0 );
             foreach ( ComponentConfigurator.ComponentInfo oComponent in aComponents )
             {
-                if ( String.Compare( oComponent.GetInstanceId(), "SDRV_FILTER_VIMBA", true ) == 0 )
+                if ( String.Compare( oComponent.GetInstanceId(), DriverInstallTask.FilterComponentId, true ) == 0 )
                 {
                     if ( oFilter == null )
                     {
