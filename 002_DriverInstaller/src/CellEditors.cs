@@ -90,9 +90,9 @@ public class TypeEditorCell : EditorBase2
     protected override Control CreateControl()
     {
         BinaryEditorControl control = new BinaryEditorControl();
-        control.dot(DevAge.Drawing.BorderStyle.None);
+        control.SetBorderStyle(DevAge.Drawing.BorderStyle.None);
         // The editor converts the values of the control, as it does those of the cell.
-        control.fax(this);
+        control.SetFormatter(this);
         return control;
     }
 
@@ -103,18 +103,18 @@ public class TypeEditorCell : EditorBase2
 
     public override object GetEditedValue()
     {
-        return GetEditorControl().fbj();
+        return GetEditorControl().GetValue();
     }
 
     public override void SetEditedValue(object value)
     {
-        GetEditorControl().fbk(value);
-        GetEditorControl().fbb().SelectAll();
+        GetEditorControl().SetValue(value);
+        GetEditorControl().GetTextBox().SelectAll();
     }
 
     protected override void ProcessKeyChar(char key)
     {
-        GetEditorControl().fbb().SelectedText = key.ToString();
+        GetEditorControl().GetTextBox().SelectedText = key.ToString();
     }
 }
 
@@ -216,9 +216,9 @@ public class ListCellEditor : EditorBase2
 /// <summary>
 /// Editor of rich text cells: a rich text box that holds the RTF of the value.
 /// </summary>
-public class kc : EditorBase2
+public class RichTextBoxEditor : EditorBase2
 {
-    public kc()
+    public RichTextBoxEditor()
         : base(typeof(DevAge.Windows.Forms.RichText))
     {
     }
@@ -300,7 +300,7 @@ public class BinaryEditorControl : UserControl
     /// <summary>
     /// Sets the border of the text box.
     /// </summary>
-    public void dot(DevAge.Drawing.BorderStyle style)
+    public void SetBorderStyle(DevAge.Drawing.BorderStyle style)
     {
         textBox.BorderStyle = style == DevAge.Drawing.BorderStyle.None ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.Fixed3D;
     }
@@ -308,7 +308,7 @@ public class BinaryEditorControl : UserControl
     /// <summary>
     /// Sets the formatter that shows the value as text and reads typed text.
     /// </summary>
-    public void fax(ValueFormatter formatter)
+    public void SetFormatter(ValueFormatter formatter)
     {
         this.formatter = formatter;
         ShowValue();
@@ -326,7 +326,7 @@ public class BinaryEditorControl : UserControl
     /// <summary>
     /// The text box of the control.
     /// </summary>
-    public TextBox fbb()
+    public TextBox GetTextBox()
     {
         return textBox;
     }
@@ -335,7 +335,7 @@ public class BinaryEditorControl : UserControl
     /// The value: the one last set or chosen in the type editor, or the typed text read by the
     /// formatter when the text was changed.
     /// </summary>
-    public object fbj()
+    public object GetValue()
     {
         if (textBox.Modified && formatter != null)
         {
@@ -345,7 +345,7 @@ public class BinaryEditorControl : UserControl
         return value;
     }
 
-    public void fbk(object value)
+    public void SetValue(object value)
     {
         this.value = value;
         ShowValue();
@@ -385,7 +385,7 @@ public class BinaryEditorControl : UserControl
         UITypeEditor typeEditor = GetTypeEditor();
         if (typeEditor == null)
             return;
-        fbk(typeEditor.EditValue(DesignContext.Empty, new EditorService(this), fbj()));
+        SetValue(typeEditor.EditValue(DesignContext.Empty, new EditorService(this), GetValue()));
     }
 
     /// <summary>

@@ -68,7 +68,7 @@ public class CellModel
     /// <summary>
     /// Adds a model to the cell; a value model replaces the value model of the cell.
     /// </summary>
-    public void gbq(object model)
+    public void AddModel(object model)
     {
         if (model is IValueModel)
         {
@@ -123,8 +123,8 @@ public sealed class EditableValueModel : CellModelBase, IValueModel
     {
         ArrayGrid grid = (ArrayGrid)context.grid;
         ItemState change = new ItemState(GetValue(context), value);
-        grid.GetController().abq(context, change);
-        grid.GetDataArray().SetValue(change.bmf(), context.position.Row - grid.GetFixedRows(), context.position.Column - grid.GetFixedColumns());
-        grid.GetController().acc(context, EventArgs.Empty);
+        grid.GetController().OnValueChanging(context, change);
+        grid.GetDataArray().SetValue(change.GetNewValue(), context.position.Row - grid.GetFixedRows(), context.position.Column - grid.GetFixedColumns());
+        grid.GetController().OnValueChanged(context, EventArgs.Empty);
     }
 }

@@ -63,13 +63,13 @@ public sealed class CellValueModel : CellModelBase, SourceGrid.Cells.Models.IVal
     ItemState objEvent = new ItemState(this.value, objValue);
 
     if (objPosition.grid != null)
-      objPosition.grid.GetController().abq(objPosition, objEvent);
+      objPosition.grid.GetController().OnValueChanging(objPosition, objEvent);
     
     // The second notification is sent only after the new value is in place.
-    this.value = objEvent.bmf();
+    this.value = objEvent.GetNewValue();
 
     if (objPosition.grid != null)
-      objPosition.grid.GetController().acc(objPosition, EventArgs.Empty);
+      objPosition.grid.GetController().OnValueChanged(objPosition, EventArgs.Empty);
   }
 
   /// <summary>

@@ -20,7 +20,7 @@ public abstract class CellView
     /// <summary>
     /// Sets the border drawn around the cell.
     /// </summary>
-    public abstract void djy(gt border);
+    public abstract void SetBorder(IBorder border);
 
     /// <summary>
     /// Draws the cell in area; a selected cell is drawn in the selection colours.

@@ -28,7 +28,7 @@ public sealed class CommandDispatcher
 
         try
         {
-            System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289377592), configuration.fzt()));
+            System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289377592), configuration.GetCommand()));
             // Indentation opened here is always closed in the finally block, so traces stay
             // balanced even when a command throws.
             System.Diagnostics.Trace.Indent();
@@ -39,7 +39,7 @@ public sealed class CommandDispatcher
             installation.Refresh();
 
             // find proper function
-            DriverInstaller.Command commandType = configuration.fzt();
+            DriverInstaller.Command commandType = configuration.GetCommand();
             // Each handler returns an error code; failures that cannot be expressed as a return
             // value are thrown as DriverInstallException and turned into a code below.
             switch (commandType)
@@ -79,12 +79,12 @@ public sealed class CommandDispatcher
                     // Uninstall is rejected exactly like an unknown command, so callers cannot
                     // tell it apart from a typo.
                     throw new DriverInstallException(
-                        string.Format(StringTable.GetString(289377631), configuration.fzt()),
+                        string.Format(StringTable.GetString(289377631), configuration.GetCommand()),
                         DriverInstaller.ErrorCode.UnknownCommand);
 
                 default:
                     throw new DriverInstallException(
-                        string.Format(StringTable.GetString(289377631), configuration.fzt()),
+                        string.Format(StringTable.GetString(289377631), configuration.GetCommand()),
                         DriverInstaller.ErrorCode.UnknownCommand);
             }
         }
@@ -125,7 +125,7 @@ public sealed class CommandDispatcher
         System.Collections.Generic.List<PackageNode> products = new System.Collections.Generic.List<PackageNode>();
         // Products come back in command-line order; a duplicate argument yields the same product
         // twice.
-        foreach (string product_string in configuration.fzz())
+        foreach (string product_string in configuration.GetProducts())
         {
             Guid guid;
 
@@ -210,7 +210,7 @@ public sealed class CommandDispatcher
     private Component[] FindDevices(ComponentCatalog2 installation)
     {
         System.Collections.Generic.List<Component> devices = new System.Collections.Generic.List<Component>();
-        foreach (string device_string in configuration.fzx())
+        foreach (string device_string in configuration.GetDevices())
         {
             // An argument with this prefix names a whole device class; the rest of the string is
             // compared case-insensitively with each class's friendly name.
@@ -290,17 +290,17 @@ public sealed class CommandDispatcher
     /// <returns>Error code</returns>
     private DriverInstaller.ErrorCode PrintInfo(ComponentCatalog2 installation)
     {
-        my info = new my(installation);
+        InfoAction info = new InfoAction(installation);
 
         // formatting and output 
-        DependencyResolver ed = new DependencyResolver();
-        ed.gdi(info);
+        DependencyResolver resolver = new DependencyResolver();
+        resolver.Add(info);
 
         bool flag;
         // The flag output is not used for Info.
-        ed.gdn(out flag);
+        resolver.RunAll(out flag);
 
-        return info.cwy();
+        return info.getErrorCode();
     }
 
     /// <summary>
@@ -325,7 +325,7 @@ public sealed class CommandDispatcher
             throw new DriverInstallException(DriverInstaller.ErrorCode.ExactlyOneProductNeeded);
         }
 
-        DependencyResolver ed = new DependencyResolver();
+        DependencyResolver resolver = new DependencyResolver();
         foreach (Component device in devices)
         {
             ResolvedReference operation;
@@ -340,7 +340,7 @@ public sealed class CommandDispatcher
             {
                 // PCI driver
                 operation = new DriverInstallTask((MachineRegistration)device, products[0]);
-                ((DriverInstallTask)operation).SetRetryEnabled(configuration.gaf());
+                ((DriverInstallTask)operation).SetRetryEnabled(configuration.GetRetry());
             }
             else if (device is ToolIds)
             {
@@ -350,20 +350,20 @@ public sealed class CommandDispatcher
             {
                 throw new Exception(string.Format(StringTable.GetString(289377440), device.GetType()));
             }
-            ed.gdi(operation);
+            resolver.Add(operation);
         }
 
         bool flag;
-        ed.gdn(out flag);
+        resolver.RunAll(out flag);
 
         DriverInstaller.ErrorCode errorCode = DriverInstaller.ErrorCode.Success;
         // Operations are scanned in the order the resolver returns them; the first failure decides
         // the result and later failures are not reported.
-        foreach (ResolvedReference operation in ed.gdm())
+        foreach (ResolvedReference operation in resolver.GetOperations())
         {
-            if (operation.cwy() != DriverInstaller.ErrorCode.Success)
+            if (operation.getErrorCode() != DriverInstaller.ErrorCode.Success)
             {
-                errorCode = operation.cwy();
+                errorCode = operation.getErrorCode();
                 break;
             }
         }
@@ -437,23 +437,23 @@ public sealed class CommandDispatcher
             throw new DriverInstallException(DriverInstaller.ErrorCode.ProductNeeded);
         }
 
-        DependencyResolver ed = new DependencyResolver();
+        DependencyResolver resolver = new DependencyResolver();
         foreach (PackageNode product in products)
         {
             DeviceInstallAction operation =
                 new DeviceInstallAction(product);
-            ed.gdi(operation);
+            resolver.Add(operation);
         }
 
         bool flag;
-        ed.gdn(out flag);
+        resolver.RunAll(out flag);
 
         DriverInstaller.ErrorCode errorCode = DriverInstaller.ErrorCode.Success;
-        foreach (ResolvedReference operation in ed.gdm())
+        foreach (ResolvedReference operation in resolver.GetOperations())
         {
-            if (operation.cwy() != DriverInstaller.ErrorCode.Success)
+            if (operation.getErrorCode() != DriverInstaller.ErrorCode.Success)
             {
-                errorCode = operation.cwy();
+                errorCode = operation.getErrorCode();
                 break;
             }
         }
@@ -474,25 +474,25 @@ public sealed class CommandDispatcher
             throw new DriverInstallException(DriverInstaller.ErrorCode.ProductNeeded);
         }
 
-        DependencyResolver ed = new DependencyResolver();
+        DependencyResolver resolver = new DependencyResolver();
         foreach (PackageNode product in products)
         {
-            fe operation =
-                new fe(product, configuration.gab());
-            ed.gdi(operation);
+            DriverRemoveAction operation =
+                new DriverRemoveAction(product, configuration.GetForce());
+            resolver.Add(operation);
         }
 
         bool flag;
         // The flag set here is the only thing that can turn a successful remove into
         // RebootRequired.
-        ed.gdn(out flag);
+        resolver.RunAll(out flag);
 
         DriverInstaller.ErrorCode errorCode = DriverInstaller.ErrorCode.Success;
-        foreach (ResolvedReference operation in ed.gdm())
+        foreach (ResolvedReference operation in resolver.GetOperations())
         {
-           if (operation.cwy() != DriverInstaller.ErrorCode.Success)
+           if (operation.getErrorCode() != DriverInstaller.ErrorCode.Success)
             {
-                errorCode = operation.cwy();
+                errorCode = operation.getErrorCode();
                 break;
             }
         }

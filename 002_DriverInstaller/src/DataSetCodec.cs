@@ -6,7 +6,7 @@ using System.IO.Compression;
 /// How the data set of a DataSetPersister file is stored: plain XML or compressed XML. The number
 /// of each value is written into the file.
 /// </summary>
-public enum fp
+public enum DataSetFormat
 {
     None = 0,
     Compressed = 1
@@ -16,14 +16,14 @@ public enum fp
 /// Writes a data set, with its schema, to a stream and reads it back, compressing the XML with
 /// deflate when asked.
 /// </summary>
-public static class vc
+public static class DataSetCodec
 {
     /// <summary>
     /// Writes the data set and its schema to the stream in the given format.
     /// </summary>
-    public static void ftj(Stream stream, DataSet dataSet, fp mode)
+    public static void Write(Stream stream, DataSet dataSet, DataSetFormat mode)
     {
-        if (mode == fp.Compressed)
+        if (mode == DataSetFormat.Compressed)
         {
             // leaveOpen keeps the caller's stream usable; disposing the deflate stream flushes
             // the last block.
@@ -42,9 +42,9 @@ public static class vc
     /// Reads the data set and its schema from the stream. The data is decompressed when the mode
     /// is Compressed or the compressed flag is set.
     /// </summary>
-    public static void ftk(Stream stream, DataSet dataSet, fp mode, bool compressed)
+    public static void Read(Stream stream, DataSet dataSet, DataSetFormat mode, bool compressed)
     {
-        if (mode == fp.Compressed || compressed)
+        if (mode == DataSetFormat.Compressed || compressed)
         {
             using (DeflateStream decompressed = new DeflateStream(stream, CompressionMode.Decompress, true))
             {

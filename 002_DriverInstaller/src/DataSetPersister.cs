@@ -11,12 +11,12 @@ public abstract class DataSetPersister
     /// <summary>
     /// The compression format used when saving
     /// </summary>
-    private fp baseCompressionMode = fp.Compressed;
+    private DataSetFormat baseCompressionMode = DataSetFormat.Compressed;
 
     /// <summary>
     /// The compression format of the loaded file
     /// </summary>
-    private fp savedCompressionMode;
+    private DataSetFormat savedCompressionMode;
 
     /// <summary>
     /// Flag handed on when the data set is loaded. Default is false.
@@ -34,7 +34,7 @@ public abstract class DataSetPersister
     /// <summary>
     /// Gets the compression format used when saving
     /// </summary>
-    protected fp GetFormatVersion()
+    protected DataSetFormat GetFormatVersion()
     {
         return baseCompressionMode;
     }
@@ -42,7 +42,7 @@ public abstract class DataSetPersister
     /// <summary>
     /// Sets the compression format used when saving
     /// </summary>
-    protected void SetFormatVersion(fp value)
+    protected void SetFormatVersion(DataSetFormat value)
     {
         baseCompressionMode = value;
     }
@@ -50,7 +50,7 @@ public abstract class DataSetPersister
     /// <summary>
     /// Gets the compression format of the loaded file
     /// </summary>
-    protected fp GetLoadedVersion()
+    protected DataSetFormat GetLoadedVersion()
     {
         return savedCompressionMode;
     }
@@ -116,7 +116,7 @@ public abstract class DataSetPersister
             {
                 // The data set is serialized with the chosen compression and embedded as Base64
                 // text inside the XML.
-                vc.ftj(dataStorageStream, dataSet, baseCompressionMode);
+                DataSetCodec.Write(dataStorageStream, dataSet, baseCompressionMode);
                 byte[] serializedDataSet = dataStorageStream.ToArray();
                 dataStorageStream.Close();
 
@@ -172,12 +172,12 @@ public abstract class DataSetPersister
         if (version == 1)
         {
             string compressionMode = headerElement.GetAttribute(StringTable.GetString(289381785));
-            savedCompressionMode = (fp)int.Parse(compressionMode);
+            savedCompressionMode = (DataSetFormat)int.Parse(compressionMode);
         }
         else if (version == 0)
         {
             // Version 0 files carry no compression attribute and are read as uncompressed.
-            savedCompressionMode = fp.None;
+            savedCompressionMode = DataSetFormat.None;
         }
         else if (version > 1)
         {
@@ -202,7 +202,7 @@ public abstract class DataSetPersister
         using (MemoryStream memoryStream = new MemoryStream(dataSetBytes))
         {
             // The payload is decoded with the mode read from the file, not the current save mode.
-            vc.ftk(memoryStream, dataSet, savedCompressionMode, IsCompressed());
+            DataSetCodec.Read(memoryStream, dataSet, savedCompressionMode, IsCompressed());
         }
         return dataSet;
     }

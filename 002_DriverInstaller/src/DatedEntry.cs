@@ -1,6 +1,6 @@
 using System;
 
-public sealed class DatedEntry : wv
+public sealed class DatedEntry : IDatedEntry
 {
   #region Fields
 
@@ -49,7 +49,7 @@ public sealed class DatedEntry : wv
     this.cell = new SourceGrid.Cells.Views.Cell();
     // Each entry gets its own cell view with a one-pixel black rectangle border; replacing it
     // through SetCell drops this border.
-    this.cell.djy((gt)DevAge.Drawing.RectangleBorder.RectangleBlack1Width);
+    this.cell.SetBorder((IBorder)DevAge.Drawing.RectangleBorder.RectangleBlack1Width);
   }
 
   /// <summary>

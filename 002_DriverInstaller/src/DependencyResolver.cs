@@ -17,7 +17,7 @@ public sealed class DependencyResolver
     /// <summary>
     /// Queues an operation.
     /// </summary>
-    public void gdi(ResolvedReference operation)
+    public void Add(ResolvedReference operation)
     {
         operations.Add(operation);
     }
@@ -25,7 +25,7 @@ public sealed class DependencyResolver
     /// <summary>
     /// Returns the queued operations in the order they run.
     /// </summary>
-    public ResolvedReference[] gdm()
+    public ResolvedReference[] GetOperations()
     {
         return operations.ToArray();
     }
@@ -50,7 +50,7 @@ public sealed class DependencyResolver
     /// result.
     /// </summary>
     /// <param name="rebootRequired">Set when any operation needs a reboot.</param>
-    public void gdn(out bool rebootRequired)
+    public void RunAll(out bool rebootRequired)
     {
         rebootRequired = false;
         foreach (ResolvedReference operation in operations)

@@ -17,18 +17,18 @@ public sealed class DriverProduct : PackageNode
         DriverFileHelper registry = new DriverFileHelper(RegisteredProvider.ProviderId);
         try
         {
-           DriverFileHelper.ts[] usb_drivers = registry.fev(StringTable.GetString(289385150));
+           DriverFileHelper.InstalledDriver[] usb_drivers = registry.GetDriversOfService(StringTable.GetString(289385150));
             // A missing USB driver entry makes construction throw.
             if (usb_drivers.Length == 0)
             {
                 throw new Exception(StringTable.GetString(289402160));
             }
-            string driver_name = Path.GetFileName(usb_drivers[0].flh());
+            string driver_name = Path.GetFileName(usb_drivers[0].GetFilePath());
             files = new System.Collections.Generic.List<ComClassInfo>();
-            files.Add(new ComClassInfo(RegisteredProvider.ProviderId, driver_name, usb_drivers[0].flf(), 
-                usb_drivers[0].flb(), this));
+            files.Add(new ComClassInfo(RegisteredProvider.ProviderId, driver_name, usb_drivers[0].GetInfPath(), 
+                usb_drivers[0].GetVersion(), this));
 
-           label =  usb_drivers[0].fkx();
+           label =  usb_drivers[0].GetLabel();
         }
         finally
         {

@@ -2,7 +2,7 @@ using SourceGrid;
 
 /// <summary>
 /// A cell of a grid that holds its own value, with an optional tooltip text. The grid it is put
-/// in tells it its place, so the cell can give its own context (bql).
+/// in tells it its place, so the cell can give its own context (GetCellContext).
 /// </summary>
 public class GridBase : EditableCell
 {
@@ -28,7 +28,7 @@ public class GridBase : EditableCell
     /// The context of this cell in the grid it is in (GridCellContext.Empty's grid and position
     /// while it is in none).
     /// </summary>
-    public GridCellContext bql()
+    public GridCellContext GetCellContext()
     {
         return new GridCellContext(m_grid, m_position, this);
     }

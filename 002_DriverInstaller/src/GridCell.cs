@@ -703,7 +703,7 @@ public abstract class GridCell : ScrollHostPanel
         /// <summary>
         /// The value of the cell is about to change; the controllers may replace the new value.
         /// </summary>
-        public void abq(GridCellContext context, ItemState state)
+        public void OnValueChanging(GridCellContext context, ItemState state)
         {
             if (context.column != null && context.column.GetControllers() != null)
                 context.column.GetControllers().OnPaintOverlay(context, state);
@@ -713,7 +713,7 @@ public abstract class GridCell : ScrollHostPanel
         /// The value of the cell has changed: the controllers are told the new value is in place
         /// (OnValidated) and the cell is drawn again.
         /// </summary>
-        public void acc(GridCellContext context, EventArgs e)
+        public void OnValueChanged(GridCellContext context, EventArgs e)
         {
             if (context.column != null && context.column.GetControllers() != null)
                 context.column.GetControllers().OnValidated(context, e);

@@ -78,12 +78,12 @@ public static class HeaderController
 }
 
 /// <summary>
-/// Holder of the controller of rich text cells (abp): Ctrl+B, Ctrl+I and Ctrl+U switch bold,
+/// Holder of the controller of rich text cells (Shortcuts): Ctrl+B, Ctrl+I and Ctrl+U switch bold,
 /// italic and underline of the text of the cell through its rich text model.
 /// </summary>
-public static class r
+public static class RichTextControllers
 {
-    public static readonly ItemPanelBase abp = new RichTextShortcuts();
+    public static readonly ItemPanelBase Shortcuts = new RichTextShortcuts();
 
     private sealed class RichTextShortcuts : ItemPanelBase
     {

@@ -67,7 +67,7 @@ public sealed class InstallerOptions
     /// <summary>
     /// The command to run.
     /// </summary>
-    public DriverInstaller.Command fzt()
+    public DriverInstaller.Command GetCommand()
     {
         return command;
     }
@@ -75,7 +75,7 @@ public sealed class InstallerOptions
     /// <summary>
     /// The products, in command line order.
     /// </summary>
-    public string[] fzz()
+    public string[] GetProducts()
     {
         return products.ToArray();
     }
@@ -83,7 +83,7 @@ public sealed class InstallerOptions
     /// <summary>
     /// The devices, in command line order.
     /// </summary>
-    public string[] fzx()
+    public string[] GetDevices()
     {
         return devices.ToArray();
     }
@@ -91,7 +91,7 @@ public sealed class InstallerOptions
     /// <summary>
     /// The remove option (--force).
     /// </summary>
-    public bool gab()
+    public bool GetForce()
     {
         return force;
     }
@@ -99,7 +99,7 @@ public sealed class InstallerOptions
     /// <summary>
     /// The retry option (--retry).
     /// </summary>
-    public bool gaf()
+    public bool GetRetry()
     {
         return retry;
     }

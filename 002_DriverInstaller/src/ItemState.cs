@@ -17,7 +17,7 @@ public sealed class ItemState : EventArgs
     /// <summary>
     /// The new value, which the cell stores once the change notification has run.
     /// </summary>
-    public object bmf()
+    public object GetNewValue()
     {
         return m_newValue;
     }

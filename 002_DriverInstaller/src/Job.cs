@@ -4,18 +4,18 @@ using System.Threading;
 /// <summary>
 /// Base class of a task that can run child tasks.
 /// </summary>
-public abstract class Job : ab
+public abstract class Job : IJob
 {
     /// <summary>
     /// Child task instances
     /// </summary>
-    private ed children;
+    private JobCollection children;
 
     private bool stopRequested;
 
-    private zq status;
+    private JobState status;
 
-    private an manager;
+    private IJobListener manager;
 
     /// <summary>
     /// Name of this task instance
@@ -29,11 +29,11 @@ public abstract class Job : ab
 
     private System.Exception exception;
 
-    private ab parent;
+    private IJob parent;
 
     private int timeout = -1;
 
-    private os mode = os.Sequential;
+    private JobMode mode = JobMode.Sequential;
 
     private bool blocking = true;
 
@@ -51,7 +51,7 @@ public abstract class Job : ab
         // with the same default name.
         instanceCount++;
         SetName(StringTable.GetString(289378624) + instanceCount.ToString());
-        children = new ed(this);
+        children = new JobCollection(this);
     }
 
     static Job()
@@ -78,12 +78,12 @@ public abstract class Job : ab
         blocking = value;
     }
 
-    public os GetMode()
+    public JobMode GetMode()
     {
         return mode;
     }
 
-    public void SetMode(os value)
+    public void SetMode(JobMode value)
     {
         mode = value;
     }
@@ -95,11 +95,11 @@ public abstract class Job : ab
     {
         // A running job cannot be reset; Start goes through here, so restarting a running job
         // throws.
-        if (status == zq.Running)
+        if (status == JobState.Running)
             throw new ConfigurationError();
 
         stopRequested = false;
-        status = zq.Ready;
+        status = JobState.Ready;
         exception = null;
 
         // Signaled again so waiters are not blocked by an earlier run.
@@ -129,17 +129,17 @@ public abstract class Job : ab
                 if (stopRequested)
                     throw new PluginLoadException();
 
-                GetChildren().bcy(i).Start(manager);
+                GetChildren().GetJob(i).Start(manager);
                 // In sequential mode each child must finish and succeed before the next one
                 // starts; the first failing child fails this job.
-                if (GetMode() == os.Sequential)
+                if (GetMode() == JobMode.Sequential)
                 {
-                    WaitFor(GetChildren().bcy(i), GetTimeout());
-                    CheckErrors(GetChildren().bcy(i));
+                    WaitFor(GetChildren().GetJob(i), GetTimeout());
+                    CheckErrors(GetChildren().GetJob(i));
                 }
             }
 
-            if (GetMode() == os.Parallel)
+            if (GetMode() == JobMode.Parallel)
             {
                 WaitAll(GetChildren(), GetTimeout());
                 // In parallel mode child failures are raised only for blocking jobs; otherwise
@@ -160,11 +160,11 @@ public abstract class Job : ab
             OnCompleted();
     }
 
-    public static void WaitAll(ed tasks, int timeout)
+    public static void WaitAll(JobCollection tasks, int timeout)
     {
         for (int i = 0; i < tasks.Count; i++)
         {
-            WaitFor(tasks.bcy(i), timeout);
+            WaitFor(tasks.GetJob(i), timeout);
         }
     }
 
@@ -173,18 +173,18 @@ public abstract class Job : ab
     /// </summary>
     /// <param name="task">The task to wait</param>
     /// <param name="timeout">in milliseconds</param>
-    public static void WaitFor(ab task, int timeout)
+    public static void WaitFor(IJob task, int timeout)
     {
         // Waiting on a job that was never started is an error, not a no-op.
-        if (task.GetState() == zq.Ready)
+        if (task.GetState() == JobState.Ready)
             throw new BaseException(StringTable.GetString(289378672));
 
-        if (task.GetState() == zq.Running)
+        if (task.GetState() == JobState.Running)
         {
             // Timeout is in milliseconds and -1 waits forever; expiry throws.
             bool signaled = task.GetWaitHandle().WaitOne(timeout, false);
             if (!signaled)
-                throw new ud();
+                throw new JobTimeoutException();
         }
     }
 
@@ -192,11 +192,11 @@ public abstract class Job : ab
     /// Eventually throw an exception of one of the tasks in the queue
     /// </summary>
     /// <param name="tasks"></param>
-    public static void CheckChildren(ed tasks)
+    public static void CheckChildren(JobCollection tasks)
     {
         for (int i = 0; i < tasks.Count; i++)
         {
-            CheckErrors(tasks.bcy(i));
+            CheckErrors(tasks.GetJob(i));
         }
     }
 
@@ -204,10 +204,10 @@ public abstract class Job : ab
     /// Eventually throw an exception of the task.
     /// </summary>
     /// <param name="task">The task to be validated</param>
-    public static void CheckErrors(ab task)
+    public static void CheckErrors(IJob task)
     {
-        if (task.GetState() == zq.Failed)
-            throw new bs(task.GetErrorMessage(), task.GetException());
+        if (task.GetState() == JobState.Failed)
+            throw new JobFailedException(task.GetErrorMessage(), task.GetException());
     }
 
     /// <summary>
@@ -226,9 +226,9 @@ public abstract class Job : ab
         // Cleared before the state becomes Running, so a waiter that sees Running always blocks
         // until completion or failure.
         waitHandle.Reset();
-        status = zq.Running;
+        status = JobState.Running;
         if (manager != null)
-            manager.aeu(this);
+            manager.OnJobStarted(this);
     }
 
     /// <summary>
@@ -236,10 +236,10 @@ public abstract class Job : ab
     /// </summary>
     protected virtual void OnCompleted()
     {
-        status = zq.Completed;
+        status = JobState.Completed;
         waitHandle.Set();
         if (manager != null)
-            manager.aev(this);
+            manager.OnJobCompleted(this);
     }
 
     /// <summary>
@@ -248,21 +248,21 @@ public abstract class Job : ab
     /// <param name="e">The exception occurred</param>
     protected virtual void OnFailed(System.Exception e)
     {
-        status = zq.Failed;
+        status = JobState.Failed;
         exception = e;
         waitHandle.Set();
         if (manager != null)
-            manager.aew(this, e);
+            manager.OnJobFailed(this, e);
     }
 
     /// <summary>
     /// Performs all the operation for running the task.
     /// </summary>
-    public void Start(an taskManager)
+    public void Start(IJobListener taskManager)
     {
         // Reset must leave the state Ready; anything else is a configuration error.
         this.Reset();
-        if (status != zq.Ready)
+        if (status != JobState.Ready)
             throw new ConfigurationError();
 
         this.manager = taskManager;
@@ -288,7 +288,7 @@ public abstract class Job : ab
     /// <summary>
     /// Child task instances
     /// </summary>
-    public ed GetChildren()
+    public JobCollection GetChildren()
     {
         return children;
     }
@@ -296,14 +296,14 @@ public abstract class Job : ab
     /// <summary>
     /// The task status
     /// </summary>
-    public zq GetState()
+    public JobState GetState()
     {
         return status;
     }
 
     public string GetErrorMessage()
     {
-        // Returns the job name; it serves as the failure message passed to bs.
+        // Returns the job name; it serves as the failure message passed to JobFailedException.
         return name;
     }
 
@@ -331,7 +331,7 @@ public abstract class Job : ab
     /// <summary>
     /// Get the parent task
     /// </summary>
-    public ab GetParent()
+    public IJob GetParent()
     {
         return parent;
     }
@@ -339,7 +339,7 @@ public abstract class Job : ab
     /// <summary>
     /// Set the parent task
     /// </summary>
-    public void SetParent(ab value)
+    public void SetParent(IJob value)
     {
         // A parent can be set only once; clearing it with null is always allowed.
         if (this.parent != null && value != null)

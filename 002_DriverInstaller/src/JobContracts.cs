@@ -6,9 +6,9 @@ using System.Threading;
 /// What a waiter needs to know of a task: its state, the handle to wait on, and the error it
 /// failed with. Job implements it.
 /// </summary>
-public interface ab
+public interface IJob
 {
-    zq GetState();
+    JobState GetState();
 
     WaitHandle GetWaitHandle();
 
@@ -20,28 +20,28 @@ public interface ab
 /// <summary>
 /// Receives the progress of the jobs it starts: started, completed, failed.
 /// </summary>
-public interface an
+public interface IJobListener
 {
     /// <summary>
     /// The job has started running.
     /// </summary>
-    void aeu(Job job);
+    void OnJobStarted(Job job);
 
     /// <summary>
     /// The job has completed without error.
     /// </summary>
-    void aev(Job job);
+    void OnJobCompleted(Job job);
 
     /// <summary>
     /// The job has failed with the given exception.
     /// </summary>
-    void aew(Job job, Exception exception);
+    void OnJobFailed(Job job, Exception exception);
 }
 
 /// <summary>
 /// State of a job: Ready before it runs, then Running, then Completed or Failed.
 /// </summary>
-public enum zq
+public enum JobState
 {
     Ready,
     Running,
@@ -52,7 +52,7 @@ public enum zq
 /// <summary>
 /// How a job runs its children: one after another, or all started at once.
 /// </summary>
-public enum os
+public enum JobMode
 {
     Sequential,
     Parallel
@@ -62,11 +62,11 @@ public enum os
 /// The child jobs of a job. A job added here gets the owning job as its parent, and loses it
 /// again when it is removed.
 /// </summary>
-public sealed class ed : Collection<Job>
+public sealed class JobCollection : Collection<Job>
 {
     private Job owner;
 
-    public ed(Job owner)
+    public JobCollection(Job owner)
     {
         this.owner = owner;
     }
@@ -74,7 +74,7 @@ public sealed class ed : Collection<Job>
     /// <summary>
     /// Returns the child job at the given index.
     /// </summary>
-    public Job bcy(int index)
+    public Job GetJob(int index)
     {
         return this[index];
     }
@@ -114,9 +114,9 @@ public sealed class ed : Collection<Job>
 /// failed with.
 /// </summary>
 [Serializable]
-public sealed class bs : BaseException
+public sealed class JobFailedException : BaseException
 {
-    public bs(string activityName, Exception innerException) : base(activityName, innerException)
+    public JobFailedException(string activityName, Exception innerException) : base(activityName, innerException)
     {
     }
 }
@@ -125,9 +125,9 @@ public sealed class bs : BaseException
 /// A wait for a job ran out of time before the job ended.
 /// </summary>
 [Serializable]
-public sealed class ud : TimeoutException
+public sealed class JobTimeoutException : TimeoutException
 {
-    public ud()
+    public JobTimeoutException()
     {
     }
 }

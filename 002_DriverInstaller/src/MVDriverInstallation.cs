@@ -393,7 +393,7 @@ public sealed class DeviceInstallAction : DriverActionBase
         // This action never asks for a reboot. Any failure only changes the final prompt to a
         // warning.
         rebootRequired = false;
-        if (cwy() == DriverInstaller.ErrorCode.Success)
+        if (getErrorCode() == DriverInstaller.ErrorCode.Success)
             setInstallStatus(InstallStatus.ConfirmOk_DisplayMessage);
         else
             setInstallStatus(InstallStatus.ConfirmOk_DisplayWarning);

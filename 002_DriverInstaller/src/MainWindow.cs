@@ -180,14 +180,14 @@ public sealed class MainWindow : Form
         DependencyResolver resolver = new DependencyResolver();
         foreach (ResolvedReference operation in choices.Values)
         {
-            resolver.gdi(operation);
+            resolver.Add(operation);
         }
 
         bool rebootRequired;
         Cursor = Cursors.WaitCursor;
         try
         {
-            resolver.gdn(out rebootRequired);
+            resolver.RunAll(out rebootRequired);
         }
         finally
         {
@@ -196,15 +196,15 @@ public sealed class MainWindow : Form
 
         StringBuilder result = new StringBuilder();
         bool success = true;
-        foreach (ResolvedReference operation in resolver.gdm())
+        foreach (ResolvedReference operation in resolver.GetOperations())
         {
-            result.Append(operation.GetDisplayName()).Append(": ").Append(operation.cwy());
+            result.Append(operation.GetDisplayName()).Append(": ").Append(operation.getErrorCode());
             if (!string.IsNullOrEmpty(operation.GetErrorMessage()))
             {
                 result.Append(" (").Append(operation.GetErrorMessage()).Append(")");
             }
             result.AppendLine();
-            success &= operation.cwy() == DriverInstaller.ErrorCode.Success;
+            success &= operation.getErrorCode() == DriverInstaller.ErrorCode.Success;
         }
         if (rebootRequired)
         {

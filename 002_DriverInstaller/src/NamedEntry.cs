@@ -7,7 +7,7 @@ public abstract class NamedEntry
     private string trafficCode;
     private EntryKind columnType;
 
-	private uf view;
+	private NamedEntryView view;
 
     internal NamedEntry(string name, 
         string trafficCode,
@@ -42,11 +42,11 @@ public abstract class NamedEntry
     /// <summary>
     /// Returns the view of this entry, created on first use
     /// </summary>
-    public virtual uf GetView()
+    public virtual NamedEntryView GetView()
     {
         // Created lazily and cached, so each call returns the same view.
         if (view == null)
-            view = new uf(this);
+            view = new NamedEntryView(this);
 
         return view;
     }

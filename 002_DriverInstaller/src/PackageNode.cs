@@ -115,7 +115,7 @@ public class PackageNode : IEquatable<PackageNode>
         if (pkgCurrentTested.Id() == gqgSystemUuid)
         {
           Trace.WriteLine(string.Format(StringTable.GetString(289375544), pkgCurrentTested.Key()));
-          if (DriverFileHelper.ffh(strPackageFile, pkgCurrentTested.Key()))
+          if (DriverFileHelper.IsSameFile(strPackageFile, pkgCurrentTested.Key()))
           {
             Trace.WriteLine(StringTable.GetString(289375579));
             return pkgCurrentTested;

@@ -17,10 +17,10 @@ using System.Diagnostics;
   protected ProductDriver(PackageRecord cxsfVersionInfo, DateTime dtpTimeStamp)
   {
     this.SetGuid(Guid.Empty);
-    this.name = cxsfVersionInfo.aur();
-    this.productName = cxsfVersionInfo.auh();
-    this.version = cxsfVersionInfo.auy();
-    this.buildDate = cxsfVersionInfo.auq();
+    this.name = cxsfVersionInfo.GetDisplayName();
+    this.productName = cxsfVersionInfo.GetProductName();
+    this.version = cxsfVersionInfo.GetVersion();
+    this.buildDate = cxsfVersionInfo.GetInstallDate();
     this.fileDate = dtpTimeStamp;
 
     string strVersion = this.version.ToString();
@@ -35,17 +35,17 @@ using System.Diagnostics;
     List<PackageNode> gqgAssembledPackages = new List<PackageNode>();
     string strSearchPattern = StringTable.GetString(289402182) + gqgSystemID.ToString() + StringTable.GetString(289402190);
     List<PackageRecord> cxsfDriverVersionInfoList = new List<PackageRecord>();
-    cxsfDriverVersionInfoList.AddRange(PackageRecord.aud(strSearchPattern));
+    cxsfDriverVersionInfoList.AddRange(PackageRecord.FindRelated(strSearchPattern));
     foreach (PackageRecord cxsfVersionInfo in cxsfDriverVersionInfoList)
     {
       // Records without a name are skipped entirely and never turned into packages.
-      if (cxsfVersionInfo.aur() != null)
+      if (cxsfVersionInfo.GetDisplayName() != null)
       {
-        System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289402230), cxsfVersionInfo.aur(), cxsfVersionInfo.auy(), gqgSystemID));
+        System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289402230), cxsfVersionInfo.GetDisplayName(), cxsfVersionInfo.GetVersion(), gqgSystemID));
         // When the record's file is missing, the date stays at DateTime.MinValue instead of
         // failing.
         DateTime dtpVersionDate = new DateTime();
-        FileInfo fiTemp = new FileInfo(cxsfVersionInfo.auu());
+        FileInfo fiTemp = new FileInfo(cxsfVersionInfo.GetLocalPackage());
         if (fiTemp.Exists)
           dtpVersionDate = fiTemp.CreationTime;
         ProductDriver yiddAssembledPackage = (ProductDriver)Activator.CreateInstance(objAssembledPackageType, new object[] { cxsfVersionInfo, dtpVersionDate });

@@ -6,7 +6,7 @@ public sealed class ReadOnlyCell : ResizableGrid
 {
 	public ReadOnlyCell() : base()
 	{
-        this.GetModel().gbq(new RowIndexValueModel());
+        this.GetModel().AddModel(new RowIndexValueModel());
         // The model is replaced and the flag set to false, which turns off row resizing here.
         this.SetResizeHeightEnabled(false);
 	}

@@ -47,13 +47,13 @@ public abstract class ResolvedReference
     /// </summary>
     public virtual void ReleaseResources()
     {
-        System.Diagnostics.Trace.WriteLine(string.Format("{0}: {1} ({2}) {3}", GetDisplayName(), cwy(), getInstallStatus(), GetErrorMessage()));
+        System.Diagnostics.Trace.WriteLine(string.Format("{0}: {1} ({2}) {3}", GetDisplayName(), getErrorCode(), getInstallStatus(), GetErrorMessage()));
     }
 
     /// <summary>
     /// Error code the operation ended with; Success until it fails.
     /// </summary>
-    public DriverInstaller.ErrorCode cwy()
+    public DriverInstaller.ErrorCode getErrorCode()
     {
         return errorCode;
     }

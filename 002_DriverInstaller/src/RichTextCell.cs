@@ -10,8 +10,8 @@ public sealed class RichTextCell : EditableCell
     public RichTextCell()
     {
         this.SetView(SourceGrid.Cells.Views.RichTextBox.Default);
-        this.GetModel().gbq(new SourceGrid.Cells.Models.RichTextBox());
-        this.AddController(r.abp);
-        this.SetEditor(new kc());
+        this.GetModel().AddModel(new SourceGrid.Cells.Models.RichTextBox());
+        this.AddController(RichTextControllers.Shortcuts);
+        this.SetEditor(new RichTextBoxEditor());
     }
 }

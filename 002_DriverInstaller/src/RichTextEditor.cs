@@ -15,11 +15,11 @@ public sealed class RichTextEditor : GridBase
     public RichTextEditor(DevAge.Windows.Forms.RichText value) : base(value)
     {
         this.SetView(new SourceGrid.Cells.Views.RichTextBox());
-        this.GetModel().gbq(new SourceGrid.Cells.Models.RichTextBox());
+        this.GetModel().AddModel(new SourceGrid.Cells.Models.RichTextBox());
         // View, model, controller and editor are all set to rich-text parts so that editing and
         // drawing agree.
-        this.AddController(r.abp);
-        this.SetEditor(new kc());
+        this.AddController(RichTextControllers.Shortcuts);
+        this.SetEditor(new RichTextBoxEditor());
     }
 
     private SourceGrid.Cells.Models.RichTextBox GetRichTextModel()
@@ -31,42 +31,42 @@ public sealed class RichTextEditor : GridBase
 
     public System.Drawing.Font GetSelectionFont2()
     {
-        return GetRichTextModel().GetSelectionFont(bql());
+        return GetRichTextModel().GetSelectionFont(GetCellContext());
     }
 
     public void SetSelectionFont2(System.Drawing.Font font)
     {
-        GetRichTextModel().SetSelectionFont(bql(), font);
+        GetRichTextModel().SetSelectionFont(GetCellContext(), font);
     }
 
     public System.Drawing.Color GetSelectionColor2()
     {
-        return GetRichTextModel().GetSelectionColor(bql());
+        return GetRichTextModel().GetSelectionColor(GetCellContext());
     }
 
     public void SetSelectionColor2(System.Drawing.Color color)
     {
-        GetRichTextModel().SetSelectionColor(bql(), color);
+        GetRichTextModel().SetSelectionColor(GetCellContext(), color);
     }
 
     public int GetSelectionCharOffset2()
     {
-        return GetRichTextModel().GetSelectionCharOffset(bql());
+        return GetRichTextModel().GetSelectionCharOffset(GetCellContext());
     }
 
     public void SetSelectionCharOffset2(int value)
     {
-        GetRichTextModel().SetSelectionCharOffset(bql(), value);
+        GetRichTextModel().SetSelectionCharOffset(GetCellContext(), value);
     }
 
     public System.Windows.Forms.HorizontalAlignment GetSelectionAlignment2()
     {
-        return GetRichTextModel().GetSelectionAlignment(bql());
+        return GetRichTextModel().GetSelectionAlignment(GetCellContext());
     }
 
     public void SetSelectionAlignment2(System.Windows.Forms.HorizontalAlignment value)
     {
-        GetRichTextModel().SetSelectionAlignment(bql(), value);
+        GetRichTextModel().SetSelectionAlignment(GetCellContext(), value);
     }
 
     public void ToggleBold()
@@ -88,22 +88,22 @@ public sealed class RichTextEditor : GridBase
 
     public void InsertText(string text)
     {
-        GetRichTextModel().InsertString(bql(), text);
+        GetRichTextModel().InsertString(GetCellContext(), text);
     }
 
     public void SetSuperscript()
     {
-        GetRichTextModel().SetSelectionEffect(bql(), nj.Superscript);
+        GetRichTextModel().SetSelectionEffect(GetCellContext(), TextEffect.Superscript);
     }
 
     public void SetNormalEffect()
     {
-        GetRichTextModel().SetSelectionEffect(bql(), nj.Normal);
+        GetRichTextModel().SetSelectionEffect(GetCellContext(), TextEffect.Normal);
     }
 
     public void SetSubscript()
     {
-        GetRichTextModel().SetSelectionEffect(bql(), nj.Subscript);
+        GetRichTextModel().SetSelectionEffect(GetCellContext(), TextEffect.Subscript);
     }
 
     /// <summary>
@@ -111,6 +111,6 @@ public sealed class RichTextEditor : GridBase
     /// </summary>
     public void ResetEffect()
     {
-        GetRichTextModel().SetSelectionEffect(bql(), nj.Normal);
+        GetRichTextModel().SetSelectionEffect(GetCellContext(), TextEffect.Normal);
     }
 }

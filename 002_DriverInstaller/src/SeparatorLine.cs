@@ -32,7 +32,7 @@ public sealed class SeparatorLine : System.Windows.Forms.UserControl
 	/// <summary>
 	/// The line orientation
 	/// </summary>
-	private zw orientation = zw.Horizontal;
+	private Orientation orientation = Orientation.Horizontal;
 
 	public SeparatorLine()
 	{
@@ -87,7 +87,7 @@ public sealed class SeparatorLine : System.Windows.Forms.UserControl
 
 		// Two parallel one-pixel lines, dark then light, give the etched look; the light one is
 		// offset by one pixel.
-		if (GetOrientation() == zw.Horizontal)
+		if (GetOrientation() == Orientation.Horizontal)
 		{
 			x1 = 0;
 			y1 = 0;
@@ -193,7 +193,7 @@ public sealed class SeparatorLine : System.Windows.Forms.UserControl
 	/// <summary>
 	/// The line orientation
 	/// </summary>
-	public zw GetOrientation()
+	public Orientation GetOrientation()
 	{
 		return orientation;
 	}
@@ -201,7 +201,7 @@ public sealed class SeparatorLine : System.Windows.Forms.UserControl
 	/// <summary>
 	/// The line orientation
 	/// </summary>
-	public void SetOrientation(zw value)
+	public void SetOrientation(Orientation value)
 	{
 		this.orientation = value;
 
@@ -219,9 +219,9 @@ public sealed class SeparatorLine : System.Windows.Forms.UserControl
 		base.OnSizeChanged( e );
 		
 		// The thickness is pinned at 2 pixels, one per drawn line, whatever size is requested.
-		if (this.GetOrientation() == zw.Horizontal)
+		if (this.GetOrientation() == Orientation.Horizontal)
 			this.Height = 2;
-		else if (this.GetOrientation() == zw.Vertical)
+		else if (this.GetOrientation() == Orientation.Vertical)
 			this.Width = 2;
 	}
 

@@ -2,18 +2,9 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Orientation of a SeparatorLine.
-/// </summary>
-public enum zw
-{
-    Horizontal,
-    Vertical
-}
-
-/// <summary>
 /// An entry with a title that lasts from a start date to an end date. DatedEntry implements it.
 /// </summary>
-public interface wv
+public interface IDatedEntry
 {
     string GetTitle();
 

@@ -59,7 +59,7 @@ public sealed class ToolIds : ProviderBase
                     tool.LoadEntry(entry);
                     foreach (PackageNode package in packages)
                     {
-                        tool.owner = package.FindFileAtPath(DriverToolId, entry.fkh());
+                        tool.owner = package.FindFileAtPath(DriverToolId, entry.GetInfPath());
                         if (tool.owner != null)
                             break;
                     }

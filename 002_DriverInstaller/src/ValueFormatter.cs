@@ -234,7 +234,7 @@ public class ValueFormatter
     /// <summary>
     /// Turns a value into an object of the destination type.
     /// </summary>
-    public object akc(object value, Type destinationType)
+    public object ValueToObject(object value, Type destinationType)
     {
         ConvertEventArgs e = new ConvertEventArgs(value, destinationType);
         ConvertToValue(e);
@@ -250,7 +250,7 @@ public class ValueFormatter
     {
         if (value == null)
             return string.Empty;
-        string text = akc(value, typeof(string)) as string;
+        string text = ValueToObject(value, typeof(string)) as string;
         return text != null ? text : Convert.ToString(value, culture);
     }
 

@@ -18,16 +18,16 @@ public interface IDropDownButton : ViewElement, System.ICloneable
 }
 
 /// <summary>
-/// The border drawn around a cell by its view (CellView.djy).
+/// The border drawn around a cell by its view (CellView.SetBorder).
 /// </summary>
-public interface gt
+public interface IBorder
 {
 }
 
 /// <summary>
 /// Character effect of rich text: normal, raised above or lowered below the line.
 /// </summary>
-public enum nj
+public enum TextEffect
 {
     Normal,
     Superscript,

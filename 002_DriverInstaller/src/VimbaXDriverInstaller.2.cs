@@ -68,7 +68,7 @@ public sealed class RegisteredProvider : ProviderBase
                     // are not searched.
                     foreach (PackageNode package in packages)
                     {
-                        classInfo = package.FindFileAtPath(ProviderId, entry.fkh());
+                        classInfo = package.FindFileAtPath(ProviderId, entry.GetInfPath());
                         if (classInfo != null)
                             break;
                     }
@@ -82,11 +82,11 @@ public sealed class RegisteredProvider : ProviderBase
                         // With no package match, the file text is checked for either marker before
                         // its version is read; entries without a marker are added with owner left
                         // null.
-                        string fileText = DriverFileHelper.fex(entry.fkh());
+                        string fileText = DriverFileHelper.ReadText(entry.GetInfPath());
                         if (fileText != null && (fileText.Contains(StringTable.GetString(289405334)) || fileText.Contains(StringTable.GetString(289405314))))
                         {
-                            Version version = new Version(DriverFileHelper.fey(entry.fkh()));
-                            provider.owner = new ComClassInfo(ProviderId, entry.fkb(), entry.fkh(), version, null);
+                            Version version = new Version(DriverFileHelper.GetDriverVersion(entry.GetInfPath()));
+                            provider.owner = new ComClassInfo(ProviderId, entry.GetDriverName(), entry.GetInfPath(), version, null);
                         }
                     }
 
@@ -148,8 +148,8 @@ public sealed class BinaryEditorDescriptor : EditorBase2
     protected override Control CreateControl()
     {
         BinaryEditorControl control = new BinaryEditorControl();
-        control.dot(DevAge.Drawing.BorderStyle.None);
-        control.fax(new ImageByteConverter(typeof(Image)));
+        control.SetBorderStyle(DevAge.Drawing.BorderStyle.None);
+        control.SetFormatter(new ImageByteConverter(typeof(Image)));
         return control;
     }
 
@@ -160,7 +160,7 @@ public sealed class BinaryEditorDescriptor : EditorBase2
 
     public override object GetEditedValue()
     {
-        object value = GetEditorControl().fbj();
+        object value = GetEditorControl().GetValue();
         if (value == null)
             return null;
 
@@ -168,7 +168,7 @@ public sealed class BinaryEditorDescriptor : EditorBase2
         if (value is Image image)
         {
             ImageByteConverter converter = new ImageByteConverter(typeof(Image));
-            return converter.akc(image, typeof(byte[]));
+            return converter.ValueToObject(image, typeof(byte[]));
         }
 
         if (value is byte[] bytes)
@@ -179,8 +179,8 @@ public sealed class BinaryEditorDescriptor : EditorBase2
 
     public override void SetEditedValue(object value)
     {
-        GetEditorControl().fbk(value);
-        GetEditorControl().fbb().SelectAll();
+        GetEditorControl().SetValue(value);
+        GetEditorControl().GetTextBox().SelectAll();
     }
 
     public override string FormatValue(object value)
@@ -246,6 +246,6 @@ public sealed class TextLabel : GridHeaderConfig
 {
     public TextLabel(string text) : base()
     {
-        GetModel().gbq(new CellValueModel(text));
+        GetModel().AddModel(new CellValueModel(text));
     }
 }

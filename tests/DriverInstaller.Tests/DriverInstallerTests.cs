@@ -357,7 +357,7 @@ public class DriverInstallerTests : IClassFixture<SeededMachine>
     {
         DriverInstallTask task = new DriverInstallTask(adapter, new FailingPackage(failure));
         task.Run(out bool rebootRequired);
-        return task.cwy();
+        return task.getErrorCode();
     }
 
     [Fact]
@@ -369,20 +369,20 @@ public class DriverInstallerTests : IClassFixture<SeededMachine>
 
         // Queued as install queues it, the task stops at ole32's CoCreateInstance of the network configuration.
         DependencyResolver queue = new DependencyResolver();
-        queue.gdi(new DriverInstallTask(adapter, machine.Catalog().FindById(SeededMachine.GigE, true)));
+        queue.Add(new DriverInstallTask(adapter, machine.Catalog().FindById(SeededMachine.GigE, true)));
         StringWriter trace = new StringWriter();
         TextWriterTraceListener listener = new TextWriterTraceListener(trace);
         Trace.Listeners.Add(listener);
         try
         {
-            queue.gdn(out bool rebootRequired);
+            queue.RunAll(out bool rebootRequired);
         }
         finally
         {
             Trace.Listeners.Remove(listener);
         }
-        Assert.Equal(Code.UnknownError, queue.gdm()[0].cwy());
-        Assert.Equal(InstallStatus.Failed, queue.gdm()[0].getInstallStatus());
+        Assert.Equal(Code.UnknownError, queue.GetOperations()[0].getErrorCode());
+        Assert.Equal(InstallStatus.Failed, queue.GetOperations()[0].getInstallStatus());
         Assert.Contains("ole32", trace.ToString());
 
         const int NoWriteLock = unchecked((int)0x8004A024), MaxFilterLimit = unchecked((int)0x8004A029);
@@ -397,7 +397,7 @@ public class DriverInstallerTests : IClassFixture<SeededMachine>
     private static int RowOf(DriverListGrid grid, string instanceId)
     {
         for (int row = grid.FixedRows; row < grid.RowsCount; row++)
-            if (grid[row, (int)DriverListGrid.Column.Location].bql().GetDisplayText() == instanceId)
+            if (grid[row, (int)DriverListGrid.Column.Location].GetCellContext().GetDisplayText() == instanceId)
                 return row;
         throw new Xunit.Sdk.XunitException(instanceId + " is not listed");
     }
@@ -418,10 +418,10 @@ public class DriverInstallerTests : IClassFixture<SeededMachine>
             }
             Assert.Equal(grid.FixedRows + 2, grid.RowsCount);
             int camera0 = RowOf(grid, SeededMachine.Camera0), camera1 = RowOf(grid, SeededMachine.Camera1);
-            Assert.Equal("Camera 0", grid[camera0, (int)DriverListGrid.Column.Name].bql().GetDisplayText());
+            Assert.Equal("Camera 0", grid[camera0, (int)DriverListGrid.Column.Name].GetCellContext().GetDisplayText());
             // The driver source is the package of the device's driver; its tooltip names that driver.
             PackageNode universal = machine.Catalog().FindById(SeededMachine.Universal, true);
-            Assert.Equal(universal.ToString(), grid[camera0, (int)DriverListGrid.Column.DriverSource].bql().GetDisplayText());
+            Assert.Equal(universal.ToString(), grid[camera0, (int)DriverListGrid.Column.DriverSource].GetCellContext().GetDisplayText());
             Assert.Contains("PCIFireGrabber_Driver_Name", grid[camera0, (int)DriverListGrid.Column.DriverSource].ToolTipText);
             Assert.Null(grid[camera1, (int)DriverListGrid.Column.DriverSource].ToolTipText);
             Assert.False(install.Enabled);
@@ -555,7 +555,7 @@ public class DriverInstallerTests : IClassFixture<SeededMachine>
         // A 32 bit process on 64 bit Windows sees x86 here; the OS of the test machine is 64 bit, and
         // only the 64 bit driver files exist.
         string architecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
-        PackageRecord record = Assert.Single(PackageRecord.aud(SeededMachine.GigE.ToString()));
+        PackageRecord record = Assert.Single(PackageRecord.FindRelated(SeededMachine.GigE.ToString()));
         string folder = record.getInstallDir(), gige = Path.Combine(folder, @"Drivers\queasyGrab 0.2.6.21 (64Bit)\FireGrab.inf");
         string[] files = { Path.Combine(gige, @"1_7_0\GARVIDEX_IP_Driver.inf"), Path.Combine(gige, @"Disable_VimbaXIPDriver\GARVIDEX_IP_Driver.inf"),
             Path.Combine(folder, "Disable_VimbaX_CLDriver", @"Drivers\cl\ObtaTecClDriver.inf"), Path.Combine(folder, "Disable_VimbaX_CLDriver", "ObtaTecLegacyDevice_0") };

@@ -97,15 +97,15 @@ namespace SourceGrid.Cells.Models
         /// <summary>
         /// Superscript and subscript raise or lower the characters by a third of the font height.
         /// </summary>
-        public void SetSelectionEffect(GridCellContext context, nj effect)
+        public void SetSelectionEffect(GridCellContext context, TextEffect effect)
         {
             using (Target target = new Target(context))
             {
                 Font font = target.Box.SelectionFont ?? target.Box.Font;
                 int shift = (int)(font.Height / 3);
-                if (effect == nj.Superscript)
+                if (effect == TextEffect.Superscript)
                     target.Box.SelectionCharOffset = shift;
-                else if (effect == nj.Subscript)
+                else if (effect == TextEffect.Subscript)
                     target.Box.SelectionCharOffset = -shift;
                 else
                     target.Box.SelectionCharOffset = 0;

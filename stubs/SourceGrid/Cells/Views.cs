@@ -24,7 +24,7 @@ namespace SourceGrid.Cells.Views
         private DevAge.Drawing.Padding m_padding = new DevAge.Drawing.Padding(2f, 2f, 2f, 2f);
         private DevAge.Drawing.ContentAlignment m_textAlignment = DevAge.Drawing.ContentAlignment.MiddleLeft;
         private DevAge.Drawing.ContentAlignment m_imageAlignment = DevAge.Drawing.ContentAlignment.MiddleLeft;
-        private gt m_border;
+        private IBorder m_border;
         private TextElement m_text;
 
         public Cell()
@@ -90,7 +90,7 @@ namespace SourceGrid.Cells.Views
             set { m_imageAlignment = value; }
         }
 
-        public override void djy(gt border)
+        public override void SetBorder(IBorder border)
         {
             m_border = border;
         }

@@ -137,7 +137,7 @@ namespace DevAge.Drawing
     /// <summary>
     /// A border drawn around a cell: a colour and a width for all four sides.
     /// </summary>
-    public struct RectangleBorder : gt
+    public struct RectangleBorder : IBorder
     {
         /// <summary>
         /// A black border one pixel wide.

@@ -9,11 +9,11 @@ using System.IO;
 /// even while devices use it; they keep the removed driver until the next reboot, so a reboot is then
 /// required.
 /// </summary>
-public sealed class fe : DriverActionBase
+public sealed class DriverRemoveAction : DriverActionBase
 {
     private bool force;
 
-    public fe(PackageNode product, bool force)
+    public DriverRemoveAction(PackageNode product, bool force)
     {
         setLibrary(product);
         this.force = force;
@@ -36,9 +36,9 @@ public sealed class fe : DriverActionBase
         {
             foreach (DriverFileHelper.RegistryEntry entry in devices.GetEntries())
             {
-                if (entry.fkh() != null)
+                if (entry.GetInfPath() != null)
                 {
-                    usedInfs.Add(Path.GetFileName(entry.fkh()).ToLowerInvariant());
+                    usedInfs.Add(Path.GetFileName(entry.GetInfPath()).ToLowerInvariant());
                 }
             }
         }
@@ -73,6 +73,6 @@ public sealed class fe : DriverActionBase
             }
         }
 
-        setInstallStatus(cwy() == DriverInstaller.ErrorCode.Success ? InstallStatus.Succeeded : InstallStatus.Failed);
+        setInstallStatus(getErrorCode() == DriverInstaller.ErrorCode.Success ? InstallStatus.Succeeded : InstallStatus.Failed);
     }
 }

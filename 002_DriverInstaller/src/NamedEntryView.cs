@@ -2,11 +2,11 @@
 /// View of the properties of a NamedEntry: reading a property by name reads it from the entry
 /// (NamedEntry.GetValue), so the view always shows the entry's current values.
 /// </summary>
-public sealed class uf
+public sealed class NamedEntryView
 {
     private NamedEntry entry;
 
-    public uf(NamedEntry entry)
+    public NamedEntryView(NamedEntry entry)
     {
         this.entry = entry;
     }

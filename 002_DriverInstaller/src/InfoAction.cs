@@ -5,11 +5,11 @@ using System.IO;
 /// The "info" operation: writes the packages and devices the catalog discovered to the standard output,
 /// one line each, the files of a package and the driver of a device indented below it.
 /// </summary>
-public sealed class my : ResolvedReference
+public sealed class InfoAction : ResolvedReference
 {
     private ComponentCatalog2 installation;
 
-    public my(ComponentCatalog2 installation)
+    public InfoAction(ComponentCatalog2 installation)
     {
         this.installation = installation;
     }
