@@ -128,13 +128,13 @@ namespace FeatureCompletion
 			// filter; group 1 captures each ".Member" or ".Member(args)" section, so "Width.Get"
 			// yields one section. Multiline lets ^ match at the start of the last line, and \z
 			// holds the match to the end of the text, at the caret.
-			var regex = Regex.Match(textBeforeCaret, @"^\s*(?:[\w|_][\w|_\d]+)?(\.[\w|_][\w|_\d]+(?:\([^.,]*\))?)*\.(?<filter>[\w|_][\w|_\d]*)?\s*\z", RegexOptions.Multiline);
-			if (!regex.Success) return false;
+			var match = Regex.Match(textBeforeCaret, @"^\s*(?:[\w|_][\w|_\d]+)?(\.[\w|_][\w|_\d]+(?:\([^.,]*\))?)*\.(?<filter>[\w|_][\w|_\d]*)?\s*\z", RegexOptions.Multiline);
+			if (!match.Success) return false;
 			
 			var patternParenthesisWithAnyContent = "(\\(.*\\))";
 			// Strips the leading dot and any trailing argument list from each captured section,
 			// leaving only the member name.
-			var sections = regex.Groups[1].Captures.Cast<Capture>().Select(capture => capture.Value).Select(section => Regex.Match(section, @"([\w|_]+)(" + patternParenthesisWithAnyContent + ")?$").Groups[1].Value).ToArray();
+			var sections = match.Groups[1].Captures.Cast<Capture>().Select(capture => capture.Value).Select(section => Regex.Match(section, @"([\w|_]+)(" + patternParenthesisWithAnyContent + ")?$").Groups[1].Value).ToArray();
 			// Resets per-request state that GetCompletionContext reads, so each
 			// GetCompletionStartDataAsync must run before GetCompletionContext.
 			_useCommandExecutionCompletion = false;
@@ -150,7 +150,7 @@ namespace FeatureCompletion
 			var semanticModel = _compilation.AddSyntaxTrees(syntaxTree).GetSemanticModel(syntaxTree);
 			// Steps back over the filter text and the dot to land on the last character of the
 			// expression before the caret.
-			var endOfPriorStatementPosition = textBeforeCaret.Length - regex.Groups["filter"].Length - 2;
+			var endOfPriorStatementPosition = textBeforeCaret.Length - match.Groups["filter"].Length - 2;
 			var priorNode = (await syntaxTree.GetRootAsync(cancellationToken)).FindToken(endOfPriorStatementPosition);
 			// Tokens inside directives or doc comments have no enclosing statement; completion is
 			// refused inside documentation comments.
@@ -164,8 +164,8 @@ namespace FeatureCompletion
 			var nodeStatement = priorNode.Parent.Ancestors().FirstOrDefault(ancestor => ancestor is StatementSyntax);
 			if (nodeStatement == null) return false;
 			
-			var firstSectionCaptureStartIndex = regex.Groups[1].Captures[0].Index;
-			var lastSectionCaptureEndIndex = (regex.Groups[1].Captures[sections.Length-1].Index+ regex.Groups[1].Captures[sections.Length-1].Length);
+			var firstSectionCaptureStartIndex = match.Groups[1].Captures[0].Index;
+			var lastSectionCaptureEndIndex = (match.Groups[1].Captures[sections.Length-1].Index+ match.Groups[1].Captures[sections.Length-1].Length);
 
 			Type type;
 			// A single Command feature in a statement ending with "Execute();" resolves to the
@@ -176,9 +176,9 @@ namespace FeatureCompletion
 				type = typeof(Task);
 			}
 			else if (nodeStatement.ToString().EndsWith(";") && !TextWithoutStringLiterals(programText.Substring(firstSectionCaptureStartIndex, lastSectionCaptureEndIndex - firstSectionCaptureStartIndex)).Contains("=") &&
-				sections.Length == 1 && _sfncLoader.FeatureNameToSfncTypeAndDescription.TryGetValue(sections[0], out var featureNameToType))
+				sections.Length == 1 && _sfncLoader.FeatureNameToSfncTypeAndDescription.TryGetValue(sections[0], out var feature))
 			{
-				type = _sfncFeatureTypeToFeatureType[featureNameToType.Item1];
+				type = _sfncFeatureTypeToFeatureType[feature.Item1];
 			}
 			else if (semanticModel.GetSymbolInfo(nodeStatement.DescendantNodes().First()).Symbol?.ContainingSymbol != null)
 			{
@@ -205,11 +205,11 @@ namespace FeatureCompletion
 				// the empty filter.
 				var sectionTextParts = textBeforeCaret.Split('.').Reverse().Take(sections.Length + 1).Reverse().ToArray();
 				// A piece that is not a known feature name gives no completion.
-				if (!_sfncLoader.FeatureNameToSfncTypeAndDescription.TryGetValue(sectionTextParts[0], out var featureNameToType2)) return false;
-				type = _sfncFeatureTypeToFeatureType[featureNameToType2.Item1];
+				if (!_sfncLoader.FeatureNameToSfncTypeAndDescription.TryGetValue(sectionTextParts[0], out var firstFeature)) return false;
+				type = _sfncFeatureTypeToFeatureType[firstFeature.Item1];
 				for (var sectionIndex = 0; sectionIndex < sections.Length; sectionIndex++)
 				{
-					var member = type.GetMember(sections[sectionIndex], System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).FirstOrDefault();
+					var member = type.GetMember(sections[sectionIndex], BindingFlags.Public | BindingFlags.Instance).FirstOrDefault();
 					if (member == null) break;
 					type = (member as EventInfo)?.EventHandlerType ?? (member as MethodInfo)?.ReturnType ?? (member as PropertyInfo)?.PropertyType;
 					if (type == null) break;

@@ -57,13 +57,13 @@ namespace FeatureCompletion
 
             // It seems IsDynamic assemblies must be removed because they do not have a Location property,
             // something the following statement depends upon.
-            var _nonDynamicAssemblies = AppDomain.CurrentDomain.GetAssemblies().Where(assembly => !assembly.IsDynamic);
-            var _assemblies = _nonDynamicAssemblies.Select(assembly => MetadataReference.CreateFromFile(assembly.Location));
+            var nonDynamicAssemblies = AppDomain.CurrentDomain.GetAssemblies().Where(assembly => !assembly.IsDynamic);
+            var assemblies = nonDynamicAssemblies.Select(assembly => MetadataReference.CreateFromFile(assembly.Location));
 
             // References every loaded assembly plus VmbNET, so that types such as IVmbSystem bind
             // when the buffer is analysed.
             _compilation = CSharpCompilation.Create("CompilationAssembly")
-                .AddReferences(_assemblies)
+                .AddReferences(assemblies)
                 .AddReferences(MetadataReference.CreateFromFile(typeof(IVmbSystem).Assembly.Location));
         }
 
@@ -76,14 +76,12 @@ namespace FeatureCompletion
             // One snapshot is parsed and positioned in, so an edit made meanwhile cannot shift the
             // trigger point away from the parsed tree.
             ITextSnapshot snapshot = _textBuffer.CurrentSnapshot;
-            var text = new Lazy<string>(() => snapshot.GetText());
-            SyntaxTree newTree = SyntaxFactory.ParseSyntaxTree(text.Value);
+            SyntaxTree newTree = SyntaxFactory.ParseSyntaxTree(snapshot.GetText());
             // The compilation holds at most one tree. The first call adds it and later calls
             // replace it, so Single never sees more than one.
             _compilation = _compilation.SyntaxTrees.Count() == 0
                 ? _compilation.AddSyntaxTrees(new[] { newTree })
                 : _compilation.ReplaceSyntaxTree(_compilation.SyntaxTrees.Single(), newTree);
-            SemanticModel _ = _compilation.GetSemanticModel(newTree);
 
             // Assumes the session has a trigger point in the current snapshot. Otherwise Value
             // throws.
@@ -98,8 +96,8 @@ namespace FeatureCompletion
 
             // Returning null means no tooltip is shown when the word is not a known feature name.
             return await Task.FromResult(
-                _sfncLoader.FeatureNameToSfncTypeAndDescription.TryGetValue(token.Text, out (string sfncType, ContainerElement quickInfoContent) description1)
-                    ? new QuickInfoItem(snapshot.CreateTrackingSpan(new Span(span.Start, span.Length), SpanTrackingMode.EdgeExclusive), description1.quickInfoContent)
+                _sfncLoader.FeatureNameToSfncTypeAndDescription.TryGetValue(token.Text, out (string sfncType, ContainerElement quickInfoContent) description)
+                    ? new QuickInfoItem(snapshot.CreateTrackingSpan(new Span(span.Start, span.Length), SpanTrackingMode.EdgeExclusive), description.quickInfoContent)
                     : null);
         }
 

@@ -37,9 +37,9 @@ namespace FeatureCompletion
 
             string RegisterDescriptionPath = "FeatureCompletion.SFNC_Device_Reference_Version_2_7_0_Schema_1_1.xml";
 
-            Assembly me = Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
 
-            using (Stream stream = me.GetManifestResourceStream(RegisterDescriptionPath))
+            using (Stream stream = assembly.GetManifestResourceStream(RegisterDescriptionPath))
             using (StreamReader reader = new StreamReader(stream, System.Text.Encoding.UTF8))
             {
                 XmlReaderSettings settings = new XmlReaderSettings();
@@ -161,23 +161,23 @@ namespace FeatureCompletion
                                 // This stays empty until the first pSelected is written. That is
                                 // how the "Selects:" header gets emitted once, with later names
                                 // joined by ", ".
-                                string deliminator = "";
+                                string delimiter = "";
                                 // This walks the remaining children of the feature, stopping at
                                 // the feature end tag or at a node with no name, such as text.
                                 while (register_reader.Name.Length > 0 && register_reader.NodeType != XmlNodeType.EndElement)
                                 {
                                     if (register_reader.Name == "pSelected")
                                     {
-                                        if (deliminator.Length == 0)
+                                        if (delimiter.Length == 0)
                                         {
                                             texts.Add(new ClassifiedTextRun("comment", "\n"));
                                             texts.Add(new ClassifiedTextRun("comment", "Selects: ", ClassifiedTextRunStyle.Bold));
                                         }
 
                                         register_reader.Read();  // start tag
-                                        texts.Add(new ClassifiedTextRun("comment", deliminator));
+                                        texts.Add(new ClassifiedTextRun("comment", delimiter));
                                         texts.Add(new ClassifiedTextRun("identifier", register_reader.ReadContentAsString()));
-                                        deliminator = ", ";
+                                        delimiter = ", ";
                                         register_reader.Read();  // end tag
                                     }
                                     else
