@@ -62,7 +62,7 @@ public class FeatureCompletionTests
     }
 
     [Fact]
-    public void Job1_FeatureNamesAfterIdentifierDot_WithDescription()
+    public void FeatureNamesAfterIdentifierDot_WithDescription()
     {
         var source = Source();
         // A member list first, so that a stale state from it would show in the second request.
@@ -77,7 +77,7 @@ public class FeatureCompletionTests
     }
 
     [Fact]
-    public void Job2_MembersOfTheFeatureType_AndTaskAfterCommandExecute()
+    public void MembersOfTheFeatureType_AndTaskAfterCommandExecute()
     {
         var items = Complete("camera.Width.|");
         Assert.Contains("{Type: IIntFeature}", items);
@@ -90,7 +90,7 @@ public class FeatureCompletionTests
     }
 
     [Fact]
-    public void Job3_MembersAlongAChain()
+    public void MembersAlongAChain()
     {
         var items = Complete("camera.Width.Value.|");
         Assert.Contains("{Type: Int64}", items);
@@ -99,7 +99,7 @@ public class FeatureCompletionTests
     }
 
     [Fact]
-    public void Job4_QuickInfoOverAFeatureNameOnly()
+    public void QuickInfoOverAFeatureNameOnly()
     {
         var (buffer, caret) = Document("camera.Wi|dth.Value = 5;");
         var source = Container.GetExportedValue<IAsyncQuickInfoSourceProvider>().TryCreateQuickInfoSource(buffer);
