@@ -296,9 +296,9 @@ public sealed class CommandDispatcher
         DependencyResolver resolver = new DependencyResolver();
         resolver.Add(info);
 
-        bool flag;
+        bool rebootRequired;
         // The flag output is not used for Info.
-        resolver.RunAll(out flag);
+        resolver.RunAll(out rebootRequired);
 
         return info.getErrorCode();
     }
@@ -353,8 +353,8 @@ public sealed class CommandDispatcher
             resolver.Add(operation);
         }
 
-        bool flag;
-        resolver.RunAll(out flag);
+        bool rebootRequired;
+        resolver.RunAll(out rebootRequired);
 
         DriverInstaller.ErrorCode errorCode = DriverInstaller.ErrorCode.Success;
         // Operations are scanned in the order the resolver returns them; the first failure decides
@@ -445,8 +445,8 @@ public sealed class CommandDispatcher
             resolver.Add(operation);
         }
 
-        bool flag;
-        resolver.RunAll(out flag);
+        bool rebootRequired;
+        resolver.RunAll(out rebootRequired);
 
         DriverInstaller.ErrorCode errorCode = DriverInstaller.ErrorCode.Success;
         foreach (ResolvedReference operation in resolver.GetOperations())
@@ -482,10 +482,10 @@ public sealed class CommandDispatcher
             resolver.Add(operation);
         }
 
-        bool flag;
+        bool rebootRequired;
         // The flag set here is the only thing that can turn a successful remove into
         // RebootRequired.
-        resolver.RunAll(out flag);
+        resolver.RunAll(out rebootRequired);
 
         DriverInstaller.ErrorCode errorCode = DriverInstaller.ErrorCode.Success;
         foreach (ResolvedReference operation in resolver.GetOperations())
@@ -501,7 +501,7 @@ public sealed class CommandDispatcher
         // precedence.
         if (errorCode == DriverInstaller.ErrorCode.Success)
         {
-            if (flag)
+            if (rebootRequired)
             {
                 return DriverInstaller.ErrorCode.RebootRequired;
             }

@@ -292,7 +292,7 @@ public sealed class ComponentCatalog2
             PackageNode package;
             if (reference != null)
             {
-                package = reference.getLibrary();
+                package = reference.getPackage();
             }
             else if (component.GetOwner() != null)
             {

@@ -37,7 +37,7 @@ public sealed class DependencyResolver
     {
         for (int i = operations.Count - 1; i >= 0; i--)
         {
-            if ((object)operations[i].getDriver() == (object)device)
+            if (operations[i].getDriver() == device)
             {
                 return operations[i];
             }

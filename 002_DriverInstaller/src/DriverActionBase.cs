@@ -7,9 +7,9 @@ using System;
 public abstract class DriverActionBase : ResolvedReference
 {
     private Component device;
-    private PackageNode library;
+    private PackageNode package;
 
-    protected void setApplicationManager(Component value)
+    protected void setDevice(Component value)
     {
         device = value;
     }
@@ -19,14 +19,14 @@ public abstract class DriverActionBase : ResolvedReference
         return device;
     }
 
-    protected void setLibrary(PackageNode value)
+    protected void setPackage(PackageNode value)
     {
-        library = value;
+        package = value;
     }
 
-    public override PackageNode getLibrary()
+    public override PackageNode getPackage()
     {
-        return library;
+        return package;
     }
 
     /// <summary>
@@ -35,14 +35,14 @@ public abstract class DriverActionBase : ResolvedReference
     /// </summary>
     protected ComClassInfo FindDriverFile(Guid classId)
     {
-        if (getLibrary() == null)
+        if (getPackage() == null)
         {
             throw new DriverInstallException(DriverInstaller.ErrorCode.ProductNeeded);
         }
-        ComClassInfo file = getLibrary().FindFileById(classId);
+        ComClassInfo file = getPackage().FindFileById(classId);
         if (file == null)
         {
-            throw new Exception(string.Format("No counterpart found for {0} in driver {1}", getLibrary(), getDriver()));
+            throw new Exception(string.Format("No counterpart found for {0} in driver {1}", getPackage(), getDriver()));
         }
         return file;
     }

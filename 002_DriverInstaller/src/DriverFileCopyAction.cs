@@ -10,13 +10,13 @@ public sealed class DriverFileCopyAction : DriverActionBase
 {
     public DriverFileCopyAction(RegisteredProvider device, PackageNode product)
     {
-        setApplicationManager(device);
-        setLibrary(product);
+        setDevice(device);
+        setPackage(product);
     }
 
     public override string GetDisplayName()
     {
-        return string.Format("Installing {0} on {1}", getLibrary(), getDriver());
+        return string.Format("Installing {0} on {1}", getPackage(), getDriver());
     }
 
     public override void Run(out bool rebootRequired)

@@ -22,15 +22,15 @@ public sealed class DriverInstallTask : DriverActionBase
     /// <summary>
     /// This field backs IsRetryEnabled and SetRetryEnabled, and the constructor sets it to false.
     /// </summary>
-    private bool _updateConfigPkg = false;
+    private bool _retryEnabled = false;
 
     /// <summary>
     /// Constructor, store arguments.
     /// </summary>
-    public DriverInstallTask(MachineRegistration appMan, PackageNode libDef)
+    public DriverInstallTask(MachineRegistration adapter, PackageNode package)
     {
-        setApplicationManager(appMan);
-        setLibrary(libDef);
+        setDevice(adapter);
+        setPackage(package);
 
         SetRetryEnabled(false);
     }
@@ -38,40 +38,40 @@ public sealed class DriverInstallTask : DriverActionBase
     /// <summary>
     /// The device of this task, a network adapter.
     /// </summary>
-    private MachineRegistration getApplicationManager()
+    private MachineRegistration getAdapter()
     {
         return (MachineRegistration)getDriver();
     }
 
     public bool IsRetryEnabled()
     {
-        return _updateConfigPkg;
+        return _retryEnabled;
     }
 
     public void SetRetryEnabled(bool value)
     {
-        _updateConfigPkg = value;
+        _retryEnabled = value;
     }
 
     public override string GetDisplayName()
     {
-        if (getLibrary() == null)
+        if (getPackage() == null)
         {
-            return string.Format("{0} - Driver Installer", getApplicationManager().GetDisplayName());
+            return string.Format("{0} - Driver Installer", getAdapter().GetDisplayName());
         }
         
-        if (getLibrary().GetVersion() == null)
+        if (getPackage().GetVersion() == null)
         {
             return string.Format("{0} {1} - Driver Installer", 
-                getLibrary().GetName(),
-                getApplicationManager().GetDisplayName());
+                getPackage().GetName(),
+                getAdapter().GetDisplayName());
         }
         else
         {
             return string.Format("{0} {1} {2} - Driver Installer",
-                getLibrary().GetName(),
-                getLibrary().GetVersion(),
-                getApplicationManager().GetDisplayName());
+                getPackage().GetName(),
+                getPackage().GetVersion(),
+                getAdapter().GetDisplayName());
         }
     }
 
@@ -109,42 +109,42 @@ public sealed class DriverInstallTask : DriverActionBase
     /// Actual code when pressing the install button, depend upon the current
     /// selection of the device list.
     /// </summary>
-    public override void Run(out bool verifyNetUpdate)
+    public override void Run(out bool rebootRequired)
     {
-        verifyNetUpdate = false;
+        rebootRequired = false;
 
         // reset the status for each install
         setInstallStatus(InstallStatus.None);
 
         try
         {
-            if (getLibrary() == null)
+            if (getPackage() == null)
             {
                 Trace.WriteLine(string.Format("No selected library for {0} for DeviceGUID {1}",
-                    getLibrary(), getApplicationManager()));
+                    getPackage(), getAdapter()));
             }
             else
             {
                 Trace.WriteLine(string.Format("Selected library for {0} for DeviceGUID {1}",
-                    getLibrary(), getApplicationManager()));
+                    getPackage(), getAdapter()));
             }
 
-            verifyNetUpdate = false;
-            if (getLibrary() != null)
+            rebootRequired = false;
+            if (getPackage() != null)
             {
-                ComClassInfo filter = getLibrary().FindFileById(getApplicationManager().GetId());
+                ComClassInfo filter = getPackage().FindFileById(getAdapter().GetId());
                 if (filter == null)
                 {
                     throw new Exception(string.Format(
                         "No counterpart found for {0} in driver {1}",
-                        getLibrary(), getApplicationManager()));
+                        getPackage(), getAdapter()));
                 }
 
                 // Only the first installed match is compared with the packaged component; any
                 // others are left as they are.
-                ComponentConfigurator.ComponentInfo[] bindings = ComponentCatalog.FindComponents("SDRV_FILTER_VIMBA");
+                ComponentConfigurator.ComponentInfo[] bindings = ComponentCatalog.FindComponents(FilterComponentId);
                 ComponentConfigurator.ComponentInfo binding;
-                bool bVerifyNetUpdate;
+                bool rebind;
 
                 if (bindings.Length > 0)
                 {
@@ -153,18 +153,18 @@ public sealed class DriverInstallTask : DriverActionBase
                     // copy and its INF packages are removed and a fresh install follows.
                     if (binding.GetInstanceId() == DriverFileHelper.ReadInfIdentity(filter.Key()))
                     {
-                        bVerifyNetUpdate = true;
+                        rebind = true;
                     }
                     else
                     {
                         Trace.WriteLine(string.Format(
                             "{0} Building fresh upper edge with selected binding for {1}",
-                            FilterComponentId, getApplicationManager()));
+                            FilterComponentId, getAdapter()));
                         // Each cleanup failure is logged and ignored, so the fresh install is
                         // still tried.
                         try
                         {
-                            _configurator.UninstallComponent(FilterComponentId, ref verifyNetUpdate);
+                            _configurator.UninstallComponent(FilterComponentId, ref rebootRequired);
                         }
                         catch(Exception ex)
                         {
@@ -172,41 +172,41 @@ public sealed class DriverInstallTask : DriverActionBase
                         }
                         try
                         {
-                            deleteFrom();
+                            uninstallFilterInfs();
                         }
                         catch(Exception ex)
                         {
                             Trace.WriteLine(string.Format("An exception occurred while clearing network filter DB : {0}", ex.Message));
                         }
-                        bVerifyNetUpdate = false;
+                        rebind = false;
                     }
                 }
                 else
                 {
-                    bVerifyNetUpdate = false;
+                    rebind = false;
                 }
 
-                if (bVerifyNetUpdate)
+                if (rebind)
                 {
                     _configurator.SetBindingEnabled(FilterComponentId,
-                        getApplicationManager().getBindingName(), true, ref verifyNetUpdate);
+                        getAdapter().getBindingName(), true, ref rebootRequired);
                 }
                 else
                 {
-                    _configurator.InstallComponent(filter.Key(), ref verifyNetUpdate);
+                    _configurator.InstallComponent(filter.Key(), ref rebootRequired);
                 }
             }
-            else if (getApplicationManager().getAdapterName() == null)
+            else if (getAdapter().getAdapterName() == null)
             {
                 Trace.WriteLine(string.Format("No library and no binding selected for {0}",
-                    getApplicationManager().GetDisplayName()));
+                    getAdapter().GetDisplayName()));
             }
             else
             {
-                // With no library selected but an adapter present, the binding is turned off
+                // With no package selected but an adapter present, the binding is turned off
                 // instead of installed.
                 _configurator.SetBindingEnabled(FilterComponentId,
-                    getApplicationManager().getBindingName(), false, ref verifyNetUpdate);
+                    getAdapter().getBindingName(), false, ref rebootRequired);
             }
 
             setInstallStatus(InstallStatus.Succeeded);
@@ -244,19 +244,19 @@ public sealed class DriverInstallTask : DriverActionBase
             {
                 setErrorCode(DriverInstaller.ErrorCode.UnknownError);
             }
-            notifySettingStatus(ex.Message);
+            setErrorMessage(ex.Message);
         }
     }
 
     /// <summary>
     /// Uninstalls the driver packages in the Windows INF folder that belong to the filter.
     /// </summary>
-    private void deleteFrom()
+    private void uninstallFilterInfs()
     {
         // Only the top level of %windir%\INF is scanned, using the pattern for third-party
         // packages; names are compared ignoring case.
-        string fName_ = System.IO.Path.Combine(Environment.GetEnvironmentVariable("windir"), "INF");
-        string[] files = System.IO.Directory.GetFiles(fName_, "oem*.inf", System.IO.SearchOption.TopDirectoryOnly);
+        string infFolder = System.IO.Path.Combine(Environment.GetEnvironmentVariable("windir"), "INF");
+        string[] files = System.IO.Directory.GetFiles(infFolder, "oem*.inf", System.IO.SearchOption.TopDirectoryOnly);
         foreach (string file in files)
         {
             string name = DriverFileHelper.ReadInfIdentity(file);

@@ -15,13 +15,13 @@ public sealed class DriverRemoveAction : DriverActionBase
 
     public DriverRemoveAction(PackageNode product, bool force)
     {
-        setLibrary(product);
+        setPackage(product);
         this.force = force;
     }
 
     public override string GetDisplayName()
     {
-        return string.Format("Removing {0}{1}", getLibrary(), force ? " (forced)" : "");
+        return string.Format("Removing {0}{1}", getPackage(), force ? " (forced)" : "");
     }
 
     public override void Run(out bool rebootRequired)
@@ -44,7 +44,7 @@ public sealed class DriverRemoveAction : DriverActionBase
         }
 
         // A failing file does not stop the others; the last failure is the one kept.
-        foreach (ComClassInfo file in getLibrary().GetFiles())
+        foreach (ComClassInfo file in getPackage().GetFiles())
         {
             try
             {

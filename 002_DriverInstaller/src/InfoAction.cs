@@ -19,7 +19,7 @@ public sealed class InfoAction : ResolvedReference
         return "Info";
     }
 
-    public override PackageNode getLibrary()
+    public override PackageNode getPackage()
     {
         return null;
     }

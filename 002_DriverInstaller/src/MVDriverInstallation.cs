@@ -353,7 +353,7 @@ public sealed class DeviceInstallAction : DriverActionBase
     public DeviceInstallAction(PackageNode package)
     {
         _package = package;
-        setLibrary(package);
+        setPackage(package);
     }
 
     public override string GetDisplayName()
@@ -386,7 +386,7 @@ public sealed class DeviceInstallAction : DriverActionBase
                 else
                     setErrorCode(DriverInstaller.ErrorCode.UnknownError);
 
-                notifySettingStatus(ex.Message);
+                setErrorMessage(ex.Message);
             }
         }
 

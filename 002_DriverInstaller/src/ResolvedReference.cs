@@ -19,7 +19,7 @@ public abstract class ResolvedReference
     /// <summary>
     /// The package the operation works with, or null.
     /// </summary>
-    public abstract PackageNode getLibrary();
+    public abstract PackageNode getPackage();
 
     /// <summary>
     /// The device the operation works on, or null.
@@ -33,7 +33,7 @@ public abstract class ResolvedReference
     {
         setErrorCode(DriverInstaller.ErrorCode.Success);
         setInstallStatus(InstallStatus.None);
-        notifySettingStatus(null);
+        setErrorMessage(null);
     }
 
     /// <summary>
@@ -81,7 +81,7 @@ public abstract class ResolvedReference
         return errorMessage;
     }
 
-    protected void notifySettingStatus(string message)
+    protected void setErrorMessage(string message)
     {
         errorMessage = message;
     }
@@ -101,7 +101,7 @@ public abstract class ResolvedReference
             setErrorCode(DriverInstaller.ErrorCode.UnknownError);
         }
         setInstallStatus(InstallStatus.Failed);
-        notifySettingStatus(ex.Message);
+        setErrorMessage(ex.Message);
     }
 
     /// <summary>
@@ -111,7 +111,7 @@ public abstract class ResolvedReference
     public bool isUpdate()
     {
         Component device = getDriver();
-        PackageNode package = getLibrary();
+        PackageNode package = getPackage();
         if (device == null || package == null || device.GetOwner() == null || device.GetOwner().Options() == null)
         {
             return false;
