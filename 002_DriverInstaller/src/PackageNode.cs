@@ -68,11 +68,11 @@ public class PackageNode : IEquatable<PackageNode>
       {
         Trace.WriteLine(string.Format(StringTable.GetString(289374838), pkgDriverPackage));
       }
-      foreach (PackageNode yidagAssembledPackage in this.GetChildren())
+      foreach (PackageNode child in this.GetChildren())
       {
         Trace.Indent();
         {
-          yidagAssembledPackage.Dump();
+          child.Dump();
         }
         Trace.Unindent();
       }
@@ -80,23 +80,23 @@ public class PackageNode : IEquatable<PackageNode>
     Trace.Unindent();
   }
 
-  public virtual bool IsCompatibleWith(PackageNode yidagSubPackage)
+  public virtual bool IsCompatibleWith(PackageNode newProduct)
   {
     // Only the same instance or null is compatible; nodes that are equal by name and version still
     // fail unless a subclass overrides this.
-    return (yidagSubPackage == this) || (yidagSubPackage == null);
+    return (newProduct == this) || (newProduct == null);
   }
 
   /// <summary>
   /// Returns the first file whose id matches and whose check against the given path passes; null
   /// when the path is null or missing or nothing matches.
   /// </summary>
-  public virtual ComClassInfo FindFileAtPath(Guid gqgSystemUuid, string strPackageFile)
+  public virtual ComClassInfo FindFileAtPath(Guid classId, string strPackageFile)
   {
     if (strPackageFile == null)
       return null;
 
-    Trace.WriteLine(string.Format(StringTable.GetString(289374825), gqgSystemUuid, strPackageFile));
+    Trace.WriteLine(string.Format(StringTable.GetString(289374825), classId, strPackageFile));
     Trace.Indent();
     // The finally block undoes the Indent above on every return path, which keeps the trace
     // indentation balanced.
@@ -112,7 +112,7 @@ public class PackageNode : IEquatable<PackageNode>
       for (int numSubdriverIndex = 0; numSubdriverIndex < this.GetFiles().Length; numSubdriverIndex++)
       {
         ComClassInfo pkgCurrentTested = this.GetFiles()[numSubdriverIndex];
-        if (pkgCurrentTested.Id() == gqgSystemUuid)
+        if (pkgCurrentTested.Id() == classId)
         {
           Trace.WriteLine(string.Format(StringTable.GetString(289375544), pkgCurrentTested.Key()));
           if (DriverFileHelper.IsSameFile(strPackageFile, pkgCurrentTested.Key()))
@@ -136,12 +136,12 @@ public class PackageNode : IEquatable<PackageNode>
   /// <summary>
   /// Returns the first file with the id, or null; no file check is made.
   /// </summary>
-  public virtual ComClassInfo FindFileById(Guid gqgSystemUuid)
+  public virtual ComClassInfo FindFileById(Guid classId)
   {
     for (int numSubdriverIndex = 0; numSubdriverIndex < this.GetFiles().Length; numSubdriverIndex++)
     {
       ComClassInfo pkgCurrentTested = this.GetFiles()[numSubdriverIndex];
-      if (pkgCurrentTested.Id() == gqgSystemUuid)
+      if (pkgCurrentTested.Id() == classId)
       {
         return pkgCurrentTested;
       }

@@ -14,13 +14,13 @@ using System.Diagnostics;
   /// Called through Activator.CreateInstance in LoadDrivers, so every concrete subclass must expose
   /// a constructor with exactly these two parameter types.
   /// </summary>
-  protected ProductDriver(PackageRecord cxsfVersionInfo, DateTime dtpTimeStamp)
+  protected ProductDriver(PackageRecord versionInfo, DateTime dtpTimeStamp)
   {
     this.SetGuid(Guid.Empty);
-    this.name = cxsfVersionInfo.GetDisplayName();
-    this.productName = cxsfVersionInfo.GetProductName();
-    this.version = cxsfVersionInfo.GetVersion();
-    this.buildDate = cxsfVersionInfo.GetInstallDate();
+    this.name = versionInfo.GetDisplayName();
+    this.productName = versionInfo.GetProductName();
+    this.version = versionInfo.GetVersion();
+    this.buildDate = versionInfo.GetInstallDate();
     this.fileDate = dtpTimeStamp;
 
     string strVersion = this.version.ToString();
@@ -30,39 +30,39 @@ using System.Diagnostics;
     }
   }
 
-  protected static PackageNode[] LoadDrivers(Guid gqgSystemID, Type objAssembledPackageType)
+  protected static PackageNode[] LoadDrivers(Guid systemId, Type assembledPackageType)
   {
-    List<PackageNode> gqgAssembledPackages = new List<PackageNode>();
-    string strSearchPattern = StringTable.GetString(289402182) + gqgSystemID.ToString() + StringTable.GetString(289402190);
-    List<PackageRecord> cxsfDriverVersionInfoList = new List<PackageRecord>();
-    cxsfDriverVersionInfoList.AddRange(PackageRecord.FindRelated(strSearchPattern));
-    foreach (PackageRecord cxsfVersionInfo in cxsfDriverVersionInfoList)
+    List<PackageNode> assembledPackages = new List<PackageNode>();
+    string strSearchPattern = StringTable.GetString(289402182) + systemId.ToString() + StringTable.GetString(289402190);
+    List<PackageRecord> driverVersionInfoList = new List<PackageRecord>();
+    driverVersionInfoList.AddRange(PackageRecord.FindRelated(strSearchPattern));
+    foreach (PackageRecord versionInfo in driverVersionInfoList)
     {
       // Records without a name are skipped entirely and never turned into packages.
-      if (cxsfVersionInfo.GetDisplayName() != null)
+      if (versionInfo.GetDisplayName() != null)
       {
-        System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289402230), cxsfVersionInfo.GetDisplayName(), cxsfVersionInfo.GetVersion(), gqgSystemID));
+        System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289402230), versionInfo.GetDisplayName(), versionInfo.GetVersion(), systemId));
         // When the record's file is missing, the date stays at DateTime.MinValue instead of
         // failing.
         DateTime dtpVersionDate = new DateTime();
-        FileInfo fiTemp = new FileInfo(cxsfVersionInfo.GetLocalPackage());
+        FileInfo fiTemp = new FileInfo(versionInfo.GetLocalPackage());
         if (fiTemp.Exists)
           dtpVersionDate = fiTemp.CreationTime;
-        ProductDriver yiddAssembledPackage = (ProductDriver)Activator.CreateInstance(objAssembledPackageType, new object[] { cxsfVersionInfo, dtpVersionDate });
+        ProductDriver assembledPackage = (ProductDriver)Activator.CreateInstance(assembledPackageType, new object[] { versionInfo, dtpVersionDate });
         // The id is set after construction because the constructor always resets it to Guid.Empty;
         // AddDriverPackages runs afterwards so it can read the id.
-        yiddAssembledPackage.SetGuid(gqgSystemID);
-        yiddAssembledPackage.AddDriverPackages();
-        yiddAssembledPackage.Dump();
-        gqgAssembledPackages.Add(yiddAssembledPackage);
+        assembledPackage.SetGuid(systemId);
+        assembledPackage.AddDriverPackages();
+        assembledPackage.Dump();
+        assembledPackages.Add(assembledPackage);
       }
     }
     // An empty result is only traced, not raised; callers receive an empty array.
-    if (gqgAssembledPackages.Count == 0)
+    if (assembledPackages.Count == 0)
     {
-      System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289402292), objAssembledPackageType.Name, gqgSystemID));
+      System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289402292), assembledPackageType.Name, systemId));
     }
-    return gqgAssembledPackages.ToArray();
+    return assembledPackages.ToArray();
   }
 
   public System.Guid GetGuid()
@@ -70,12 +70,12 @@ using System.Diagnostics;
     return this.systemId;
   }
 
-  protected void SetGuid(Guid gqgSystemUuid)
+  protected void SetGuid(Guid systemId)
   {
-    this.systemId = gqgSystemUuid;
+    this.systemId = systemId;
   }
 
-  protected ComClassInfo CreateDriverFile(Guid gqgSystemUuid, string strDirectoryPath, string strFileName, string strSupportFileName)
+  protected ComClassInfo CreateDriverFile(Guid classId, string strDirectoryPath, string strFileName, string strSupportFileName)
   {
     string strFilePath = System.IO.Path.Combine(strDirectoryPath, strFileName);
     string strFilePathSupport = System.IO.Path.Combine(strDirectoryPath, strSupportFileName);
@@ -92,10 +92,9 @@ using System.Diagnostics;
       return null;
     }
 
-    FileVersionInfo fiudiVersionInfo = FileVersionInfo.GetVersionInfo(strFilePath);
-    Version verDriverVersion = new Version(fiudiVersionInfo.FileMajorPart, fiudiVersionInfo.FileMinorPart, fiudiVersionInfo.FileBuildPart, fiudiVersionInfo.FilePrivatePart);
+    FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(strFilePath);
+    Version verDriverVersion = new Version(fileVersionInfo.FileMajorPart, fileVersionInfo.FileMinorPart, fileVersionInfo.FileBuildPart, fileVersionInfo.FilePrivatePart);
     // The version is read from the driver file, but the stored path is the support file's.
-    ComClassInfo pkginfDriverPackage = new ComClassInfo(gqgSystemUuid, strFileName, strFilePathSupport, verDriverVersion, this);
-    return pkginfDriverPackage;
+    return new ComClassInfo(classId, strFileName, strFilePathSupport, verDriverVersion, this);
   }
 }
