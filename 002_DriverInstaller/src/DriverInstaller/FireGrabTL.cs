@@ -83,28 +83,28 @@ namespace DriverInstaller
         {
             // decide whether the current os is 64Bit or not; asked of the os, because a 32 bit process
             // on a 64 bit os sees "x86" in PROCESSOR_ARCHITECTURE
-            bool isQueasyGrabUsed = Environment.Is64BitOperatingSystem;
+            bool is64Bit = Environment.Is64BitOperatingSystem;
 
-            string drivefileName;
+            string driverInfPath;
 
-            if(isQueasyGrabUsed)
+            if(is64Bit)
             {
-                drivefileName = @"Drivers\queasyGrab 0.2.6.21 (64Bit)\FireGrab.inf";
+                driverInfPath = @"Drivers\queasyGrab 0.2.6.21 (64Bit)\FireGrab.inf";
             }
             else
             {
-                drivefileName = @"Drivers\queasyGrab 0.2.6.21\FireGrab.inf";
+                driverInfPath = @"Drivers\queasyGrab 0.2.6.21\FireGrab.inf";
             }
 
             // Returns null when no package is built, and then no files are added.
-            ComClassInfo firegrabPackage = CreateDriverFile(RegisteredProvider.ProviderId, System.IO.Path.Combine(description, drivefileName), "PCIFireGrabber_Driver_Name", "firegrabber_driver_description");
+            ComClassInfo firegrabPackage = CreateDriverFile(RegisteredProvider.ProviderId, System.IO.Path.Combine(description, driverInfPath), "PCIFireGrabber_Driver_Name", "firegrabber_driver_description");
             if (firegrabPackage != null)
             {
 
 
                 // x64 OS files go to the native system folder, which a 32 bit process on a 64 bit os
                 // reaches through Sysnative (its System32 is redirected to the x86 system folder)
-                string nativeSystemFolder = isQueasyGrabUsed && !Environment.Is64BitProcess ? System.IO.Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.Windows), "Sysnative") : SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System);
+                string nativeSystemFolder = is64Bit && !Environment.Is64BitProcess ? System.IO.Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.Windows), "Sysnative") : SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System);
                 string vimbaxSysFile = System.IO.Path.Combine(System.IO.Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21 (64Bit)"), "firegrab.sys");
                 string destVimbaxSysFile = System.IO.Path.Combine(nativeSystemFolder, "firegrab.sys");
                 firegrabPackage.AddPair(vimbaxSysFile, destVimbaxSysFile);
@@ -114,7 +114,7 @@ namespace DriverInstaller
                 firegrabPackage.AddPair(vimbaxCatFile, destVimbaxCatFile);
 
                 // x86 OS files; on a 64Bit capable operating system copy the 32Bit driver to the x86 system folder
-                if (isQueasyGrabUsed)
+                if (is64Bit)
                 {
                     vimbaxSysFile = System.IO.Path.Combine(System.IO.Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21"), "firegrab.sys");
                     destVimbaxSysFile = System.IO.Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System_x86), "firegrab.sys");

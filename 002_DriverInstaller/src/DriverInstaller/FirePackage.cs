@@ -77,21 +77,21 @@ namespace DriverInstaller
         {
             // decide whether the current os is 64Bit or not; asked of the os, because a 32 bit process
             // on a 64 bit os sees "x86" in PROCESSOR_ARCHITECTURE
-            bool isQueasyGrabUsed = Environment.Is64BitOperatingSystem;
+            bool is64Bit = Environment.Is64BitOperatingSystem;
 
-            string drivefileName;
+            string driverInfPath;
 
-            if (isQueasyGrabUsed)
+            if (is64Bit)
             {
-                drivefileName = @"Drivers\queasyGrab 0.2.6.21 (64Bit)\FireGrab.inf";
+                driverInfPath = @"Drivers\queasyGrab 0.2.6.21 (64Bit)\FireGrab.inf";
             }
             else
             {
-                drivefileName = @"Drivers\queasyGrab 0.2.6.21\FireGrab.inf";
+                driverInfPath = @"Drivers\queasyGrab 0.2.6.21\FireGrab.inf";
             }
 
             // No files are added when the package cannot be created.
-            ComClassInfo firegrabPackage = CreateDriverFile(RegisteredProvider.ProviderId, Path.Combine(description, drivefileName), "PCIFireGrabber_Driver_Name", "firegrabber_driver_description");
+            ComClassInfo firegrabPackage = CreateDriverFile(RegisteredProvider.ProviderId, Path.Combine(description, driverInfPath), "PCIFireGrabber_Driver_Name", "firegrabber_driver_description");
 
             if (firegrabPackage != null)
             {
@@ -100,7 +100,7 @@ namespace DriverInstaller
                 string vimbaxSysFile = Path.Combine(Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21 (64Bit)"), "firegrab.sys");
                 // The 64 bit files go to the native system directory (Sysnative from a 32 bit process on
                 // a 64 bit os, whose System32 is redirected) and the 32 bit files to System_x86.
-                string nativeSystemFolder = isQueasyGrabUsed && !Environment.Is64BitProcess ? Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.Windows), "Sysnative") : SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System);
+                string nativeSystemFolder = is64Bit && !Environment.Is64BitProcess ? Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.Windows), "Sysnative") : SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System);
                 string destVimbaxSysFile = Path.Combine(nativeSystemFolder, "firegrab.sys");
                 firegrabPackage.AddPair(vimbaxSysFile, destVimbaxSysFile);
 
@@ -109,7 +109,7 @@ namespace DriverInstaller
                 firegrabPackage.AddPair(vimbaxCatFile, destVimbaxCatFile);
 
                 // x86 OS files; on a 64Bit operating system copy the 32Bit driver to the x86 system folder
-                if (isQueasyGrabUsed)
+                if (is64Bit)
                 {
                     vimbaxSysFile = Path.Combine(Path.Combine(description, @"Drivers\queasyGrab 0.2.6.21"), "firegrab.sys");
                     destVimbaxSysFile = Path.Combine(SpecialFolders.GetSpecialFolderPath(SpecialFolders.SpecialFolder.System_x86), "firegrab.sys");

@@ -14,7 +14,7 @@ namespace DriverInstaller
         /// These defaults are replaced in the constructor when the build number is 1000 or higher.
         /// </summary>
         private string driverFileName = @"1_7_0\GARVIDEX_IP_Driver.inf";
-        private string destDriverFileName = @"Disable_VimbaXIPDriver\GARVIDEX_IP_Driver.inf";
+        private string supportFileName = @"Disable_VimbaXIPDriver\GARVIDEX_IP_Driver.inf";
         #endregion
 
         #region Constructors
@@ -36,7 +36,7 @@ namespace DriverInstaller
             {
                 Trace.WriteLine(@"Detected Vimba version < 1.6.0; Updating instalation path of universal VimbaX.1.7.0 GigETL...");
                 driverFileName = @"Vimba_1.6.0_Drivers\uvision_5.0\VimbaUVisionRT.inf";
-                destDriverFileName = @"Disable_VimbaXUVisionDriver\VimbaUVisionRT.inf";
+                supportFileName = @"Disable_VimbaXUVisionDriver\VimbaUVisionRT.inf";
             }
 
             // Check if install location exists
@@ -94,11 +94,11 @@ namespace DriverInstaller
 
             // Only a 64 bit os picks the 64 bit path; the two field values are passed as the last two
             // arguments below.
-            string drivefileName = is64Bit ? @"Drivers\queasyGrab 0.2.6.21 (64Bit)\FireGrab.inf" : @"Drivers\queasyGrab 0.2.6.21\FireGrab.inf";
+            string driverInfPath = is64Bit ? @"Drivers\queasyGrab 0.2.6.21 (64Bit)\FireGrab.inf" : @"Drivers\queasyGrab 0.2.6.21\FireGrab.inf";
 
-            ComClassInfo gigeTLPackage = CreateDriverFile(MachineRegistration.ClassId, Path.Combine(description, drivefileName),
+            ComClassInfo gigeTLPackage = CreateDriverFile(MachineRegistration.ClassId, Path.Combine(description, driverInfPath),
                 driverFileName,
-                destDriverFileName);
+                supportFileName);
             // A null package adds nothing.
             if (gigeTLPackage != null)
             {

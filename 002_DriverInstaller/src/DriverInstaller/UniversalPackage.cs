@@ -11,8 +11,8 @@ namespace DriverInstaller
     public class UniversalPackage : ProductDriver
     {
         #region VariableDeclaration
-        private string gevPackageNewDirectoryName = @"1_7_0\GARVIDEX_IP_Driver.inf";
-        private string gevPackageDescription = @"Disable_VimbaXIPDriver\GARVIDEX_IP_Driver.inf";
+        private string gevDriverFileName = @"1_7_0\GARVIDEX_IP_Driver.inf";
+        private string gevSupportFileName = @"Disable_VimbaXIPDriver\GARVIDEX_IP_Driver.inf";
         #endregion
 
         #region Constructors
@@ -33,8 +33,8 @@ namespace DriverInstaller
             if (VersionInfo.getBuildNumber() >= 1000)
             {
                 Trace.WriteLine(StringTable.GetString(289394874));
-                gevPackageNewDirectoryName = @"Vimba_1.6.0_Drivers\uvision_5.0\VimbaUVisionRT.inf";
-                gevPackageDescription = @"Disable_VimbaXUVisionDriver\VimbaUVisionRT.inf";
+                gevDriverFileName = @"Vimba_1.6.0_Drivers\uvision_5.0\VimbaUVisionRT.inf";
+                gevSupportFileName = @"Disable_VimbaXUVisionDriver\VimbaUVisionRT.inf";
             }
 
             // Check if install location exists
@@ -95,8 +95,8 @@ namespace DriverInstaller
             }
 
             ComClassInfo gigeTLPackage = CreateDriverFile(MachineRegistration.ClassId, Path.Combine(description, @"Drivers\ip\garvidex_ip_driver.inf"),
-                    gevPackageNewDirectoryName,
-                    gevPackageDescription);
+                    gevDriverFileName,
+                    gevSupportFileName);
             if (gigeTLPackage != null)
             {
                 files.Add(gigeTLPackage);
