@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 /// <summary>
-/// Describes a driver by its id, name, key, version and options.
+/// Describes a driver by its id, name, key, version and package.
 /// </summary>
 public sealed class ComClassInfo : IEquatable<ComClassInfo>
 {
@@ -11,7 +11,7 @@ public sealed class ComClassInfo : IEquatable<ComClassInfo>
     private string name;
     private Version version;
     private string key;
-    private PackageNode options;
+    private PackageNode package;
 
     /// <summary>
     /// Constructs a new driver description.
@@ -20,16 +20,16 @@ public sealed class ComClassInfo : IEquatable<ComClassInfo>
     /// <param name="name">Name of the driver.</param>
     /// <param name="key">Key of the driver.</param>
     /// <param name="version">Version of the driver.</param>
-    /// <param name="options">Options of the driver.</param>
-    public ComClassInfo(Guid driverGuid, string name, string key, Version version, PackageNode options)
+    /// <param name="package">Package the driver belongs to.</param>
+    public ComClassInfo(Guid driverGuid, string name, string key, Version version, PackageNode package)
     {
         // The setters store each value as given and check nothing, so a null name, key, version or
-        // options is accepted here.
+        // package is accepted here.
         SetId(driverGuid);
         SetName(name);
         SetKey(key);
         SetVersion(version);
-        SetOptions(options);
+        SetPackage(package);
     }
 
     #region <<Class overrides>>
@@ -42,7 +42,7 @@ public sealed class ComClassInfo : IEquatable<ComClassInfo>
     }
 
     /// <summary>
-    /// Equality goes by Key alone. Id, name, version, options and pairs are not compared. An
+    /// Equality goes by Key alone. Id, name, version, package and pairs are not compared. An
     /// instance whose key is null equals nothing, not even itself.
     /// </summary>
     public bool Equals(ComClassInfo other)
@@ -133,22 +133,22 @@ public sealed class ComClassInfo : IEquatable<ComClassInfo>
     }
 
     /// <summary>
-    /// Gets the options of the driver.
+    /// Gets the package the driver belongs to.
     /// </summary>
     public PackageNode Options()
     {
-        return this.options;
+        return this.package;
     }
 
     /// <summary>
-    /// Sets the options of the driver.
+    /// Sets the package the driver belongs to.
     /// </summary>
-    /// <param name="value">The options of the driver.</param>
-    public void SetOptions(PackageNode value)
+    /// <param name="value">The package the driver belongs to.</param>
+    public void SetPackage(PackageNode value)
     {
-        // Unlike the other setters this one is public, so options can change after construction
+        // Unlike the other setters this one is public, so the package can change after construction
         // while the other fields stay fixed.
-        this.options = value;
+        this.package = value;
     }
 
     #endregion
@@ -177,8 +177,7 @@ public sealed class ComClassInfo : IEquatable<ComClassInfo>
     /// <param name="second">The second string of the pair.</param>
     public void AddPair(string first, string second)
     {
-        var cl = new StringPair(first, second);
-        this.pairs.Add(cl);
+        this.pairs.Add(new StringPair(first, second));
     }
 
     #endregion

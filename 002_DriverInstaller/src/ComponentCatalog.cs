@@ -74,13 +74,13 @@ public static class ComponentCatalog
     public sealed class ComponentInfo
     {
         private string name;
-        private string driverName;
+        private string path;
         private Version version;
 
-        public ComponentInfo(string name, string driverName, Version version)
+        public ComponentInfo(string name, string path, Version version)
         {
             this.name = name;
-            this.driverName = driverName;
+            this.path = path;
             this.version = version;
         }
 
@@ -97,7 +97,7 @@ public static class ComponentCatalog
         /// </summary>
         public string GetDriverName()
         {
-            return driverName;
+            return path;
         }
 
         public Version GetVersion()

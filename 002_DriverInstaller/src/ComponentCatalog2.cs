@@ -16,8 +16,8 @@ public sealed class ComponentCatalog2
     EventHandler m_changeEvent;
     RefreshState m_status;
 
-    Dictionary<Guid, Component[]> m_primaryEntries = new Dictionary<Guid, Component[]>();
-    Dictionary<Guid, PackageNode[]> m_fallbackEntries = new Dictionary<Guid, PackageNode[]>();
+    Dictionary<Guid, Component[]> m_devices = new Dictionary<Guid, Component[]>();
+    Dictionary<Guid, PackageNode[]> m_packages = new Dictionary<Guid, PackageNode[]>();
 
     //Collection of friendly names for the known ids.
     static Dictionary<Guid, string> s_friendlyNames = new Dictionary<Guid, string>();
@@ -97,7 +97,7 @@ public sealed class ComponentCatalog2
     /// </summary>
     public EntryMap<Guid, Component[]> GetPrimaryEntries()
     {
-        return new EntryMap<Guid, Component[]>(m_primaryEntries);
+        return new EntryMap<Guid, Component[]>(m_devices);
     }
 
     /// <summary>
@@ -107,7 +107,7 @@ public sealed class ComponentCatalog2
     {
         List<Component> components = new List<Component>();
 
-        foreach (Component[] entries in m_primaryEntries.Values)
+        foreach (Component[] entries in m_devices.Values)
         {
             components.AddRange(entries);
         }
@@ -120,17 +120,17 @@ public sealed class ComponentCatalog2
     /// </summary>
     public EntryMap<Guid, PackageNode[]> GetFallbackEntries()
     {
-        return new EntryMap<Guid, PackageNode[]>(m_fallbackEntries);
+        return new EntryMap<Guid, PackageNode[]>(m_packages);
     }
 
     /// <summary>
     /// Returns all discovered packages without duplicates.
     /// </summary>
-    public PackageNode[] GetAllFallbackEntries()
+    public PackageNode[] GetAllPackages()
     {
         List<PackageNode> items = new List<PackageNode>();
 
-        foreach (PackageNode[] item in m_fallbackEntries.Values)
+        foreach (PackageNode[] item in m_packages.Values)
         {
             foreach (PackageNode package in item)
             {
@@ -146,10 +146,10 @@ public sealed class ComponentCatalog2
         return items.ToArray();
     }
 
-    public int CountPrimaryEntries()
+    public int CountDevices()
     {
         int count = 0;
-        foreach (Component[] item in m_primaryEntries.Values)
+        foreach (Component[] item in m_devices.Values)
         {
             count += item.Length;
         }
@@ -174,16 +174,16 @@ public sealed class ComponentCatalog2
         try
         {
             // clear the packages previously discovered.
-            m_fallbackEntries.Clear();
-            m_fallbackEntries[MachineRegistration.ClassId] = ComponentLoader.LoadPackages(MachineRegistration.ClassId);
-            m_fallbackEntries[RegisteredProvider.ProviderId] = ComponentLoader.LoadPackages(RegisteredProvider.ProviderId);
-            m_fallbackEntries[ToolIds.DriverToolId] = ComponentLoader.LoadPackages(ToolIds.DriverToolId);
+            m_packages.Clear();
+            m_packages[MachineRegistration.ClassId] = ComponentLoader.LoadPackages(MachineRegistration.ClassId);
+            m_packages[RegisteredProvider.ProviderId] = ComponentLoader.LoadPackages(RegisteredProvider.ProviderId);
+            m_packages[ToolIds.DriverToolId] = ComponentLoader.LoadPackages(ToolIds.DriverToolId);
 
             // create the components for the discovered packages.
-            m_primaryEntries.Clear();
-            m_primaryEntries[MachineRegistration.ClassId] = ComponentFactory.CreateComponents(MachineRegistration.ClassId, m_fallbackEntries[MachineRegistration.ClassId]);
-            m_primaryEntries[RegisteredProvider.ProviderId] = ComponentFactory.CreateComponents(RegisteredProvider.ProviderId, m_fallbackEntries[RegisteredProvider.ProviderId]);
-            m_primaryEntries[ToolIds.DriverToolId] = ComponentFactory.CreateComponents(ToolIds.DriverToolId, m_fallbackEntries[ToolIds.DriverToolId]);
+            m_devices.Clear();
+            m_devices[MachineRegistration.ClassId] = ComponentFactory.CreateComponents(MachineRegistration.ClassId, m_packages[MachineRegistration.ClassId]);
+            m_devices[RegisteredProvider.ProviderId] = ComponentFactory.CreateComponents(RegisteredProvider.ProviderId, m_packages[RegisteredProvider.ProviderId]);
+            m_devices[ToolIds.DriverToolId] = ComponentFactory.CreateComponents(ToolIds.DriverToolId, m_packages[ToolIds.DriverToolId]);
 
             Trace.WriteLine(StringTable.GetString(289377910));
             PrintPackages();
@@ -198,15 +198,15 @@ public sealed class ComponentCatalog2
 
     public PackageNode FindById(Guid id, bool recursive)
     {
-        return FindById(GetAllFallbackEntries(), id, recursive);
+        return FindById(GetAllPackages(), id, recursive);
     }
 
     public PackageNode FindByName(string name, Version version, bool recursive)
     {
-        return FindByName(GetAllFallbackEntries(), name, version, recursive);
+        return FindByName(GetAllPackages(), name, version, recursive);
     }
 
-    public int GetEntryCount(Guid id)
+    public int GetDeviceCount(Guid id)
     {
         // GetPrimaryEntries builds a new copy on each call; an id that is missing or mapped to
         // null counts as zero.
@@ -409,7 +409,7 @@ public sealed class ComponentCatalog2
     /// </summary>
     void PrintPackages()
     {
-        foreach (PackageNode package in GetAllFallbackEntries())
+        foreach (PackageNode package in GetAllPackages())
         {
             Trace.WriteLine(String.Format(StringTable.GetString(289374484), package));
             // Every Indent is paired with an Unindent in a finally block, so an exception while
@@ -450,7 +450,7 @@ public sealed class ComponentCatalog2
     /// </summary>
     void PrintComponents()
     {
-        foreach (Guid providerId in m_primaryEntries.Keys)
+        foreach (Guid providerId in m_devices.Keys)
         {
             string providerName;
             if (providerId == RegisteredProvider.ProviderId)
@@ -472,7 +472,7 @@ public sealed class ComponentCatalog2
 
             // A provider whose creation yielded null or an empty array is logged on one line and
             // gets no indented block.
-            Component[] components = m_primaryEntries[providerId];
+            Component[] components = m_devices[providerId];
 
             if (components == null || components.Length == 0)
             {
@@ -496,18 +496,18 @@ public sealed class ComponentCatalog2
                         Trace.WriteLine(String.Format(StringTable.GetString(289374308), component.GetVersionString()));
                         Trace.WriteLine(String.Format(StringTable.GetString(289374361), component.GetDescription()));
 
-                        ComClassInfo classInfo = component.GetOwner();
+                        ComClassInfo driverFile = component.GetOwner();
 
-                        if (classInfo == null)
+                        if (driverFile == null)
                         {
                             Trace.WriteLine(String.Format(StringTable.GetString(289374398)));
                         }
                         else
                         {
-                            Trace.WriteLine(String.Format(StringTable.GetString(289374431), classInfo.Name(), classInfo.Version() == null ? StringTable.GetString(289377544) : classInfo.Version().ToString()));
-                            Trace.WriteLine(String.Format(StringTable.GetString(289374640), classInfo.Key()));
+                            Trace.WriteLine(String.Format(StringTable.GetString(289374431), driverFile.Name(), driverFile.Version() == null ? StringTable.GetString(289377544) : driverFile.Version().ToString()));
+                            Trace.WriteLine(String.Format(StringTable.GetString(289374640), driverFile.Key()));
 
-                            PackageNode package = classInfo.Options();
+                            PackageNode package = driverFile.Options();
 
                             if (package == null)
                             {

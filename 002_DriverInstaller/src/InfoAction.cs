@@ -35,7 +35,7 @@ public sealed class InfoAction : ResolvedReference
         TextWriter output = Console.Out;
 
         output.WriteLine("Packages:");
-        foreach (PackageNode package in installation.GetAllFallbackEntries())
+        foreach (PackageNode package in installation.GetAllPackages())
         {
             WritePackage(output, package, 1);
         }

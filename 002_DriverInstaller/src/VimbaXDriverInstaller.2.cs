@@ -63,19 +63,19 @@ public sealed class RegisteredProvider : ProviderBase
                     RegisteredProvider provider = new RegisteredProvider();
                     provider.LoadEntry(entry);
 
-                    ComClassInfo classInfo = null;
+                    ComClassInfo driverFile = null;
                     // The first package holding a file at the entry's path wins; later packages
                     // are not searched.
                     foreach (PackageNode package in packages)
                     {
-                        classInfo = package.FindFileAtPath(ProviderId, entry.GetInfPath());
-                        if (classInfo != null)
+                        driverFile = package.FindFileAtPath(ProviderId, entry.GetInfPath());
+                        if (driverFile != null)
                             break;
                     }
 
-                    if (classInfo != null)
+                    if (driverFile != null)
                     {
-                        provider.owner = classInfo;
+                        provider.owner = driverFile;
                     }
                     else
                     {

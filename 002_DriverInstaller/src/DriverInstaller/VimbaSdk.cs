@@ -124,7 +124,7 @@ namespace DriverInstaller
                         // Remove package the standalone FireGrabTL instance and add it to the VimbaSDK instance
                         foreach (ComClassInfo package in tlInstallation.GetFiles())
                         {
-                            package.SetOptions(this);
+                            package.SetPackage(this);
                         }
                         children.Add(tlInstallation);
                         // At most one layer of each kind is adopted; the first match wins.
@@ -145,7 +145,7 @@ namespace DriverInstaller
                         // Remove package the standalone GigETL instance and add it to the VimbaSDK
                         foreach (ComClassInfo package in tlInstallation.GetFiles())
                         {
-                            package.SetOptions(this);
+                            package.SetPackage(this);
                         }
                         children.Add(tlInstallation);
                         break;
@@ -165,7 +165,7 @@ namespace DriverInstaller
                         // Remove package the standalone UsbTL instance and add it to the VimbaSDK
                         foreach (ComClassInfo package in tlInstallation.GetFiles())
                         {
-                            package.SetOptions(this);
+                            package.SetPackage(this);
                         }
                         children.Add(tlInstallation);
                         break;
