@@ -32,7 +32,7 @@ public sealed class DriverProduct : PackageNode
         }
         finally
         {
-            ((IDisposable)registry).Dispose();
+            registry.Dispose();
         }
         Dump();
     }

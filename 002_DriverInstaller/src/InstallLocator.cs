@@ -13,7 +13,7 @@ public sealed class InstallLocator : PackageNode
     /// The first locator built is cached for the whole process, so later calls reuse it even if the
     /// driver folder or registry values change.
     /// </summary>
-    static InstallLocator m_utility;
+    static InstallLocator m_installed;
 
     /// <summary>
     /// A driver package itemized by its directory, name, version and label.
@@ -38,7 +38,7 @@ public sealed class InstallLocator : PackageNode
         // different driver file is tried with an exchange file that supplies the version.
         if (File.Exists(Path.Combine(Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289394213))))
         {
-            ComClassInfo info = BuildComponent(ToolIds.DriverToolId, Path.Combine(description, "Protocol_Plugins"), null, StringTable.GetString(289394213));
+            ComClassInfo info = BuildDriverFile(ToolIds.DriverToolId, Path.Combine(description, "Protocol_Plugins"), null, StringTable.GetString(289394213));
             if (info != null)
             {
                 files.Add(info);
@@ -46,7 +46,7 @@ public sealed class InstallLocator : PackageNode
         }
         else
         {
-            ComClassInfo info = BuildComponent(ToolIds.DriverToolId, Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289394259), StringTable.GetString(289394250));
+            ComClassInfo info = BuildDriverFile(ToolIds.DriverToolId, Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289394259), StringTable.GetString(289394250));
             if (info != null)
             {
                 files.Add(info);
@@ -57,7 +57,7 @@ public sealed class InstallLocator : PackageNode
         // and only when its file exists.
         if (VersionInfo.getBuildNumber() >= 1000 && File.Exists(Path.Combine(Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289405666))))
         {
-            ComClassInfo info = BuildComponent(MachineRegistration.ClassId, Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289394277), StringTable.GetString(289405666));
+            ComClassInfo info = BuildDriverFile(MachineRegistration.ClassId, Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289394277), StringTable.GetString(289405666));
             if (info != null)
             {
                 files.Add(info);
@@ -82,16 +82,16 @@ public sealed class InstallLocator : PackageNode
 
                 if (driverDir != null && Directory.Exists(driverDir))
                 {
-                    if (m_utility == null)
+                    if (m_installed == null)
                     {
-                        m_utility = new InstallLocator(driverDir);
+                        m_installed = new InstallLocator(driverDir);
                     }
 
                     // A locator with no readable component files is treated as not installed and
                     // an empty array is returned.
-                    if (m_utility.files.Count > 0)
+                    if (m_installed.files.Count > 0)
                     {
-                        return new PackageNode[] { m_utility };
+                        return new PackageNode[] { m_installed };
                     }
                 }
             }
@@ -111,7 +111,7 @@ public sealed class InstallLocator : PackageNode
     }
 
     #region private method
-    protected ComClassInfo BuildComponent(Guid plugInId, string plugInDir, string exchangeDLL, string driverDLL)
+    protected ComClassInfo BuildDriverFile(Guid plugInId, string plugInDir, string exchangeDLL, string driverDLL)
     {
         string exchangeDLLPath = null;
 

@@ -117,8 +117,7 @@ public sealed partial class DeviceHandle : IDisposable
             SendControl(deviceIoControlCode, pBuffer, iSize, pBuffer, iSize, out iBytesReturned);
 
             // Marshal Managed Struct
-            object oResult = System.Runtime.InteropServices.Marshal.PtrToStructure(pBuffer, buffer.GetType());
-            return oResult;
+            return System.Runtime.InteropServices.Marshal.PtrToStructure(pBuffer, buffer.GetType());
         }
         finally
         {
@@ -368,13 +367,13 @@ public sealed class DeviceInstallAction : DriverActionBase
         setErrorCode(DriverInstaller.ErrorCode.Success);
 
         System.Diagnostics.Trace.WriteLine(String.Format("Starting TL-components {0} installation", _package));
-        foreach (ComClassInfo serviceEntry in _package.GetFiles())
+        foreach (ComClassInfo file in _package.GetFiles())
         {
             // A failing file does not stop the loop. The remaining files are still processed, and
             // the last failure's code and message are the ones kept.
             try
             {
-                DriverFileHelper.FileAssociationInstallUninstall(serviceEntry.Key());
+                DriverFileHelper.AddToDriverStore(file.Key());
             }
             catch (Exception ex)
             {
@@ -437,9 +436,9 @@ public sealed class ColumnValueModel : CellModelBase, SourceGrid.Cells.Models.IV
 /// <summary>
 /// A job that does nothing.
 /// </summary>
-public sealed class NullCellEditor : Job
+public sealed class NullJob : Job
 {
-    public NullCellEditor() { }
+    public NullJob() { }
 
     protected override void Run()
     {
@@ -480,8 +479,7 @@ public sealed class TimeEditor : ControlEditorBase
     public TimeEditor() : this("Time", new string[1] { "Time" }) { }
     public TimeEditor(string format, string[] customFormat)
     {
-        ChoiceSource edModel = new ChoiceSource(format, customFormat);
-        SetConverter(edModel);
+        SetConverter(new ChoiceSource(format, customFormat));
     }
 
     protected override System.Windows.Forms.Control CreateControl()
@@ -509,13 +507,13 @@ public sealed class TimeEditor : ControlEditorBase
 public sealed class RangeSortEventArgs : EventArgs
 {
     private SourceGrid.Range _range;
-    private int _iIndex;
+    private int _iColumn;
     private bool _bAscending;
     private System.Collections.IComparer _comparer;
-    public RangeSortEventArgs(SourceGrid.Range gridRange, int iIndex, bool bAscending, System.Collections.IComparer comparer)
+    public RangeSortEventArgs(SourceGrid.Range gridRange, int iColumn, bool bAscending, System.Collections.IComparer comparer)
     {
         _range = gridRange;
-        _iIndex = iIndex;
+        _iColumn = iColumn;
         _bAscending = bAscending;
         _comparer = comparer;
     }
@@ -527,7 +525,7 @@ public sealed class RangeSortEventArgs : EventArgs
 
     public int GetColumnIndex()
     {
-        return _iIndex;
+        return _iColumn;
     }
 
     public bool IsAscending()
@@ -784,12 +782,12 @@ public sealed class ValueListMapper
     /// <summary>
     /// Returns the flag that decides whether an unmatched value marks the conversion as an error.
     /// </summary>
-    public bool GetAllowUnmatched()
+    public bool GetErrorIfNotFound()
     {
         return _errorIfNotFound;
     }
 
-    public void SetAllowUnmatched(bool value)
+    public void SetErrorIfNotFound(bool value)
     {
         _errorIfNotFound = value;
     }
@@ -1073,12 +1071,12 @@ public sealed class ParameterInfo
         return _name;
     }
 
-    public ItemCollection GetParameters()
+    public ItemCollection GetFields()
     {
         return _fields;
     }
 
-    public System.Collections.Generic.IList<string> GetFieldNames()
+    public System.Collections.Generic.IList<string> GetKeyFields()
     {
         return _keyFields;
     }
@@ -1089,7 +1087,7 @@ public sealed class ParameterInfo
         builder.Append(_name);
         builder.Append(StringTable.GetString(289357562));
         int count = 0;
-        foreach (FieldDescriptor field in GetParameters())
+        foreach (FieldDescriptor field in GetFields())
         {
             // The separator goes before every item but the first, so no trailing separator is
             // left.
@@ -1100,7 +1098,7 @@ public sealed class ParameterInfo
         }
         builder.Append(StringTable.GetString(289357548));
         count = 0;
-        foreach (string keyField in GetFieldNames())
+        foreach (string keyField in GetKeyFields())
         {
             if (count > 0)
                 builder.Append(StringTable.GetString(289381312));
@@ -1117,7 +1115,7 @@ public sealed class ParameterInfo
         builder.Append(_name);
         builder.Append(StringTable.GetString(289357562));
         int count = 0;
-        foreach (FieldDescriptor field in GetParameters())
+        foreach (FieldDescriptor field in GetFields())
         {
             if (count > 0)
                 builder.Append(StringTable.GetString(289381312));
@@ -1142,7 +1140,7 @@ public sealed class ParameterInfo
     {
         System.Text.StringBuilder builder = new System.Text.StringBuilder(StringTable.GetString(289354026));
         int count = 0;
-        foreach (FieldDescriptor field in GetParameters())
+        foreach (FieldDescriptor field in GetFields())
         {
             if (count > 0)
                 builder.Append(StringTable.GetString(289381312));
@@ -1172,7 +1170,7 @@ public sealed class ParameterInfo
             return new string[] { StringTable.GetString(289382817) };
 
         int recordHandle;
-        uint error = NativeMethods.GetPrimaryKeys((int)(IntPtr)session.GetHandle(), name, out recordHandle);
+        uint error = NativeMethods.GetPrimaryKeys((int)session.GetHandle(), name, out recordHandle);
         // A nonzero result is turned into an exception, so the record handle is only wrapped after
         // a successful call.
         if (error != 0u)

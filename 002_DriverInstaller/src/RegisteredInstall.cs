@@ -26,7 +26,7 @@ public sealed class RegisteredInstall : PackageNode
     /// Each name is looked for as a substring of DisplayName, in this order, and the first match
     /// wins.
     /// </summary>
-    private static readonly string[] KeyNamesLong = new string[] { "Python32.dll", "Python32.lib" };
+    private static readonly string[] KeyNames = new string[] { "Python32.dll", "Python32.lib" };
 
     /// <summary>
     /// Find the packages installed on this machine
@@ -34,25 +34,25 @@ public sealed class RegisteredInstall : PackageNode
     /// <returns></returns>
     public static PackageNode[] FindInstalled(Guid feature)
     {
-        List<PackageNode> deps = new List<PackageNode>();
+        List<PackageNode> packages = new List<PackageNode>();
 
         // Only this feature is searched; any other feature gives an empty array.
         if (feature == MachineRegistration.ClassId)
         {
             // In a 32-bit process this view is redirected by WOW64, so only 32-bit uninstall
             // entries are listed.
-            using (Microsoft.Win32.RegistryKey localMachine = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall"))
+            using (Microsoft.Win32.RegistryKey uninstallKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall"))
             {
-                foreach (string keyName in localMachine.GetSubKeyNames())
+                foreach (string keyName in uninstallKey.GetSubKeyNames())
                 {
-                    using (Microsoft.Win32.RegistryKey RegistryKeyClass = localMachine.OpenSubKey(keyName))
+                    using (Microsoft.Win32.RegistryKey entryKey = uninstallKey.OpenSubKey(keyName))
                     {
-                        string displayName = (string)RegistryKeyClass.GetValue("DisplayName", null);
+                        string displayName = (string)entryKey.GetValue("DisplayName", null);
                         // Uninstall entries without a DisplayName are skipped.
                         if (string.IsNullOrEmpty(displayName))
                             continue;
                         string foundKeyName = null;
-                        foreach (string key in KeyNamesLong)
+                        foreach (string key in KeyNames)
                         {
                             if (displayName.Contains(key))
                             {
@@ -64,15 +64,15 @@ public sealed class RegisteredInstall : PackageNode
                         if (string.IsNullOrEmpty(foundKeyName))
                             continue;
 
-                        RegisteredInstall tmp = new RegisteredInstall();
-                        tmp.name = foundKeyName;
-                        tmp.version = StringVersionFromName(displayName);
+                        RegisteredInstall package = new RegisteredInstall();
+                        package.name = foundKeyName;
+                        package.version = VersionFromName(displayName);
                         // description holds the install folder, which CheckFileVersion combines
                         // with the file names.
-                        tmp.description = (string)RegistryKeyClass.GetValue("InstallLocation", null);
+                        package.description = (string)entryKey.GetValue("InstallLocation", null);
 
                         // An entry without an install location is left out of the result entirely.
-                        if (string.IsNullOrEmpty(tmp.description))
+                        if (string.IsNullOrEmpty(package.description))
                         {
                             Trace.WriteLine("NewerVersionsDependencyChecker: Can't read install path registry key");
                             continue;
@@ -80,17 +80,17 @@ public sealed class RegisteredInstall : PackageNode
 
                         // A file entry is added only when both files exist. The package is listed
                         // either way.
-                        tmp.CheckFileVersion();
-                        Trace.WriteLine(string.Format("NewerVersionsDependencyChecker found: PackageName : {0}, version {1} ({2})", tmp.GetName(), tmp.GetVersion(), RegistryKeyClass.ToString()));
-                        tmp.Dump();
+                        package.CheckFileVersion();
+                        Trace.WriteLine(string.Format("NewerVersionsDependencyChecker found: PackageName : {0}, version {1} ({2})", package.GetName(), package.GetVersion(), entryKey.ToString()));
+                        package.Dump();
 
-                        deps.Add(tmp);
+                        packages.Add(package);
                     }
                 }
             }
         }
 
-        return deps.ToArray();
+        return packages.ToArray();
     }
 
     #endregion
@@ -100,10 +100,10 @@ public sealed class RegisteredInstall : PackageNode
     /// </summary>
     /// <param name="name"></param>
     /// <returns></returns>
-    private static Version StringVersionFromName(string name)
+    private static Version VersionFromName(string name)
     {
-        Regex newRegex = new Regex(@"(?<MINOR>\d+\.\d+\.\d+)");
-        Match versionMatch = newRegex.Match(name);
+        Regex regex = new Regex(@"(?<MINOR>\d+\.\d+\.\d+)");
+        Match versionMatch = regex.Match(name);
         if (versionMatch == null || !versionMatch.Success)
             return null;
         return new Version(versionMatch.Groups["MINOR"].Value);
@@ -133,8 +133,7 @@ public sealed class RegisteredInstall : PackageNode
         // product name.
         Version version = new Version(runtimePackageVersion.FileMajorPart, runtimePackageVersion.FileMinorPart, runtimePackageVersion.FileBuildPart, runtimePackageVersion.FilePrivatePart);
 
-        ComClassInfo dependencyFileRecommended = new ComClassInfo(MachineRegistration.ClassId, dllFileName, pathLIB, version, this);
-        files.Add(dependencyFileRecommended);
+        files.Add(new ComClassInfo(MachineRegistration.ClassId, dllFileName, pathLIB, version, this));
     }
 
     /// <summary>

@@ -52,7 +52,7 @@ public sealed class RegisteredProvider : ProviderBase
             // Helper is disposed before the entries are walked, so the entry array must not depend
             // on it staying open.
             try { entries = helper.GetEntries(); }
-            finally { ((IDisposable)helper).Dispose(); }
+            finally { helper.Dispose(); }
 
             foreach (DriverFileHelper.RegistryEntry entry in entries)
             {
