@@ -440,8 +440,8 @@ public sealed class CommandDispatcher
         DependencyResolver resolver = new DependencyResolver();
         foreach (PackageNode product in products)
         {
-            DeviceInstallAction operation =
-                new DeviceInstallAction(product);
+            DriverAddAction operation =
+                new DriverAddAction(product);
             resolver.Add(operation);
         }
 

@@ -286,7 +286,7 @@ public sealed class ComponentCatalog2
             }
             else
             {
-                reference = resolver.Resolve(component);
+                reference = resolver.FindByDevice(component);
             }
 
             PackageNode package;

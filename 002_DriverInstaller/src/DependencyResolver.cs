@@ -33,7 +33,7 @@ public sealed class DependencyResolver
     /// <summary>
     /// Returns the operation queued last for the device, or null when none is.
     /// </summary>
-    public ResolvedReference Resolve(Component device)
+    public ResolvedReference FindByDevice(Component device)
     {
         for (int i = operations.Count - 1; i >= 0; i--)
         {

@@ -230,12 +230,12 @@ public static class EnumDescriptions<T>
         // If no description matches, default(T) is returned, which cannot be told apart from a
         // real match on the zero member.
         T matchingEnum = default(T);
-        for (int iterator = 0; iterator < aEnumArray.Length; ++iterator)
+        for (int i = 0; i < aEnumArray.Length; ++i)
         {
             // When two values share a description, the first in GetValues order wins.
-            if (EnumDescriptions<T>.GetDescription(aEnumArray[iterator]) == description)
+            if (EnumDescriptions<T>.GetDescription(aEnumArray[i]) == description)
             {
-                matchingEnum = aEnumArray[iterator];
+                matchingEnum = aEnumArray[i];
                 break;
             }
         }
@@ -342,14 +342,14 @@ public static class SpecialFolders
 
 #endregion
 
-#region 'DeviceInstallAction' class implementation
+#region 'DriverAddAction' class implementation
 
 /// <summary>
 /// Installs each file of a driver package.
 /// </summary>
-public sealed class DeviceInstallAction : DriverActionBase
+public sealed class DriverAddAction : DriverActionBase
 {
-    public DeviceInstallAction(PackageNode package)
+    public DriverAddAction(PackageNode package)
     {
         _package = package;
         setPackage(package);

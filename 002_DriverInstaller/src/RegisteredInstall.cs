@@ -32,12 +32,12 @@ public sealed class RegisteredInstall : PackageNode
     /// Find the packages installed on this machine
     /// </summary>
     /// <returns></returns>
-    public static PackageNode[] FindInstalled(Guid feature)
+    public static PackageNode[] FindInstalled(Guid deviceClassGuid)
     {
         List<PackageNode> packages = new List<PackageNode>();
 
-        // Only this feature is searched; any other feature gives an empty array.
-        if (feature == MachineRegistration.ClassId)
+        // Only this device class is searched; any other class gives an empty array.
+        if (deviceClassGuid == MachineRegistration.ClassId)
         {
             // In a 32-bit process this view is redirected by WOW64, so only 32-bit uninstall
             // entries are listed.
@@ -139,10 +139,10 @@ public sealed class RegisteredInstall : PackageNode
     /// <summary>
     /// Is this Version compatible as a depency (eg are its change compatible with the required version).
     /// </summary>
-    /// <param name="test">Version to test.</param>
+    /// <param name="newProduct">Version to test.</param>
     /// <returns>True if compatible with this Version, false otherwise.</returns>
-    public override bool IsCompatibleWith(PackageNode test)
+    public override bool IsCompatibleWith(PackageNode newProduct)
     {
-        return base.IsCompatibleWith(test);
+        return base.IsCompatibleWith(newProduct);
     }
 }
