@@ -38,8 +38,7 @@ public sealed class RegisteredProvider : ProviderBase
     // ── Detect and initialize instances of this component ────────────────
     public static RegisteredProvider[] ResolveProviders(PackageNode[] packages)
     {
-        List<RegisteredProvider> providers = DetectProviders(packages);
-        return providers.ToArray();
+        return DetectProviders(packages).ToArray();
     }
 
     private static List<RegisteredProvider> DetectProviders(PackageNode[] packages)
