@@ -33,11 +33,11 @@ public sealed class DependencyResolver
     /// <summary>
     /// Returns the operation queued last for the device, or null when none is.
     /// </summary>
-    public ResolvedReference Resolve(Component device)
+    public ResolvedReference FindByDevice(Component device)
     {
         for (int i = operations.Count - 1; i >= 0; i--)
         {
-            if ((object)operations[i].getDriver() == (object)device)
+            if (operations[i].getDriver() == device)
             {
                 return operations[i];
             }

@@ -38,8 +38,7 @@ public sealed class RegisteredProvider : ProviderBase
     // ── Detect and initialize instances of this component ────────────────
     public static RegisteredProvider[] ResolveProviders(PackageNode[] packages)
     {
-        List<RegisteredProvider> providers = DetectProviders(packages);
-        return providers.ToArray();
+        return DetectProviders(packages).ToArray();
     }
 
     private static List<RegisteredProvider> DetectProviders(PackageNode[] packages)
@@ -52,7 +51,7 @@ public sealed class RegisteredProvider : ProviderBase
             // Helper is disposed before the entries are walked, so the entry array must not depend
             // on it staying open.
             try { entries = helper.GetEntries(); }
-            finally { ((IDisposable)helper).Dispose(); }
+            finally { helper.Dispose(); }
 
             foreach (DriverFileHelper.RegistryEntry entry in entries)
             {
@@ -63,19 +62,19 @@ public sealed class RegisteredProvider : ProviderBase
                     RegisteredProvider provider = new RegisteredProvider();
                     provider.LoadEntry(entry);
 
-                    ComClassInfo classInfo = null;
+                    ComClassInfo driverFile = null;
                     // The first package holding a file at the entry's path wins; later packages
                     // are not searched.
                     foreach (PackageNode package in packages)
                     {
-                        classInfo = package.FindFileAtPath(ProviderId, entry.GetInfPath());
-                        if (classInfo != null)
+                        driverFile = package.FindFileAtPath(ProviderId, entry.GetInfPath());
+                        if (driverFile != null)
                             break;
                     }
 
-                    if (classInfo != null)
+                    if (driverFile != null)
                     {
-                        provider.owner = classInfo;
+                        provider.owner = driverFile;
                     }
                     else
                     {
