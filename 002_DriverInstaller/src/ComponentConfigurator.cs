@@ -92,7 +92,7 @@ public sealed partial class ComponentConfigurator : IDisposable
         ErrorMessages[unchecked((int)0x8004A029)] = "The maximum number of filters has been reached.";
     }
 
-    public ComponentConfigurator(string logPath, bool doWriteLog)
+    public ComponentConfigurator(string clientDescription, bool acquireWriteLock)
     {
         object cfg;
         lock (CS_COUNTER)
@@ -112,16 +112,16 @@ public sealed partial class ComponentConfigurator : IDisposable
                     throw new Win32Exception(rval);
                 }
                 pNetCFG = (IConfigRoot)cfg;
-                if (doWriteLog)
+                if (acquireWriteLock)
                 {
                     ILockManager pLock = (ILockManager)pNetCFG;
                     string pszwLock = null;
                     try
                     {
-                        // Timeout is in milliseconds, so this waits up to 5 seconds; logPath is
+                        // Timeout is in milliseconds, so this waits up to 5 seconds; clientDescription is
                         // passed as this client's description, and on contention the out string
                         // names the current holder.
-                        pLock.AcquireLock(5000, logPath, out pszwLock);
+                        pLock.AcquireLock(5000, clientDescription, out pszwLock);
                     }
                     catch
                     {
@@ -450,7 +450,7 @@ public sealed partial class ComponentConfigurator : IDisposable
         }
     }
 
-    public void SetBindingEnabled(string bindingPath, string lowerComponentId, bool bEnable, ref bool bRequiresReboot)
+    public void SetBindingEnabled(string componentId, string lowerComponentId, bool bEnable, ref bool bRequiresReboot)
     {
         object obj = new object();
         IComponent pNetCfgComponent = null;
@@ -458,11 +458,11 @@ public sealed partial class ComponentConfigurator : IDisposable
         {
             try
             {
-                pNetCFG.FindComponentById(bindingPath, out obj);
+                pNetCFG.FindComponentById(componentId, out obj);
                 pNetCfgComponent = (IComponent)obj;
                 if (pNetCfgComponent == null)
                 {
-                    throw new Exception(string.Format("Unable to find component: {0}", bindingPath));
+                    throw new Exception(string.Format("Unable to find component: {0}", componentId));
                 }
 
                 IBindingEnumerator pEnumBindings = null;
@@ -560,12 +560,12 @@ public sealed partial class ComponentConfigurator : IDisposable
                     /**
                      * On MS XP copy INF-file, because the OS does search PnP device drivers in C:\WINDOWS\INF only
                      **/
-                    string loggerDriverInfFolder = Path.Combine(Environment.GetEnvironmentVariable("WINDIR"), "INF");
+                    string systemInfFolder = Path.Combine(Environment.GetEnvironmentVariable("WINDIR"), "INF");
                     string infFolder = Path.GetDirectoryName(infFile);
-                    Trace.WriteLine(string.Format("Searching INF files in {0} ...", infFolder, loggerDriverInfFolder));
+                    Trace.WriteLine(string.Format("Searching INF files in {0} ...", infFolder, systemInfFolder));
                     foreach (string infSourceFile in Directory.GetFiles(infFolder, "*.inf", SearchOption.TopDirectoryOnly))
                     {
-                        string infTargetFile = Path.Combine(loggerDriverInfFolder, Path.GetFileName(infSourceFile));
+                        string infTargetFile = Path.Combine(systemInfFolder, Path.GetFileName(infSourceFile));
                         Trace.WriteLine(string.Format("Copy INF file {0} to {1}", infSourceFile, infTargetFile));
                         File.Copy(infSourceFile, infTargetFile, true);
                         Trace.WriteLine("INF copied.");
@@ -579,7 +579,7 @@ public sealed partial class ComponentConfigurator : IDisposable
                 utilityClass = (IComponentInstaller)obj;
                 if (utilityClass == null) throw new Exception("Unable to query utility class.");
                 pPreInstallInfo = new InstallParams();
-                pPreInstallInfo.Kind = SP_CLASS.SPCLASS_ADAPTER;
+                pPreInstallInfo.Kind = OBO_TOKEN_TYPE.OBO_USER;
                 pPreInstallInfo.Reserved = null;
                 pPreInstallInfo.Name = null;
                 pPreInstallInfo.Caption = null;
@@ -661,7 +661,7 @@ public sealed partial class ComponentConfigurator : IDisposable
                 }
                 InstallParams pPreInstallInfo;
                 pPreInstallInfo = new InstallParams();
-                pPreInstallInfo.Kind = SP_CLASS.SPCLASS_ADAPTER;
+                pPreInstallInfo.Kind = OBO_TOKEN_TYPE.OBO_USER;
                 pPreInstallInfo.Reserved = null;
                 pPreInstallInfo.Name = null;
                 pPreInstallInfo.Caption = null;
@@ -730,14 +730,14 @@ public sealed partial class ComponentConfigurator : IDisposable
         }
     }
 
-    static private string GetCOMExceptionMessage(COMException fx)
+    static private string GetCOMExceptionMessage(COMException comException)
     {
         // Keys are the failure HRESULTs cast to int, so positive success codes never match here.
-        if (ErrorMessages.ContainsKey(fx.ErrorCode))
+        if (ErrorMessages.ContainsKey(comException.ErrorCode))
         {
-            return ErrorMessages[fx.ErrorCode];
+            return ErrorMessages[comException.ErrorCode];
         }
-        return fx.Message;
+        return comException.Message;
     }
 
     #endregion
@@ -757,7 +757,7 @@ public sealed partial class ComponentConfigurator : IDisposable
     internal struct InstallParams
     {
         [MarshalAs(UnmanagedType.I4)]
-        internal SP_CLASS Kind;
+        internal OBO_TOKEN_TYPE Kind;
         [MarshalAs(UnmanagedType.IUnknown)]
         internal object Reserved;
         [MarshalAs(UnmanagedType.LPWStr)]
@@ -861,7 +861,7 @@ public sealed partial class ComponentConfigurator : IDisposable
         {
             // A component is a filter when either NCF_FILTER (0x400) or NCF_LW_FILTER (0x40000) is
             // set.
-            return (GetCharacteristics() & 0x400) != 0 || (GetCharacteristics() & 0x40000) != 0;
+            return (GetCharacteristics() & (int)COMPONENT_CHARACTERISTICS.NCF_FILTER) != 0 || (GetCharacteristics() & (int)COMPONENT_CHARACTERISTICS.NCF_LW_FILTER) != 0;
         }
 
         public override string ToString()
