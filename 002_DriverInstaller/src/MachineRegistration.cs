@@ -16,13 +16,13 @@ public sealed class MachineRegistration : ProviderBase
     /// <summary>
     /// Fallback returned when the key exists but has no HeartbeatTimeout value.
     /// </summary>
-    public static readonly int DefaultSetting = 9999;
+    public static readonly int DefaultFilterLimit = 9999;
 
     #endregion
 
     #region Private class attributes
 
-    private static int m_registeredCount;
+    private static int m_filterCount;
     private static RegistrationContext m_context;
 
     #endregion
@@ -67,12 +67,12 @@ public sealed class MachineRegistration : ProviderBase
 
     public static int GetRegisteredCount()
     {
-        return m_registeredCount;
+        return m_filterCount;
     }
 
-    private static void SetRegisteredCount( int registeredCount )
+    private static void SetFilterCount( int filterCount )
     {
-        m_registeredCount = registeredCount;
+        m_filterCount = filterCount;
     }
 
     public static int ReadDefaultSetting()
@@ -84,7 +84,7 @@ public sealed class MachineRegistration : ProviderBase
             {
                 // The cast assumes the stored value is a DWORD; another registry type throws
                 // InvalidCastException.
-                return (int)key.GetValue( "HeartbeatTimeout", DefaultSetting );
+                return (int)key.GetValue( "HeartbeatTimeout", DefaultFilterLimit );
             }
             else
             {
@@ -95,7 +95,7 @@ public sealed class MachineRegistration : ProviderBase
         }
     }
 
-    public static void WriteDefaultSetting( int heartbeatTimeout )
+    public static void WriteDefaultSetting( int filterLimit )
     {
         // Opened writable, which needs write access to the local machine hive.
         using ( Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey( @"Software\MozillaPlugins\@obtatec.com/AVT GigE;version=1.0", true ) )
@@ -106,8 +106,8 @@ public sealed class MachineRegistration : ProviderBase
                 // created.
                 if ( (int)key.GetValue( "HeartbeatTimeout", -1 ) != -1 )
                 {
-                    key.SetValue( "HeartbeatTimeout", heartbeatTimeout );
-                    Trace.WriteLine( string.Format( "AVT GigE key HeartbeatTimeOut with {0} found, edited", heartbeatTimeout ) );
+                    key.SetValue( "HeartbeatTimeout", filterLimit );
+                    Trace.WriteLine( string.Format( "AVT GigE key HeartbeatTimeOut with {0} found, edited", filterLimit ) );
                 }
             }
             else
@@ -210,7 +210,7 @@ public sealed class MachineRegistration : ProviderBase
             }
 
             DriverFileHelper.RegistryEntry[] aEntries;
-            using ( DriverFileHelper oFileHelper = new DriverFileHelper( ClassId, 6u ) )
+            using ( DriverFileHelper oFileHelper = new DriverFileHelper( ClassId, DriverFileHelper.DIGCF_PRESENT | DriverFileHelper.DIGCF_ALLCLASSES ) )
             {
                 aEntries = oFileHelper.GetEntries();
             }
@@ -225,7 +225,7 @@ public sealed class MachineRegistration : ProviderBase
 
             ComponentConfigurator.ComponentInfo oFilter = null;
             // Reset before counting so repeated scans do not accumulate.
-            SetRegisteredCount( 0 );
+            SetFilterCount( 0 );
             foreach ( ComponentConfigurator.ComponentInfo oComponent in aComponents )
             {
                 if ( String.Compare( oComponent.GetInstanceId(), DriverInstallTask.FilterComponentId, true ) == 0 )
@@ -245,7 +245,7 @@ public sealed class MachineRegistration : ProviderBase
                 // above.
                 if ( oComponent.IsFilterComponent() )
                 {
-                    SetRegisteredCount( GetRegisteredCount() + 1 );
+                    SetFilterCount( GetRegisteredCount() + 1 );
                 }
             }
 
