@@ -63,7 +63,7 @@ internal static class NativeApi
     /// Reads a property of a patch by its code alone (MsiGetPatchInfo).
     /// </summary>
     [DllImport("msi.dll", EntryPoint = "MsiGetPatchInfoW", CharSet = CharSet.Unicode, ExactSpelling = true)]
-    internal static extern uint GetLocalizedProperty(string patchCode, string property, StringBuilder value, ref uint valueLength);
+    internal static extern uint GetEntryPropertyByCode(string patchCode, string property, StringBuilder value, ref uint valueLength);
 
     /// <summary>
     /// Looks a camera feature up by name with the given access; returns its handle and the
@@ -126,28 +126,28 @@ public interface ComObjectHandle
 }
 
 /// <summary>
-/// Installation context of a patch entry (MSIINSTALLCONTEXT_*). Default covers all contexts.
+/// Installation context of a patch entry (MSIINSTALLCONTEXT_*). All covers all contexts.
 /// WinApis is the machine context, whose entries carry no user SID.
 /// </summary>
 public enum EntryKind
 {
-    OriginalStrings = 1,
-    TeamStrings = 2,
+    UserManaged = 1,
+    UserUnmanaged = 2,
     WinApis = 4,
-    Default = 7
+    All = 7
 }
 
 /// <summary>
 /// State of a patch entry, also used as the state filter of the enumeration (MSIPATCHSTATE_*):
-/// applied, superseded, obsoleted; GetAllEntries matches every state.
+/// applied, superseded, obsoleted; All matches every state.
 /// </summary>
 [Flags]
 public enum EntryFlags
 {
-    Translated = 1,
-    Detected = 2,
-    BuildEntry = 4,
-    GetAllEntries = 15
+    Applied = 1,
+    Superseded = 2,
+    Obsoleted = 4,
+    All = 15
 }
 
 /// <summary>

@@ -16,9 +16,9 @@ public sealed class ShellItem : NamedEntry
     /// Creates a new entry
     /// </summary>
     /// <param name="keyName">The name of the entry</param>
-    /// <param name="comment">The location stored with the entry</param>
-    public ShellItem(string keyName, string comment)
-        : this(keyName, comment, null, EntryKind.Default)
+    /// <param name="productCode">The product the entry applies to, stored as its location</param>
+    public ShellItem(string keyName, string productCode)
+        : this(keyName, productCode, null, EntryKind.All)
     {
     }
 
@@ -26,11 +26,11 @@ public sealed class ShellItem : NamedEntry
     /// Creates a new entry
     /// </summary>
     /// <param name="keyName">The name of the entry</param>
-    /// <param name="comment">The location stored with the entry</param>
-    /// <param name="resourceFilePath">The resource file of the entry</param>
+    /// <param name="productCode">The product the entry applies to, stored as its location</param>
+    /// <param name="userSid">The user SID of the entry</param>
     /// <param name="type">The kind of the entry</param>
-    public ShellItem(string keyName, string comment, string resourceFilePath, EntryKind type)
-        : base( keyName, resourceFilePath, type)
+    public ShellItem(string keyName, string productCode, string userSid, EntryKind type)
+        : base( keyName, userSid, type)
     {
         // Both null and empty names are rejected.
         if (String.IsNullOrEmpty(keyName))
@@ -38,7 +38,7 @@ public sealed class ShellItem : NamedEntry
             throw new ArgumentNullException("neutralName");
         }
 
-        location = comment;
+        location = productCode;
     }
     #endregion
 
@@ -51,7 +51,7 @@ public sealed class ShellItem : NamedEntry
     public static IEnumerable<ShellItem> Enumerate()
     {
         // With no filters, every entry the native enumeration returns is yielded.
-        return EnumerateFiltered(null, null, null, EntryKind.Default, EntryFlags.GetAllEntries);
+        return EnumerateFiltered(null, null, null, EntryKind.All, EntryFlags.All);
     }
 
     /// <summary>
@@ -60,45 +60,45 @@ public sealed class ShellItem : NamedEntry
     /// <param name="nameFilter">
     /// If not null, then only entries whose name equals this value are returned
     /// </param>
-    /// <param name="pathFilter">First filter passed to the native enumeration</param>
-    /// <param name="commentFilter">Second filter passed to the native enumeration</param>
-    /// <param name="flagsFilter">Kind filter passed to the native enumeration</param>
-    /// <param name="typeFilter">Flags filter passed to the native enumeration</param>
+    /// <param name="productCodeFilter">Product filter passed to the native enumeration</param>
+    /// <param name="userSidFilter">User SID filter passed to the native enumeration</param>
+    /// <param name="contextFilter">Context filter passed to the native enumeration</param>
+    /// <param name="stateFilter">State filter passed to the native enumeration</param>
     /// <returns>Sequence of entries</returns>
     public static IEnumerable<ShellItem> EnumerateFiltered(
         string nameFilter, 
-        string pathFilter,
-        string commentFilter, 
-        EntryKind flagsFilter,
-        EntryFlags typeFilter)
+        string productCodeFilter,
+        string userSidFilter, 
+        EntryKind contextFilter,
+        EntryFlags stateFilter)
     {
         //set initial buffer size
         var nameBuffer = new StringBuilder(40);
-        // The buffers are reused for each index. Only the comment buffer grows, and its larger
+        // The buffers are reused for each index. Only the user SID buffer grows, and its larger
         // capacity carries into later calls.
-        var pathBuffer = new StringBuilder(40);
-        var commentBuffer = new StringBuilder(40);
+        var productCodeBuffer = new StringBuilder(40);
+        var userSidBuffer = new StringBuilder(40);
         uint index = 0;
 
         while (true)
         {
             // The capacity goes in, and the call writes back the size it needs.
-            uint commentCapacity = (uint)commentBuffer.Capacity;
-            EntryKind resultFlags;
+            uint userSidCapacity = (uint)userSidBuffer.Capacity;
+            EntryKind resultContext;
 
             //Call the enumeration function
-            uint resultCode = NativeApi.EnumerateEntries(pathFilter, commentFilter, flagsFilter, (uint)typeFilter, index,
-                nameBuffer, pathBuffer, out resultFlags, commentBuffer, ref commentCapacity);
+            uint resultCode = NativeApi.EnumerateEntries(productCodeFilter, userSidFilter, contextFilter, (uint)stateFilter, index,
+                nameBuffer, productCodeBuffer, out resultContext, userSidBuffer, ref userSidCapacity);
 
             //Check the return value
             if (resultCode == 234)
             {
                 //The buffer is too small so allocate more space and call again.
-                commentBuffer.Capacity = (int)++commentCapacity;
+                userSidBuffer.Capacity = (int)++userSidCapacity;
                 // There is only one retry. A reported 100 becomes capacity 101. If this call still
                 // fails, its code is handled below.
-                resultCode = NativeApi.EnumerateEntries(pathFilter, commentFilter, flagsFilter, (uint)typeFilter, index,
-                    nameBuffer, pathBuffer, out resultFlags, commentBuffer, ref commentCapacity);
+                resultCode = NativeApi.EnumerateEntries(productCodeFilter, userSidFilter, contextFilter, (uint)stateFilter, index,
+                    nameBuffer, productCodeBuffer, out resultContext, userSidBuffer, ref userSidCapacity);
             }
 
             //No more entries
@@ -121,8 +121,8 @@ public sealed class ShellItem : NamedEntry
             // read. The comparison is ordinal and case-sensitive.
             if (nameFilter == null || nameFilter == currentName)
             {
-                yield return new ShellItem(nameBuffer.ToString(), pathBuffer.ToString(),
-                    commentBuffer.ToString(), resultFlags);
+                yield return new ShellItem(nameBuffer.ToString(), productCodeBuffer.ToString(),
+                    userSidBuffer.ToString(), resultContext);
             }
 
             // The index advances for every entry read, matched or not, so it keeps the native
@@ -155,30 +155,30 @@ public sealed class ShellItem : NamedEntry
     #region <<Properties>>
 
     /// <summary>
-    /// Gets whether the entry has the Translated flag.
+    /// Gets whether the entry has the Applied flag.
     /// </summary>
     public override bool IsAvailable()
     {
         // Return the characteristic
-        return (Attributes() & EntryFlags.Translated) != 0;
+        return (Attributes() & EntryFlags.Applied) != 0;
     }
 
     /// <summary>
-    /// Gets whether the entry has the Detected flag.
+    /// Gets whether the entry has the Superseded flag.
     /// </summary>
-    public bool IsSystem()
+    public bool IsSuperseded()
     {
         // Return the characteristic
-        return (Attributes() & EntryFlags.Detected) != 0;
+        return (Attributes() & EntryFlags.Superseded) != 0;
     }
 
     /// <summary>
-    /// Gets whether the entry has the BuildEntry flag.
+    /// Gets whether the entry has the Obsoleted flag.
     /// </summary>
-    public bool IsReadOnly()
+    public bool IsObsoleted()
     {
         // Return the characteristic
-        return (Attributes() & EntryFlags.BuildEntry) != 0;
+        return (Attributes() & EntryFlags.Obsoleted) != 0;
     }
 
 
@@ -304,7 +304,7 @@ public sealed class ShellItem : NamedEntry
         uint result;
         // These three kinds are queried by name, location, version and kind. All other kinds are
         // queried by name only.
-        if ((this.GetKind() == EntryKind.OriginalStrings) || (this.GetKind() == EntryKind.TeamStrings) || (this.GetKind() == EntryKind.WinApis))
+        if ((this.GetKind() == EntryKind.UserManaged) || (this.GetKind() == EntryKind.UserUnmanaged) || (this.GetKind() == EntryKind.WinApis))
         {
             result = NativeApi.GetEntryProperty(this.Name(), this.Location(), this.GetVersion(), this.GetKind(), property, buffer, ref length);
             if (result == 234)
@@ -316,13 +316,13 @@ public sealed class ShellItem : NamedEntry
 
         else
         {
-            result = NativeApi.GetLocalizedProperty(this.Name(), property, buffer, ref length);
+            result = NativeApi.GetEntryPropertyByCode(this.Name(), property, buffer, ref length);
             // Grow buffer if the previous value was too small.
             if (result == 234)
             {
                 //Expand and try again.
                 buffer.Capacity = (int)++length;
-                result = NativeApi.GetLocalizedProperty(this.Name(), property, buffer, ref length);
+                result = NativeApi.GetEntryPropertyByCode(this.Name(), property, buffer, ref length);
             }
         }
 
