@@ -6,8 +6,8 @@ public sealed class ValueOutOfRangeException : BaseException
     /// <summary>
     /// The out-of-range value sits between two table strings, so the message always shows it.
     /// </summary>
-    public ValueOutOfRangeException(int reason)
-        : base(StringTable.GetString(289379647) + reason + StringTable.GetString(289379667))
+    public ValueOutOfRangeException(int value)
+        : base(StringTable.GetString(289379647) + value + StringTable.GetString(289379667))
     { }
 
     #region Serialization

@@ -29,12 +29,12 @@ public abstract class DataSetPersister
     private string filePath;
 
     protected abstract int GetTableCount();
-    protected abstract System.Data.DataSet CreateDataSet(int propertyFlags);
+    protected abstract System.Data.DataSet CreateDataSet(int tableCount);
 
     /// <summary>
     /// Gets the compression format used when saving
     /// </summary>
-    protected DataSetFormat GetFormatVersion()
+    protected DataSetFormat GetCompressionMode()
     {
         return baseCompressionMode;
     }
@@ -42,7 +42,7 @@ public abstract class DataSetPersister
     /// <summary>
     /// Sets the compression format used when saving
     /// </summary>
-    protected void SetFormatVersion(DataSetFormat value)
+    protected void SetCompressionMode(DataSetFormat value)
     {
         baseCompressionMode = value;
     }
@@ -50,7 +50,7 @@ public abstract class DataSetPersister
     /// <summary>
     /// Gets the compression format of the loaded file
     /// </summary>
-    protected DataSetFormat GetLoadedVersion()
+    protected DataSetFormat GetLoadedCompressionMode()
     {
         return savedCompressionMode;
     }
@@ -186,11 +186,11 @@ public abstract class DataSetPersister
             throw new ApplicationException(StringTable.GetString(289381874) + 1);
         }
 
-        string dataSetPropsStr = headerElement.GetAttribute(StringTable.GetString(289381743));
-        int dataSetProps = int.Parse(dataSetPropsStr);
+        string tableCountStr = headerElement.GetAttribute(StringTable.GetString(289381743));
+        int tableCount = int.Parse(tableCountStr);
         // The table count saved in the header is handed to the subclass to build an empty data set
         // before it is filled.
-        System.Data.DataSet dataSet = CreateDataSet(dataSetProps);
+        System.Data.DataSet dataSet = CreateDataSet(tableCount);
         
         XmlNode dataNode = documentXml.DocumentElement.SelectSingleNode(StringTable.GetString(289381383), nsManager);
         if (dataNode == null)

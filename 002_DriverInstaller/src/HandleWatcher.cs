@@ -45,9 +45,9 @@ public sealed class HandleWatcher : NativeHandle
     /// </summary>
     /// <param name="p_strName">Name of the corresponding handle</param>
     /// <param name="p_features">Native handles</param>
-    /// <param name="p_bRegister"></param>
-    private HandleWatcher( string p_strName, IntPtr[] p_features, bool p_bRegister )
-        : base( p_features[ 0 ], p_bRegister )
+    /// <param name="p_bOwner"></param>
+    private HandleWatcher( string p_strName, IntPtr[] p_features, bool p_bOwner )
+        : base( p_features[ 0 ], p_bOwner )
     {
         // The private constructor expects a two-element array: index 0 is the handle passed to the
         // base, index 1 is the feature handle that is listened on.
@@ -62,9 +62,9 @@ public sealed class HandleWatcher : NativeHandle
     /// Create a new instance from a handle
     /// </summary>
     /// <param name="p_pHandle">Native handle</param>
-    /// <param name="p_bRegister"></param>
+    /// <param name="p_bOwner"></param>
     /// <returns>A completed instance</returns>
-    public static HandleWatcher FromHandle( IntPtr p_pHandle, bool p_bRegister )
+    public static HandleWatcher FromHandle( IntPtr p_pHandle, bool p_bOwner )
     {
         // The name is the numeric handle value as text, since no real name is known for a raw
         // handle.
@@ -74,7 +74,7 @@ public sealed class HandleWatcher : NativeHandle
         // A zero feature means no listener thread starts on Subscribe; Reattach can supply one
         // later.
         aFeatures[ 1 ] = IntPtr.Zero;
-        return new HandleWatcher( strName, aFeatures, p_bRegister );
+        return new HandleWatcher( strName, aFeatures, p_bOwner );
     }
     
     #endregion

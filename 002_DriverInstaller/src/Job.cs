@@ -207,7 +207,7 @@ public abstract class Job : IJob
     public static void CheckErrors(IJob task)
     {
         if (task.GetState() == JobState.Failed)
-            throw new JobFailedException(task.GetErrorMessage(), task.GetException());
+            throw new JobFailedException(task.GetName(), task.GetException());
     }
 
     /// <summary>
@@ -301,7 +301,7 @@ public abstract class Job : IJob
         return status;
     }
 
-    public string GetErrorMessage()
+    public string GetName()
     {
         // Returns the job name; it serves as the failure message passed to JobFailedException.
         return name;
@@ -354,8 +354,8 @@ public abstract class Job : IJob
 	public string GetFullName()
 	{
 		if (this.GetParent() == null)
-			return GetErrorMessage();
+			return GetName();
 		else
-			return this.GetParent().GetErrorMessage() + StringTable.GetString(289389366) + GetErrorMessage();
+			return this.GetParent().GetName() + StringTable.GetString(289389366) + GetName();
 	}
 }

@@ -14,7 +14,7 @@ public interface IJob
 
     Exception GetException();
 
-    string GetErrorMessage();
+    string GetName();
 }
 
 /// <summary>
@@ -116,7 +116,7 @@ public sealed class JobCollection : Collection<Job>
 [Serializable]
 public sealed class JobFailedException : BaseException
 {
-    public JobFailedException(string activityName, Exception innerException) : base(activityName, innerException)
+    public JobFailedException(string jobName, Exception innerException) : base(jobName, innerException)
     {
     }
 }

@@ -32,9 +32,9 @@ public sealed class PropertyStore : NativeHandle {
 	// Get how many values are in the OU (being 1 the key)
 	public int GetCount() {return checked((int)NativeMethods.OuGetCount((int) this.handle));}
 	// Get name
-	public string GetFirstString() {return GetString(0);}
+	public string GetName() {return GetString(0);}
 	// Set name
-	public void SetFirstString(string pValue) {SetString(0, pValue);}			
+	public void SetName(string pValue) {SetString(0, pValue);}			
 	// Get Value using field name
 	public object GetValueByName(string pName) {
 		int mIndex = GetFieldIndex(pName);
@@ -51,7 +51,7 @@ public sealed class PropertyStore : NativeHandle {
 		if (pIndex == 0)  return GetString(0);
 		Type mType = null;
 		if (mOU != null) {
-			CheckGetOrder(pIndex);
+			CheckIndex(pIndex);
 			// Field i maps to item i-1 since item 0 describes field 1.
 			mType = mOU.GetItems().GetItem(pIndex-1).GetValueType();
 		}
@@ -90,7 +90,7 @@ public sealed class PropertyStore : NativeHandle {
 	}
 
 	public static PropertyStore FromHandle(IntPtr pOU, bool pOwner) {return new PropertyStore(pOU, pOwner, null);}
-	public void ThrowIfError() {
+	public void Close() {
 		// This calls the destroy routine, not an error query; the handle is forgotten, so no later
 		// use or Dispose touches the freed handle.
 		uint mResult = NativeMethods.OuDestroy((int) this.handle);
@@ -99,7 +99,7 @@ public sealed class PropertyStore : NativeHandle {
 	}
 
 	public bool IsEmpty(int pIndex) {
-		CheckGetOrder(pIndex);
+		CheckIndex(pIndex);
 		return NativeMethods.OuIsNullField((int) this.handle, checked((uint) pIndex));
 	}
 	public bool IsEmptyByName(string pName) {
@@ -107,7 +107,7 @@ public sealed class PropertyStore : NativeHandle {
 		return IsEmpty(mIndex);
 	}
 	public int GetLength(int pIndex) {
-		CheckGetOrder(pIndex);
+		CheckIndex(pIndex);
 		return checked((int)NativeMethods.OuGetLength((int) this.handle, (uint) pIndex));
 	}
 	public int GetLengthByName(string pName) {
@@ -116,7 +116,7 @@ public sealed class PropertyStore : NativeHandle {
 	}
 	// Gets an integer value. Returns 0 if the string isn't convertable to an Integer.
 	public int GetInt(int pIndex) {
-		CheckGetOrder(pIndex);
+		CheckIndex(pIndex);
 		int mResult = NativeMethods.OuGetValueInt((int) this.handle, (uint) pIndex);
 		// int.MinValue is the native null marker, so a stored int.MinValue also reads as 0 here.
 		if (mResult == int.MinValue) return 0;
@@ -128,7 +128,7 @@ public sealed class PropertyStore : NativeHandle {
 	}
 	// Returns null if the OU isn't integer
 	public int? GetNullableInt(int pIndex) {
-		CheckGetOrder(pIndex);
+		CheckIndex(pIndex);
 		int mResult = NativeMethods.OuGetValueInt((int) this.handle, (uint) pIndex);
 		if (mResult == int.MinValue) return null;
 		return mResult;
@@ -138,7 +138,7 @@ public sealed class PropertyStore : NativeHandle {
 		return GetNullableInt(mIndex);
 	}
 	public void SetInt(int pIndex, int pValue) {
-		CheckGetOrder(pIndex);
+		CheckIndex(pIndex);
 		uint mResult = NativeMethods.OuSetValueInt((int) this.handle, (uint) pIndex, pValue);
 		if (mResult != 0) throw ComExceptionFactory.GetError(mResult);
 	}
@@ -147,7 +147,7 @@ public sealed class PropertyStore : NativeHandle {
 		SetInt(mIndex, pValue);
 	}
 	public void SetNullableInt(int pIndex, int? pValue) {
-		CheckGetOrder(pIndex);
+		CheckIndex(pIndex);
 		// Null is written as int.MinValue, the same marker GetNullableInt reads back as null.
 		uint mResult = NativeMethods.OuSetValueInt((int) this.handle, (uint) pIndex, pValue == null ? int.MinValue : pValue.Value);
 		if (mResult != 0) throw ComExceptionFactory.GetError(mResult);
@@ -158,7 +158,7 @@ public sealed class PropertyStore : NativeHandle {
 	}
 
 	public string GetString(int pIndex) {
-		CheckGetOrder(pIndex);
+		CheckIndex(pIndex);
 		StringBuilder mBuffer = new StringBuilder(string.Empty);
 		uint mSize = 0;
 		uint mResult = NativeMethods.OuGetValueString((int) this.handle, (uint) pIndex, mBuffer, ref mSize);
@@ -178,7 +178,7 @@ public sealed class PropertyStore : NativeHandle {
 	}
 
 	public void SetString(int pIndex, string pValue) {
-		CheckGetOrder(pIndex);
+		CheckIndex(pIndex);
 		if (pValue == null) pValue = string.Empty;	// Can no set a null string
 		uint mResult = NativeMethods.OuSetValueString((int) this.handle, (uint) pIndex, pValue);
 		if (mResult != 0) throw ComExceptionFactory.GetError(mResult);
@@ -235,7 +235,7 @@ public sealed class PropertyStore : NativeHandle {
 	}
 
 	public Stream GetStream(int pIndex) {
-		CheckGetOrder(pIndex);
+		CheckIndex(pIndex);
 		if (!IsEmpty(pIndex)) return new HandleStream(this, pIndex);
 		return null;
 	}
@@ -245,7 +245,7 @@ public sealed class PropertyStore : NativeHandle {
 	}
 
 	public void SetFilePath(int pIndex, string pPath) {
-		CheckGetOrder(pIndex);
+		CheckIndex(pIndex);
 		if (string.IsNullOrEmpty(pPath)) throw new ArgumentNullException("pPath");
 		uint mResult = NativeMethods.OuSetValueStreamFromFile((int)this.handle, (uint) pIndex, pPath); 
 		if (mResult != 0) throw ComExceptionFactory.GetError(mResult);
@@ -255,7 +255,7 @@ public sealed class PropertyStore : NativeHandle {
 		SetFilePath(mIndex, pPath);
 	}
 	public void SetStream(int pIndex, Stream pStream) {
-		CheckGetOrder(pIndex);
+		CheckIndex(pIndex);
 		if (pStream == null) {
 			uint mResult = NativeMethods.OuSetValueStreamFromFile((int)this.handle, (uint) pIndex, null);
 			if (mResult != 0) throw ComExceptionFactory.GetError(mResult);
@@ -324,10 +324,10 @@ public sealed class PropertyStore : NativeHandle {
 		// swapped in and always restored afterward.
 		string mName = (string) GetValueAt(0);
 		try {
-			SetFirstString(pFormat);
+			SetName(pFormat);
 			return FormatToString(pProvider);
 		} finally {
-			SetFirstString(mName);
+			SetName(mName);
 		}
 	}
 
@@ -371,7 +371,7 @@ public sealed class PropertyStore : NativeHandle {
 		throw new ArgumentOutOfRangeException("pName");
 	}
 
-	private void CheckGetOrder(int pIndex) {
+	private void CheckIndex(int pIndex) {
 		// Valid indexes run from 0, the name, to GetCount inclusive.
 		if (pIndex < 0 || pIndex > GetCount()) throw new ArgumentOutOfRangeException("pIndex");
 	}

@@ -36,52 +36,52 @@ internal sealed class ResourceStrings
         resourceCulture = culture;
     }
 
-    internal static string GetStringResource1()
+    internal static string GetDataTypeText()
     {
         return GetResourceManager().GetString("CELL_ModificationModel.DATATYPE", resourceCulture);
     }
 
-    internal static string GetStringResource2()
+    internal static string GetDefaultValueText()
     {
         return GetResourceManager().GetString("CELL_ModificationModel.DEFAULTVALUE", resourceCulture);
     }
 
-    internal static string GetStringResource3()
+    internal static string GetNullabilityText()
     {
         return GetResourceManager().GetString("CELL_ModificationModel.NULLABILITY", resourceCulture);
     }
 
-    internal static Bitmap GetBitmapResource1()
+    internal static Bitmap GetFunctionLevelImage()
     {
         object @object = GetResourceManager().GetObject("functionlevel", resourceCulture);
         return (Bitmap)@object;
     }
 
-    internal static Bitmap GetBitmapResource2()
+    internal static Bitmap GetTableLevelImage()
     {
         object @object = GetResourceManager().GetObject("tablelevel", resourceCulture);
         return (Bitmap)@object;
     }
 
-    internal static Bitmap GetBitmapResource3()
+    internal static Bitmap GetCheckMarkIcon()
     {
         object @object = GetResourceManager().GetObject("CheckMarkIcon", resourceCulture);
         return (Bitmap)@object;
     }
 
-    internal static Bitmap GetBitmapResource4()
+    internal static Bitmap GetCrossIcon()
     {
         object @object = GetResourceManager().GetObject("CrossIcon", resourceCulture);
         return (Bitmap)@object;
     }
 
-    internal static Bitmap GetBitmapResource5()
+    internal static Bitmap GetUnknownIcon()
     {
         object @object = GetResourceManager().GetObject("UnknownIcon", resourceCulture);
         return (Bitmap)@object;
     }
 
-    internal static Bitmap GetBitmapResource6()
+    internal static Bitmap GetBackgroundImage()
     {
         object @object = GetResourceManager().GetObject("bg", resourceCulture);
         return (Bitmap)@object;
