@@ -224,12 +224,10 @@ public sealed class FieldDescriptor
         {
             c = 'v';
         }
-        CultureInfo invariantCulture = System.Globalization.CultureInfo.InvariantCulture;
-        string format = "{0}{1}";
         object[] array = new object[2];
         array[0] = (isOptional ? c : char.ToUpper(c, System.Globalization.CultureInfo.InvariantCulture));
         array[1] = size;
-        return string.Format(invariantCulture, format, array);
+        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}{1}", array);
     }
 
     public override string ToString()

@@ -23,7 +23,7 @@ public sealed class RegistryHandles
     /// <summary>
     /// Opens a sub key with the given options; returns null if it does not exist.
     /// </summary>
-    public static Microsoft.Win32.RegistryKey OpenSubKey(Microsoft.Win32.RegistryKey parent, string name, bool writable, RegistryOptions options)
+    public static Microsoft.Win32.RegistryKey OpenSubKey(Microsoft.Win32.RegistryKey parent, string name, bool writable, Microsoft.Win32.RegistryView view)
     {
         if (parent == null || GetHandle(parent) == IntPtr.Zero)
         {
@@ -39,7 +39,7 @@ public sealed class RegistryHandles
         }
 
         IntPtr result;
-        int status = RegOpenKeyEx(GetHandle(parent), name, 0, access | (int)options, out result);
+        int status = RegOpenKeyEx(GetHandle(parent), name, 0, access | (int)view, out result);
 
         // ERROR_FILE_NOT_FOUND
         if (status == 2)
@@ -52,8 +52,7 @@ public sealed class RegistryHandles
             throw new Exception(String.Format(StringTable.GetString(289389141), status), new Win32Exception(status));
         }
 
-        Microsoft.Win32.RegistryKey key = CreateKey(result, writable, true);
-        return key;
+        return CreateKey(result, writable, true);
     }
 
     #region Private Methods

@@ -20,8 +20,7 @@ internal sealed class ResourceStrings
     {
         if (object.ReferenceEquals(resourceManager, null))
         {
-            ResourceManager manager = new ResourceManager("net.sourceforge.squirrel_sql.client.gui.db.löć", typeof(ResourceStrings).Assembly);
-            resourceManager = manager;
+            resourceManager = new ResourceManager("net.sourceforge.squirrel_sql.client.gui.db.löć", typeof(ResourceStrings).Assembly);
         }
         return resourceManager;
     }
@@ -53,37 +52,31 @@ internal sealed class ResourceStrings
 
     internal static Bitmap GetFunctionLevelImage()
     {
-        object @object = GetResourceManager().GetObject("functionlevel", resourceCulture);
-        return (Bitmap)@object;
+        return (Bitmap)GetResourceManager().GetObject("functionlevel", resourceCulture);
     }
 
     internal static Bitmap GetTableLevelImage()
     {
-        object @object = GetResourceManager().GetObject("tablelevel", resourceCulture);
-        return (Bitmap)@object;
+        return (Bitmap)GetResourceManager().GetObject("tablelevel", resourceCulture);
     }
 
     internal static Bitmap GetCheckMarkIcon()
     {
-        object @object = GetResourceManager().GetObject("CheckMarkIcon", resourceCulture);
-        return (Bitmap)@object;
+        return (Bitmap)GetResourceManager().GetObject("CheckMarkIcon", resourceCulture);
     }
 
     internal static Bitmap GetCrossIcon()
     {
-        object @object = GetResourceManager().GetObject("CrossIcon", resourceCulture);
-        return (Bitmap)@object;
+        return (Bitmap)GetResourceManager().GetObject("CrossIcon", resourceCulture);
     }
 
     internal static Bitmap GetUnknownIcon()
     {
-        object @object = GetResourceManager().GetObject("UnknownIcon", resourceCulture);
-        return (Bitmap)@object;
+        return (Bitmap)GetResourceManager().GetObject("UnknownIcon", resourceCulture);
     }
 
     internal static Bitmap GetBackgroundImage()
     {
-        object @object = GetResourceManager().GetObject("bg", resourceCulture);
-        return (Bitmap)@object;
+        return (Bitmap)GetResourceManager().GetObject("bg", resourceCulture);
     }
 }
