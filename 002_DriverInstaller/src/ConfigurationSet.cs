@@ -5,8 +5,8 @@ using System.Text.RegularExpressions;
 
 /// <summary>
 /// A view of a Windows Installer database: a query with the values of its '?' markers.
-/// DataListRewindNext() executes it (again from the first row), enumerating it fetches its rows
-/// as records, GetItems() gives its columns, GetParameters() the tables it reads.
+/// Execute() executes it (again from the first row), enumerating it fetches its rows
+/// as records, GetItems() gives its columns, GetTables() the tables it reads.
 /// </summary>
 public sealed class ConfigurationSet : NativeHandle, IEnumerable<PropertyStore>
 {
@@ -31,7 +31,7 @@ public sealed class ConfigurationSet : NativeHandle, IEnumerable<PropertyStore>
     /// <summary>
     /// Executes the query with its marker values; the next fetch returns the first row.
     /// </summary>
-    public void DataListRewindNext()
+    public void Execute()
     {
         uint result;
         if (args == null || args.Length == 0)
@@ -80,7 +80,7 @@ public sealed class ConfigurationSet : NativeHandle, IEnumerable<PropertyStore>
     /// <summary>
     /// The tables named in the FROM clause of the query, described once from the database.
     /// </summary>
-    public IList<ParameterInfo> GetParameters()
+    public IList<ParameterInfo> GetTables()
     {
         if (tables == null)
         {

@@ -34,7 +34,7 @@ public sealed class DetailedException2 : ComExceptionFactory
             using (ConfigurationSet view = database.OpenView(StringTable.GetString(289356650) + dataKey +
                 StringTable.GetString(289356710), new object[0]))
             {
-                view.DataListRewindNext();
+                view.Execute();
                 foreach (PropertyStore data in view)
                 {
                     // Each row is disposed as soon as its name (column 1) and code (column 2) are

@@ -59,7 +59,7 @@ public sealed class NativeSession : NativeHandle
     /// <summary>
     /// Keeps a file that could not be deleted, to delete it when the database is closed.
     /// </summary>
-    public void RemovePathFileToDelete(string path)
+    public void AddPathToDelete(string path)
     {
         if (!pathsToDelete.Contains(path)) pathsToDelete.Add(path);
     }

@@ -195,7 +195,7 @@ public sealed class PropertyStore : NativeHandle {
 		const string IMAGE_KEY = "IMAGE";
 		const string STORAGE_PARAMETER = "FD";
 		if (string.IsNullOrEmpty(pPath)) throw new ArgumentNullException("pPath");
-		IList<ParameterInfo> mParameters = mOU != null ? mOU.GetParameters() : null;
+		IList<ParameterInfo> mParameters = mOU != null ? mOU.GetTables() : null;
 		// A record whose only parameter is FD keeps its IMAGE field in structured storage, so it
 		// is copied storage-to-storage under the user's name instead of streamed.
 		if (mParameters != null && mParameters.Count == 1 && mParameters[0].GetName() == STORAGE_PARAMETER && pIndex == GetFieldIndex(IMAGE_KEY)) {
@@ -284,7 +284,7 @@ public sealed class PropertyStore : NativeHandle {
 						File.Delete(mTempPath);
 					} catch(IOException) {
 						// Take advantage of this failure to delete the file when attempting to delete it next time.
-						if (mOU != null) mOU.GetContext().RemovePathFileToDelete(mTempPath);
+						if (mOU != null) mOU.GetContext().AddPathToDelete(mTempPath);
 					}
 				}
 			}
