@@ -193,12 +193,12 @@ public sealed class PropertyStore : NativeHandle {
 	public void SaveToFile(int pIndex, string pPath) {
 		const string USERNAME_KEY = "Security\\UserName";
 		const string IMAGE_KEY = "IMAGE";
-		const string STORAGE_PARAMETER = "FD";
+		const string STORAGE_TABLE = "FD";
 		if (string.IsNullOrEmpty(pPath)) throw new ArgumentNullException("pPath");
-		IList<ParameterInfo> mParameters = mOU != null ? mOU.GetTables() : null;
-		// A record whose only parameter is FD keeps its IMAGE field in structured storage, so it
+		IList<ParameterInfo> mTables = mOU != null ? mOU.GetTables() : null;
+		// A record whose only table is FD keeps its IMAGE field in structured storage, so it
 		// is copied storage-to-storage under the user's name instead of streamed.
-		if (mParameters != null && mParameters.Count == 1 && mParameters[0].GetName() == STORAGE_PARAMETER && pIndex == GetFieldIndex(IMAGE_KEY)) {
+		if (mTables != null && mTables.Count == 1 && mTables[0].GetName() == STORAGE_TABLE && pIndex == GetFieldIndex(IMAGE_KEY)) {
 			if (!mOU.GetContext().IsStorageEnabled()) throw new NotSupportedException("Storage access is not enabled.");
 			if (mOU.GetContext().GetStoragePath() == null) throw new NotSupportedException("Storage path is not configured.");
 			// Index 0 is the name, so the user name must be a real field, at index 1 or above.
