@@ -24,30 +24,30 @@ public sealed class DetailedException2 : ComExceptionFactory
     public DetailedException2()
     {
     }
-    internal DetailedException2(NativeSession system, string dataKey)
+    internal DetailedException2(NativeSession database, string dataKey)
         : base(StringTable.GetString(289356670))
     {
         if (dataKey != null)
         {
-            IList<string> tempReturnCodes = new List<string>();
-            IList<Int32> tempReturnValues = new List<Int32>();
-            using (ConfigurationSet tempArray = system.OpenView(StringTable.GetString(289356650) + dataKey +
+            IList<string> names = new List<string>();
+            IList<Int32> codes = new List<Int32>();
+            using (ConfigurationSet view = database.OpenView(StringTable.GetString(289356650) + dataKey +
                 StringTable.GetString(289356710), new object[0]))
             {
-                tempArray.DataListRewindNext();
-                foreach (PropertyStore data in tempArray)
+                view.Execute();
+                foreach (PropertyStore data in view)
                 {
                     // Each row is disposed as soon as its name (column 1) and code (column 2) are
                     // copied.
                     using (data)
                     {
-                        tempReturnCodes.Add(data.GetString(1));
-                        tempReturnValues.Add(data.GetInt(2));
+                        names.Add(data.GetString(1));
+                        codes.Add(data.GetInt(2));
                     }
                 }
             }
-            m_exAPITraceReturnCodes = tempReturnCodes;
-            m_exAPITraceValues = tempReturnValues;
+            m_exAPITraceReturnCodes = names;
+            m_exAPITraceValues = codes;
         }
     }
     protected DetailedException2(SerializationInfo info, StreamingContext context)
