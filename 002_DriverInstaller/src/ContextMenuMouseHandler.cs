@@ -28,13 +28,13 @@ public sealed class ContextMenuMouseHandler : ItemPanelBase
 
                 switch (sender.grid.GetSelectionMode())
                 {
-                    case MouseButtonKind.Cell:
+                    case GridSelectionMode.Cell:
                         selection.SetPositionSelected(sender.position, true);
                         break;
-                    case MouseButtonKind.Column:
+                    case GridSelectionMode.Column:
                         selection.SetColumnSelected(sender.position.Column, true);
                         break;
-                    case MouseButtonKind.Row:
+                    case GridSelectionMode.Row:
                         selection.SetRowSelected(sender.position.Row, true);
                         break;
                     default:

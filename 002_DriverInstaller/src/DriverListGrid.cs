@@ -64,11 +64,11 @@ public sealed class DriverListGrid : Grid
             // Column width is set once from the header text and never grows, because auto sizing
             // is switched off below.
             Columns[i].Width = columnHeader.TextWidth;
-            SourceGrid.Cells.ColumnHeader culumnHeaderCell = new SourceGrid.Cells.ColumnHeader(columnHeader.Text);
+            SourceGrid.Cells.ColumnHeader columnHeaderCell = new SourceGrid.Cells.ColumnHeader(columnHeader.Text);
             // Sorting stays off so that row order keeps matching the order of the array passed to
             // LoadProducts.
-            culumnHeaderCell.AutomaticSortEnabled = false;
-            this[0, i] = culumnHeaderCell;
+            columnHeaderCell.AutomaticSortEnabled = false;
+            this[0, i] = columnHeaderCell;
         }
 
         // Disable automatic sizing of the columns
@@ -89,10 +89,10 @@ public sealed class DriverListGrid : Grid
         {
             GridCellContext cellContext = (GridCellContext)sender;
             Rectangle cellRectangle = cellContext.grid.RangeToRectangle(cellContext.GetRange());
-            Point locationMouse = new Point(cellRectangle.Right, cellRectangle.Top);
+            Point menuLocation = new Point(cellRectangle.Right, cellRectangle.Top);
             // ContextMenu is null until SetContextMenu has been called, so that call must come
             // before any drop-down click.
-            ContextMenu.Show(this, locationMouse);
+            ContextMenu.Show(this, menuLocation);
         });
 
         TextEditor = new ConverterCellEditor(typeof(string));
@@ -137,13 +137,13 @@ public sealed class DriverListGrid : Grid
 
         // Each selected row counts once however many of its cells are selected, and its Tag gives
         // back the Component stored by LoadProducts.
-        int[] activeRowRange = rangeRegion.GetRowsIndex();
-        foreach (int rowIndex in activeRowRange)
+        int[] selectedRows = rangeRegion.GetRowsIndex();
+        foreach (int rowIndex in selectedRows)
         {
             RowInfo gridRow = Rows[rowIndex];
-            Component driverCell = (Component)gridRow.Tag;
+            Component driver = (Component)gridRow.Tag;
 
-            driverList.Add(driverCell);
+            driverList.Add(driver);
         }
         return driverList.ToArray();
     }
@@ -163,17 +163,17 @@ public sealed class DriverListGrid : Grid
 
         // A null array throws here after the old rows are cleared; an empty array leaves only the
         // header.
-        foreach (Component driverCellType in driverArray)
+        foreach (Component driver in driverArray)
         {
             int rowIndex = Rows.Count;
             Rows.Insert(rowIndex);
             // Tag holds the Component so that selection and enable state can be mapped back to
             // their driver.
-            Rows[rowIndex].Tag = driverCellType;
+            Rows[rowIndex].Tag = driver;
             Rows[rowIndex].Height = 23;
 
-            string nameToolTip = driverCellType.GetDescription();
-            ComClassInfo driverPackage = driverCellType.GetOwner();
+            string nameToolTip = driver.GetDescription();
+            ComClassInfo driverPackage = driver.GetOwner();
 
             string driverToolTip;
             if (driverPackage == null)
@@ -190,18 +190,18 @@ public sealed class DriverListGrid : Grid
             // the source itself.
             if (driverPackage == null)
             {
-                driverSource = driverCellType.Title();
+                driverSource = driver.Title();
             }
             else if (driverPackage.Options() == null)
             {
-                driverSource = driverCellType.Summary();
+                driverSource = driver.Summary();
             }
             else
             {
                 driverSource = driverPackage.Options().ToString();
             }
 
-            this[rowIndex, 0] = new GridBase(driverCellType.GetDisplayName());
+            this[rowIndex, 0] = new GridBase(driver.GetDisplayName());
             this[rowIndex, 0].SetEditor(TextEditor);
 
             if (!string.IsNullOrEmpty(nameToolTip))
@@ -214,7 +214,7 @@ public sealed class DriverListGrid : Grid
             // menu; SetContextMenu must come first or a null handler is added.
             this[rowIndex, 0].AddController(ContextMenuHelper);
 
-            this[rowIndex, 1] = new GridBase(driverCellType.GetKeyName());
+            this[rowIndex, 1] = new GridBase(driver.GetKeyName());
             this[rowIndex, 1].SetEditor(TextEditor);
             this[rowIndex, 1].AddController(ContextMenuHelper);
 
@@ -235,8 +235,8 @@ public sealed class DriverListGrid : Grid
     /// <summary>
     /// Enables / disables cell based on given list
     /// </summary>
-    /// <param name="checkIndex"></param>
-    public void ApplyRowViews(ResolvedReference[] checkIndex)
+    /// <param name="choices"></param>
+    public void ApplyRowViews(ResolvedReference[] choices)
     {
         SourceGrid.Cells.Views.Cell cellEnableView = new SourceGrid.Cells.Views.Cell();
         SourceGrid.Cells.Views.Cell cellDisableView = new SourceGrid.Cells.Views.Cell(cellEnableView);
@@ -255,10 +255,10 @@ public sealed class DriverListGrid : Grid
         // in its Tag.
         for (int rowIndex = FixedRows; rowIndex < RowsCount; rowIndex++)
         {
-            Component driverCellType = (Component)Rows[rowIndex].Tag;
+            Component driver = (Component)Rows[rowIndex].Tag;
 
             bool rowEnabled = true;
-            foreach (ResolvedReference notInstalledPackage in checkIndex)
+            foreach (ResolvedReference notInstalledPackage in choices)
             {
                 if (notInstalledPackage.isUpdate())
                 {
@@ -267,7 +267,7 @@ public sealed class DriverListGrid : Grid
 
                 // Matches by reference, so only the exact Component object placed in the row can
                 // disable it; references marked as updates never disable a row.
-                if (!notInstalledPackage.isUpdate() && (object)notInstalledPackage.getDriver() == (object)driverCellType)
+                if (!notInstalledPackage.isUpdate() && notInstalledPackage.getDriver() == driver)
                 {
                     rowEnabled = false;
                     break;

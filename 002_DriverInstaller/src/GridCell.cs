@@ -21,7 +21,7 @@ public abstract class GridCell : ScrollHostPanel
     private int fixedColumns;
     private bool selectable = true;
     private SelectionBase selection;
-    private MouseButtonKind selectionMode = MouseButtonKind.Cell;
+    private GridSelectionMode selectionMode = GridSelectionMode.Cell;
     private GridController controller;
     private LinkedControlList linkedControls;
     private List<ListenerBase> rangeListeners = new List<ListenerBase>();
@@ -387,7 +387,7 @@ public abstract class GridCell : ScrollHostPanel
     /// <summary>
     /// Whether a click selects a cell, its whole row or its whole column.
     /// </summary>
-    public MouseButtonKind GetSelectionMode()
+    public GridSelectionMode GetSelectionMode()
     {
         return selectionMode;
     }
@@ -407,10 +407,10 @@ public abstract class GridCell : ScrollHostPanel
             selection.ResetSelection();
         switch (selectionMode)
         {
-            case MouseButtonKind.Row:
+            case GridSelectionMode.Row:
                 selection.SetRowSelected(position.Row, true);
                 break;
-            case MouseButtonKind.Column:
+            case GridSelectionMode.Column:
                 selection.SetColumnSelected(position.Column, true);
                 break;
             default:

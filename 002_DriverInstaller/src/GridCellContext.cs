@@ -19,7 +19,7 @@ public struct GridCellContext
     {
         // Empty has a null grid, a null cell and Position.Empty. IsEmpty compares against exactly
         // this combination.
-        Empty = new GridCellContext((GridCell)null, Position.Empty, (Cell2)null);
+        Empty = new GridCellContext(null, Position.Empty, null);
     }
 
     /// <summary>
@@ -251,7 +251,7 @@ public struct GridCellContext
     public bool SameAs(GridCellContext obj)
     {
         // Cell and grid are compared by reference, not by value.
-        return position == obj.position && (object)column == (object)obj.column && (object)grid == (object)obj.grid;
+        return position == obj.position && column == obj.column && grid == obj.grid;
     }
 
     /// <summary>

@@ -6,7 +6,7 @@ using SourceGrid;
 public sealed class RangeSelectionSurface : SelectionBase
 {
     private RangeListener m_listener;
-    private SourceGrid.RangeRegion m_rangeresgion = new RangeRegion();
+    private SourceGrid.RangeRegion m_rangeRegion = new RangeRegion();
 
     #region Constructors
     /// <summary>
@@ -15,7 +15,7 @@ public sealed class RangeSelectionSurface : SelectionBase
     public RangeSelectionSurface()
     {
         // Every change to the region is passed on as a selection change event.
-        m_rangeresgion.Changed += new RangeHandler(OnChangeItem);
+        m_rangeRegion.Changed += new RangeHandler(OnRegionChanged);
     }
     #endregion
 
@@ -39,7 +39,7 @@ public sealed class RangeSelectionSurface : SelectionBase
     /// </summary>
     public override bool IsRowSelected(int row)
     {
-        return m_rangeresgion.ContainsRow(row);
+        return m_rangeRegion.ContainsRow(row);
     }
 
     /// <summary>
@@ -56,7 +56,7 @@ public sealed class RangeSelectionSurface : SelectionBase
     /// </summary>
     public override bool IsColumnSelected(int column)
     {
-        return m_rangeresgion.ContainsColumn(column);
+        return m_rangeRegion.ContainsColumn(column);
     }
 
     /// <summary>
@@ -73,7 +73,7 @@ public sealed class RangeSelectionSurface : SelectionBase
     /// </summary>
     public override bool IsPositionSelected(Position position)
     {
-        return m_rangeresgion.Contains(position);
+        return m_rangeRegion.Contains(position);
     }
 
     /// <summary>
@@ -89,7 +89,7 @@ public sealed class RangeSelectionSurface : SelectionBase
     /// </summary>
     public override bool IsRangeSelected(SourceGrid.Range range)
     {
-        return m_rangeresgion.Contains(range);
+        return m_rangeRegion.Contains(range);
     }
 
     /// <summary>
@@ -103,21 +103,21 @@ public sealed class RangeSelectionSurface : SelectionBase
         if (value)
         {
             // Selecting and deselecting both widen the range through RecursiveRange.
-            m_rangeresgion.Union(RecursiveRange(newrange));
+            m_rangeRegion.Union(RecursiveRange(newrange));
             return;
         }
 
-        m_rangeresgion.Remove(RecursiveRange(newrange));
+        m_rangeRegion.Remove(RecursiveRange(newrange));
     }
 
     protected override void ClearSelection()
     {
-        m_rangeresgion.Clear();
+        m_rangeRegion.Clear();
     }
 
     public override bool HasSelection()
     {
-        return m_rangeresgion.IsNotEmpty();
+        return m_rangeRegion.IsNotEmpty();
     }
 
     /// <summary>
@@ -126,16 +126,16 @@ public sealed class RangeSelectionSurface : SelectionBase
     public override SourceGrid.RangeRegion GetSelectedRegion()
     {
         // A copy is returned so callers cannot change the selection without raising change events.
-        return new SourceGrid.RangeRegion(m_rangeresgion);
+        return new SourceGrid.RangeRegion(m_rangeRegion);
     }
 
     public override bool ContainsRange(SourceGrid.Range range)
     {
         // Unlike IsRangeSelected, this is true when the range only partly overlaps the selection.
-        return m_rangeresgion.IntersectsWith(range);
+        return m_rangeRegion.IntersectsWith(range);
     }
 
-    void OnChangeItem(object sender, RangeChangedArgs e)
+    void OnRegionChanged(object sender, RangeChangedArgs e)
     {
         OnSelectionChanged(e);
     }

@@ -24,7 +24,7 @@ public class ResizableGrid : EditableCell
 	{
 		// The controller is compared by reference with the shared Resizable.ResizeHeight instance,
 		// so any other Resizable instance found here counts as not enabled.
-		return ((object)this.FindController(typeof(SourceGrid.Cells.Controllers.Resizable)) == (object)(SourceGrid.Cells.Controllers.Resizable.ResizeHeight));
+		return this.FindController(typeof(SourceGrid.Cells.Controllers.Resizable)) == SourceGrid.Cells.Controllers.Resizable.ResizeHeight;
 	}
 
 	/// <summary>

@@ -23,7 +23,7 @@ public abstract class ScrollHostPanel : Panel
     /// unmatched End call is harmless to the count.
     /// </summary>
     private int _updateSuspendCount = 0;
-    private int _oldPageScrollX = 0, _oldPageScrollY = 0;
+    private int _oldVerticalScrollValue = 0, _oldHorizontalScrollValue = 0;
 
     /// <summary>
     /// Subscribers are held in plain delegate fields and changed through the Add and Remove
@@ -98,20 +98,20 @@ public abstract class ScrollHostPanel : Panel
         // set event handlers
         scrollHorizontalBar.ValueChanged += new EventHandler(hbar_ValueChanged);
 
-        // The vertical handler records the previous value in _oldPageScrollX, and the horizontal
-        // handler records into _oldPageScrollY, so each field tracks the other bar; keep them
-        // paired if either handler changes.
+        // The vertical handler records the previous value in _oldVerticalScrollValue, and the
+        // horizontal handler records into _oldHorizontalScrollValue; keep them paired if either
+        // handler changes.
         scrollVerticalBar.ValueChanged +=
             new EventHandler(delegate(object sender, EventArgs e)
             {
                 OnScrolling(new ScrollOffset(-scrollVerticalBar.Value,
-                    -_oldPageScrollX));
+                    -_oldVerticalScrollValue));
 
                 // RefreshContent runs after the Scrolling event, so handlers see the new offset
                 // before the content is redrawn.
                 RefreshContent();
 
-                _oldPageScrollX = scrollVerticalBar.Value;
+                _oldVerticalScrollValue = scrollVerticalBar.Value;
             }
             );
 
@@ -228,9 +228,9 @@ public abstract class ScrollHostPanel : Panel
         }
     }
 
-    protected void SetHorizontalScrollBarVisible(bool pres)
+    protected void SetHorizontalScrollBarVisible(bool visible)
     {
-        if (pres)
+        if (visible)
         {
             scrollHorizontalBar.Height = SystemInformation.HorizontalScrollBarHeight;
         }
@@ -249,9 +249,9 @@ public abstract class ScrollHostPanel : Panel
         return (scrollHorizontalBar.Height != 0);
     }
 
-    protected void SetVerticalScrollBarVisible(bool pres)
+    protected void SetVerticalScrollBarVisible(bool visible)
     {
-        if (pres)
+        if (visible)
         {
             scrollVerticalBar.Width = SystemInformation.VerticalScrollBarWidth;
         }
@@ -308,21 +308,21 @@ public abstract class ScrollHostPanel : Panel
     /// </summary>
     public virtual Point GetScrollPosition()
     {
-        // Despite the names, X comes from the horizontal bar and Y from the vertical bar; a hidden
+        // X comes from the horizontal bar and Y from the vertical bar; a hidden
         // bar reports 0.
-        int vertPos = 0;
+        int x = 0;
         if(IsHorizontalScrollBarVisible())
         {
-            vertPos = scrollHorizontalBar.Value;
+            x = scrollHorizontalBar.Value;
         }
 
-        int horzPos = 0;
+        int y = 0;
         if(IsVerticalScrollBarVisible())
         {
-            horzPos = scrollVerticalBar.Value;
+            y = scrollVerticalBar.Value;
         }
 
-        return new Point(vertPos, horzPos);
+        return new Point(x, y);
     }
 
     /// <summary>
@@ -392,7 +392,7 @@ public abstract class ScrollHostPanel : Panel
             layoutRect.Height - bottomBarHeight);
     }
 
-    private void syncHorzBar(int availableHeight)
+    private void SyncHorizontalBar(int availableWidth)
     {
         if (!IsHorizontalScrollBarVisible())
         {
@@ -404,7 +404,7 @@ public abstract class ScrollHostPanel : Panel
         // Maximum is the available size plus the extent minus one, because a scroll bar can only
         // reach Maximum - LargeChange + 1. For example, available 500 and extent 200 give Maximum
         // 699, LargeChange 200 and a top value of 500.
-        scrollHorizontalBar.Maximum = availableHeight + GetHorizontalExtent() - 1;
+        scrollHorizontalBar.Maximum = availableWidth + GetHorizontalExtent() - 1;
 
         // LargeChange is kept at one or more, so an empty extent still leaves a valid bar.
         if (GetHorizontalExtent() > 1)
@@ -424,7 +424,7 @@ public abstract class ScrollHostPanel : Panel
         }
     }
 
-    private void syncVertBar(int availableWidth)
+    private void SyncVerticalBar(int availableHeight)
     {
         // similar to above, align the vert scroll bar
         if (!IsVerticalScrollBarVisible())
@@ -434,7 +434,7 @@ public abstract class ScrollHostPanel : Panel
 
         // align the scrollbar with the content
         scrollVerticalBar.Minimum = 0;
-        scrollVerticalBar.Maximum = availableWidth + GetVerticalExtent() - 1;
+        scrollVerticalBar.Maximum = availableHeight + GetVerticalExtent() - 1;
 
         if (GetVerticalExtent() > 1)
         {
@@ -481,8 +481,8 @@ public abstract class ScrollHostPanel : Panel
         // bar is shown.
         availableHeight -= GetVerticalExtentPadding();
 
-        syncVertBar(availableHeight);
-        syncHorzBar(availableWidth);
+        SyncVerticalBar(availableHeight);
+        SyncHorizontalBar(availableWidth);
 
         RefreshContent();
 
@@ -636,11 +636,11 @@ public abstract class ScrollHostPanel : Panel
     private void hbar_ValueChanged(object sender, EventArgs e)
     {
         OnScrolled(new ScrollOffset(-scrollHorizontalBar.Value,
-            -_oldPageScrollY));
+            -_oldHorizontalScrollValue));
 
         RefreshContent();
 
-        _oldPageScrollY = scrollHorizontalBar.Value;
+        _oldHorizontalScrollValue = scrollHorizontalBar.Value;
     }
 
     #endregion
@@ -653,15 +653,15 @@ public abstract class ScrollHostPanel : Panel
     /// </summary>
     public void AddScrolling(ScrollChangedHandler posChangeHandler)
     {
-        ScrollChangedHandler __current = _scrolling;
-        ScrollChangedHandler __temp;
+        ScrollChangedHandler current = _scrolling;
+        ScrollChangedHandler previous;
         do
         {
-            __temp = __current;
-            ScrollChangedHandler combined = (ScrollChangedHandler)Delegate.Combine(__temp, posChangeHandler);
-            __current = System.Threading.Interlocked.CompareExchange<ScrollChangedHandler>(ref _scrolling, combined, __temp);
+            previous = current;
+            ScrollChangedHandler combined = (ScrollChangedHandler)Delegate.Combine(previous, posChangeHandler);
+            current = System.Threading.Interlocked.CompareExchange<ScrollChangedHandler>(ref _scrolling, combined, previous);
         }
-        while ((Delegate)__current != (Delegate)__temp);
+        while (current != previous);
     }
 
     /// <summary>
@@ -669,15 +669,15 @@ public abstract class ScrollHostPanel : Panel
     /// </summary>
     public void RemoveScrolling(ScrollChangedHandler posChangeHandler)
     {
-        ScrollChangedHandler __current = _scrolling;
-        ScrollChangedHandler __temp;
+        ScrollChangedHandler current = _scrolling;
+        ScrollChangedHandler previous;
         do
         {
-            __temp = __current;
-            ScrollChangedHandler remaining = (ScrollChangedHandler)Delegate.Remove(__temp, posChangeHandler);
-            __current = System.Threading.Interlocked.CompareExchange<ScrollChangedHandler>(ref _scrolling, remaining, __temp);
+            previous = current;
+            ScrollChangedHandler remaining = (ScrollChangedHandler)Delegate.Remove(previous, posChangeHandler);
+            current = System.Threading.Interlocked.CompareExchange<ScrollChangedHandler>(ref _scrolling, remaining, previous);
         }
-        while ((Delegate)__current != (Delegate)__temp);
+        while (current != previous);
     }
 
     /// <summary>
@@ -694,28 +694,28 @@ public abstract class ScrollHostPanel : Panel
 
     public void AddScrolled(ScrollChangedHandler posChangeHandler)
     {
-        ScrollChangedHandler __current = _scrolled;
-        ScrollChangedHandler __temp;
+        ScrollChangedHandler current = _scrolled;
+        ScrollChangedHandler previous;
         do
         {
-            __temp = __current;
-            ScrollChangedHandler combined = (ScrollChangedHandler)Delegate.Combine(__temp, posChangeHandler);
-            __current = System.Threading.Interlocked.CompareExchange<ScrollChangedHandler>(ref _scrolled, combined, __temp);
+            previous = current;
+            ScrollChangedHandler combined = (ScrollChangedHandler)Delegate.Combine(previous, posChangeHandler);
+            current = System.Threading.Interlocked.CompareExchange<ScrollChangedHandler>(ref _scrolled, combined, previous);
         }
-        while ((Delegate)__current != (Delegate)__temp);
+        while (current != previous);
     }
 
     public void RemoveScrolled(ScrollChangedHandler posChangeHandler)
     {
-        ScrollChangedHandler __current = _scrolled;
-        ScrollChangedHandler __temp;
+        ScrollChangedHandler current = _scrolled;
+        ScrollChangedHandler previous;
         do
         {
-            __temp = __current;
-            ScrollChangedHandler remaining = (ScrollChangedHandler)Delegate.Remove(__temp, posChangeHandler);
-            __current = System.Threading.Interlocked.CompareExchange<ScrollChangedHandler>(ref _scrolled, remaining, __temp);
+            previous = current;
+            ScrollChangedHandler remaining = (ScrollChangedHandler)Delegate.Remove(previous, posChangeHandler);
+            current = System.Threading.Interlocked.CompareExchange<ScrollChangedHandler>(ref _scrolled, remaining, previous);
         }
-        while ((Delegate)__current != (Delegate)__temp);
+        while (current != previous);
     }
 
     protected virtual void OnScrolled(ScrollOffset e)
