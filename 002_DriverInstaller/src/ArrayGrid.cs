@@ -9,11 +9,11 @@ public sealed class ArrayGrid : GridCell
     #region Fields
 
     private Array dataArray;
-    private Cell2 dataColumn;
+    private Cell2 dataCell;
     private bool selectable;
-    private Cell2 headerColumn = new ColumnHeaderCell();
-    private Cell2 rowHeaderColumn = new ReadOnlyCell();
-    private Cell2 cornerColumn = new GridHeaderConfig();
+    private Cell2 headerCell = new ColumnHeaderCell();
+    private Cell2 rowHeaderCell = new ReadOnlyCell();
+    private Cell2 cornerCell = new GridHeaderConfig();
 
     #endregion
 
@@ -46,12 +46,12 @@ public sealed class ArrayGrid : GridCell
 
     protected override GridViewBase CreateView()
     {
-        return new ArrayGridView(this);
+        return new ArrayGridColumns(this);
     }
 
     protected override GridLayoutBase CreateLayout()
     {
-        return new ItemHolder(this);
+        return new ArrayGridRows(this);
     }
 
     /// <summary>
@@ -63,23 +63,23 @@ public sealed class ArrayGrid : GridCell
         // fixed row and column, (0,0) is the corner, (0,3) a header, (3,0) a row header and (2,2)
         // data.
         if (row < GetFixedRows() && column < GetFixedColumns())
-            return cornerColumn;
+            return cornerCell;
         if (row < GetFixedRows())
-            return headerColumn;
+            return headerCell;
         if (column < GetFixedColumns())
-            return rowHeaderColumn;
+            return rowHeaderCell;
         // Null while no array is set.
-        return dataColumn;
+        return dataCell;
     }
 
-    public ArrayGridView GetGridView()
+    public ArrayGridColumns GetArrayGridColumns()
     {
-        return (ArrayGridView)GetCurrentView();
+        return (ArrayGridColumns)GetCurrentView();
     }
 
-    public ItemHolder GetGridLayout()
+    public ArrayGridRows GetArrayGridRows()
     {
-        return (ItemHolder)GetCurrentLayout();
+        return (ArrayGridRows)GetCurrentLayout();
     }
 
     #region Public custom DataSource methods
@@ -111,66 +111,66 @@ public sealed class ArrayGrid : GridCell
     /// </summary>
     protected void RebuildGrid()
     {
-        SetDataColumn(null);
+        SetDataCell(null);
 
         if (dataArray != null)
         {
             // A new data cell is built on every rebuild. Its editor is chosen from the element
             // type, so an int[,] gets the default editor for Int32.
-            dataColumn = new EditableCell();
-            dataColumn.GetModel().SetValueModel(new EditableValueModel());
-            dataColumn.SetEditor(CellEditorFactory.CreateDefaultEditor(dataArray.GetType().GetElementType()));
+            dataCell = new EditableCell();
+            dataCell.GetModel().SetValueModel(new EditableValueModel());
+            dataCell.SetEditor(CellEditorFactory.CreateDefaultEditor(dataArray.GetType().GetElementType()));
         }
 
         // The view and layout are refreshed after the data cell is replaced, so they pick up the
         // new cell.
-        GetGridView().RefreshView();
-        GetGridLayout().RefreshLayout();
+        GetArrayGridColumns().RefreshView();
+        GetArrayGridRows().RefreshLayout();
     }
 
     #endregion
 
-    public Cell2 GetHeaderColumn()
+    public Cell2 GetHeaderCell()
     {
-        return headerColumn;
+        return headerCell;
     }
 
     /// <summary>
     /// Changing the header, row header, corner or data cell does not refresh the grid. A rebuild or
     /// redraw is needed for it to show.
     /// </summary>
-    public void SetHeaderColumn(Cell2 value)
+    public void SetHeaderCell(Cell2 value)
     {
-        headerColumn = value;
+        headerCell = value;
     }
 
-    public Cell2 GetRowHeaderColumn()
+    public Cell2 GetRowHeaderCell()
     {
-        return rowHeaderColumn;
+        return rowHeaderCell;
     }
 
-    public void SetRowHeaderColumn(Cell2 value)
+    public void SetRowHeaderCell(Cell2 value)
     {
-        rowHeaderColumn = value;
+        rowHeaderCell = value;
     }
 
-    public Cell2 GetCornerColumn()
+    public Cell2 GetCornerCell()
     {
-        return cornerColumn;
+        return cornerCell;
     }
 
-    public void SetCornerColumn(Cell2 value)
+    public void SetCornerCell(Cell2 value)
     {
-        cornerColumn = value;
+        cornerCell = value;
     }
 
-    public Cell2 GetDataColumn()
+    public Cell2 GetDataCell()
     {
-        return dataColumn;
+        return dataCell;
     }
 
-    public void SetDataColumn(Cell2 value)
+    public void SetDataCell(Cell2 value)
     {
-        dataColumn = value;
+        dataCell = value;
     }
 }

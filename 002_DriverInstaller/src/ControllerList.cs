@@ -3,15 +3,15 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 /// <summary>
-/// Composite controller: each grid event is passed on to every tool in the list, so several
+/// Composite controller: each grid event is passed on to every controller in the list, so several
 /// behaviours can sit behind one ICellController.
 /// </summary>
 public sealed class ControllerList : ICellController
 {
     /// <summary>
-    /// Made with the list, so the event methods can iterate it before any tool is added.
+    /// Made with the list, so the event methods can iterate it before any controller is added.
     /// </summary>
-    private ControllerList.ToolList tools = new ControllerList.ToolList();
+    private ControllerList.ControllerCollection controllers = new ControllerList.ControllerCollection();
 
     public ControllerList()
     {
@@ -19,25 +19,25 @@ public sealed class ControllerList : ICellController
 
     public ICellController GetTool(Type type)
     {
-        return tools.FindByType(type);
+        return controllers.FindByType(type);
     }
 
     public void AddTool(ICellController controller)
     {
-        tools.Add(controller);
+        controllers.Add(controller);
     }
 
     public void RemoveTool(ICellController controller)
     {
-        tools.Remove(controller);
+        controllers.Remove(controller);
     }
 
     /// <summary>
-    /// Tools receive the event in list order, one after another.
+    /// Controllers receive the event in list order, one after another.
     /// </summary>
     public void OnMouseDown(GridCellContext context, MouseEventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnMouseDown(context, e);
         }
@@ -45,7 +45,7 @@ public sealed class ControllerList : ICellController
 
     public void OnMouseUp(GridCellContext context, MouseEventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnMouseUp(context, e);
         }
@@ -53,7 +53,7 @@ public sealed class ControllerList : ICellController
 
     public void OnMouseMove(GridCellContext context, MouseEventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnMouseMove(context, e);
         }
@@ -61,7 +61,7 @@ public sealed class ControllerList : ICellController
 
     public void OnMouseHover(GridCellContext context, EventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnMouseHover(context, e);
         }
@@ -69,19 +69,19 @@ public sealed class ControllerList : ICellController
 
     public void OnMouseLeave(GridCellContext context, EventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnMouseLeave(context, e);
         }
     }
 
     /// <summary>
-    /// Every tool gets the key even after an earlier one sets e.Handled, because the loop never
+    /// Every controller gets the key even after an earlier one sets e.Handled, because the loop never
     /// checks it.
     /// </summary>
     public void OnKeyDown(GridCellContext context, KeyEventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnKeyDown(context, e);
         }
@@ -89,7 +89,7 @@ public sealed class ControllerList : ICellController
 
     public void OnKeyUp(GridCellContext context, KeyEventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnKeyUp(context, e);
         }
@@ -97,7 +97,7 @@ public sealed class ControllerList : ICellController
 
     public void OnKeyPress(GridCellContext context, KeyPressEventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnKeyPress(context, e);
         }
@@ -105,7 +105,7 @@ public sealed class ControllerList : ICellController
 
     public void OnClick(GridCellContext context, EventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnClick(context, e);
         }
@@ -113,7 +113,7 @@ public sealed class ControllerList : ICellController
 
     public void OnDoubleClick(GridCellContext context, EventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnDoubleClick(context, e);
         }
@@ -121,19 +121,19 @@ public sealed class ControllerList : ICellController
 
     public void OnMouseEnter(GridCellContext context, EventArgs e)
     {
-        for (int i = 0; i < tools.Count; i++)
+        for (int i = 0; i < controllers.Count; i++)
         {
-            tools[i].OnMouseEnter(context, e);
+            controllers[i].OnMouseEnter(context, e);
         }
     }
 
     /// <summary>
-    /// All tools run even after one sets e.Cancel, so a later tool can clear a cancel set by an
+    /// All controllers run even after one sets e.Cancel, so a later controller can clear a cancel set by an
     /// earlier one.
     /// </summary>
     public void OnValidating(GridCellContext context, CancelEventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnValidating(context, e);
         }
@@ -141,18 +141,18 @@ public sealed class ControllerList : ICellController
 
     public void OnValidated(GridCellContext context, EventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnValidated(context, e);
         }
     }
 
     /// <summary>
-    /// As with validating, a later tool's e.Cancel overwrites an earlier one's.
+    /// As with validating, a later controller's e.Cancel overwrites an earlier one's.
     /// </summary>
     public void OnClosing(GridCellContext context, CancelEventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnClosing(context, e);
         }
@@ -160,34 +160,34 @@ public sealed class ControllerList : ICellController
 
     public void OnClosed(GridCellContext context, EventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnClosed(context, e);
         }
     }
 
-    public void OnPaintOverlay(GridCellContext context, ItemState state)
+    public void OnValueChanging(GridCellContext context, ItemState state)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
-            current.OnPaintOverlay(context, state);
+            current.OnValueChanging(context, state);
         }
     }
 
     public void OnActivated(GridCellContext context, EventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnActivated(context, e);
         }
     }
 
     /// <summary>
-    /// Same as validating: each tool sees and may overwrite e.Cancel.
+    /// Same as validating: each controller sees and may overwrite e.Cancel.
     /// </summary>
     public void OnActivating(GridCellContext context, CancelEventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnActivating(context, e);
         }
@@ -195,7 +195,7 @@ public sealed class ControllerList : ICellController
 
     public void OnDeselect(GridCellContext context, EventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnDeselect(context, e);
         }
@@ -203,19 +203,19 @@ public sealed class ControllerList : ICellController
 
     public void OnDisposing(GridCellContext context, EventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnDisposing(context, e);
         }
     }
 
     /// <summary>
-    /// Stops at the first tool that refuses, and later tools are not asked. An empty list answers
+    /// Stops at the first controller that refuses, and later controllers are not asked. An empty list answers
     /// true.
     /// </summary>
     public bool CanDeactivate(GridCellContext context, EventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             if (!current.CanDeactivate(context, e))
             {
@@ -227,7 +227,7 @@ public sealed class ControllerList : ICellController
 
     public void OnDragEnter(GridCellContext context, DragEventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnDragEnter(context, e);
         }
@@ -235,7 +235,7 @@ public sealed class ControllerList : ICellController
 
     public void OnDragOver(GridCellContext context, DragEventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnDragOver(context, e);
         }
@@ -243,7 +243,7 @@ public sealed class ControllerList : ICellController
 
     public void OnDragLeave(GridCellContext context, EventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnDragLeave(context, e);
         }
@@ -251,7 +251,7 @@ public sealed class ControllerList : ICellController
 
     public void OnDragDrop(GridCellContext context, DragEventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnDragDrop(context, e);
         }
@@ -259,15 +259,15 @@ public sealed class ControllerList : ICellController
 
     public void OnGiveFeedback(GridCellContext context, GiveFeedbackEventArgs e)
     {
-        foreach (ICellController current in tools)
+        foreach (ICellController current in controllers)
         {
             current.OnGiveFeedback(context, e);
         }
     }
 
-    public sealed class ToolList : TrackedList<ICellController>
+    public sealed class ControllerCollection : TrackedList<ICellController>
     {
-        public ToolList()
+        public ControllerCollection()
         {
         }
     }

@@ -706,7 +706,7 @@ public abstract class GridCell : ScrollHostPanel
         public void OnValueChanging(GridCellContext context, ItemState state)
         {
             if (context.column != null && context.column.GetControllers() != null)
-                context.column.GetControllers().OnPaintOverlay(context, state);
+                context.column.GetControllers().OnValueChanging(context, state);
         }
 
         /// <summary>
@@ -823,11 +823,11 @@ public abstract class GridLayoutBase
 /// Rows of a grid that all have the same height; their number is set by the grid's view when it
 /// learns the size of the data.
 /// </summary>
-public abstract class ItemHolderBase : GridLayoutBase
+public abstract class UniformRowsBase : GridLayoutBase
 {
     private int count;
 
-    protected ItemHolderBase(GridCell target)
+    protected UniformRowsBase(GridCell target)
         : base(target)
     {
     }
@@ -863,12 +863,12 @@ public abstract class ItemHolderBase : GridLayoutBase
 /// Columns of an ArrayGrid: one header column and one column for each column of the array, all
 /// of the same width. Refreshing it reads the size of the array, for the rows as well.
 /// </summary>
-public sealed class ArrayGridView : GridViewBase
+public sealed class ArrayGridColumns : GridViewBase
 {
     private const int ColumnWidth = 80;
     private int count;
 
-    public ArrayGridView(ArrayGrid grid)
+    public ArrayGridColumns(ArrayGrid grid)
         : base(grid)
     {
         // The array is shown below a header row and right of a header column.
@@ -893,12 +893,12 @@ public sealed class ArrayGridView : GridViewBase
         if (data == null)
         {
             count = 0;
-            grid.GetGridLayout().SetCount(0);
+            grid.GetArrayGridRows().SetCount(0);
         }
         else
         {
             count = grid.GetFixedColumns() + data.GetLength(1);
-            grid.GetGridLayout().SetCount(grid.GetFixedRows() + data.GetLength(0));
+            grid.GetArrayGridRows().SetCount(grid.GetFixedRows() + data.GetLength(0));
         }
         base.RefreshView();
     }

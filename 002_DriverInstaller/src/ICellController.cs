@@ -26,7 +26,7 @@ public interface ICellController
     /// <summary>
     /// The value of the cell is about to change; the state holds the old and the new value.
     /// </summary>
-    void OnPaintOverlay(GridCellContext context, ItemState state);
+    void OnValueChanging(GridCellContext context, ItemState state);
     void OnActivated(GridCellContext context, EventArgs e);
     void OnActivating(GridCellContext context, CancelEventArgs e);
     void OnDeselect(GridCellContext context, EventArgs e);

@@ -10,13 +10,13 @@ public sealed class ItemHandlerPanel : ItemPanelBase
     {
     }
 
-    public override void HandleItemAction(GridCellContext context, ItemState state)
+    public override void HandleValueChanging(GridCellContext context, ItemState state)
     {
-        base.HandleItemAction(context, state);
+        base.HandleValueChanging(context, state);
     }
 
-    public override void HandleItemCancel(GridCellContext context, CancelEventArgs e)
+    public override void HandleValidating(GridCellContext context, CancelEventArgs e)
     {
-        base.HandleItemCancel(context, e);
+        base.HandleValidating(context, e);
     }
 }

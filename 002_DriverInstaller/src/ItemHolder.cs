@@ -1,17 +1,17 @@
 /// <summary>
-/// Holds an array grid.
+/// The rows of an array grid.
 /// </summary>
-public sealed class ItemHolder : ItemHolderBase
+public sealed class ArrayGridRows : UniformRowsBase
 {
-    public ItemHolder(ArrayGrid grid)
+    public ArrayGridRows(ArrayGrid grid)
         : base(grid)
     {
     }
 
     /// <summary>
-    /// Gets the held array grid.
+    /// Gets the array grid the rows belong to.
     /// </summary>
-    public ArrayGrid GetItem()
+    public ArrayGrid GetArrayGrid()
     {
         // The constructor only takes an ArrayGrid as the target, and this cast relies on that.
         return (ArrayGrid)GetTarget();

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 /// <summary>
 /// Base class of the cell controllers: answers every cell event by doing nothing, so a
 /// controller overrides only the events it handles. A value change is passed on to
-/// HandleItemAction and a validation to HandleItemCancel.
+/// HandleValueChanging and a validation to HandleValidating.
 /// </summary>
 public abstract class ItemPanelBase : ICellController
 {
@@ -58,11 +58,11 @@ public abstract class ItemPanelBase : ICellController
     }
 
     /// <summary>
-    /// Passes the validation on to HandleItemCancel, which may cancel it.
+    /// Passes the validation on to HandleValidating, which may cancel it.
     /// </summary>
     public virtual void OnValidating(GridCellContext sender, CancelEventArgs e)
     {
-        HandleItemCancel(sender, e);
+        HandleValidating(sender, e);
     }
 
     public virtual void OnValidated(GridCellContext sender, EventArgs e)
@@ -78,11 +78,11 @@ public abstract class ItemPanelBase : ICellController
     }
 
     /// <summary>
-    /// Passes the value change on to HandleItemAction.
+    /// Passes the value change on to HandleValueChanging.
     /// </summary>
-    public virtual void OnPaintOverlay(GridCellContext sender, ItemState state)
+    public virtual void OnValueChanging(GridCellContext sender, ItemState state)
     {
-        HandleItemAction(sender, state);
+        HandleValueChanging(sender, state);
     }
 
     public virtual void OnActivated(GridCellContext sender, EventArgs e)
@@ -132,14 +132,14 @@ public abstract class ItemPanelBase : ICellController
     /// <summary>
     /// Called when the value of the cell is about to change.
     /// </summary>
-    public virtual void HandleItemAction(GridCellContext context, ItemState state)
+    public virtual void HandleValueChanging(GridCellContext context, ItemState state)
     {
     }
 
     /// <summary>
     /// Called when the value of the cell is validated; setting e.Cancel refuses it.
     /// </summary>
-    public virtual void HandleItemCancel(GridCellContext context, CancelEventArgs e)
+    public virtual void HandleValidating(GridCellContext context, CancelEventArgs e)
     {
     }
 }
