@@ -49,7 +49,7 @@ public sealed class DatedEntry : IDatedEntry
     this.cell = new SourceGrid.Cells.Views.Cell();
     // Each entry gets its own cell view with a one-pixel black rectangle border; replacing it
     // through SetCell drops this border.
-    this.cell.SetBorder((IBorder)DevAge.Drawing.RectangleBorder.RectangleBlack1Width);
+    this.cell.SetBorder(DevAge.Drawing.RectangleBorder.RectangleBlack1Width);
   }
 
   /// <summary>
