@@ -7,8 +7,8 @@ using System.ComponentModel;
 /// the text does not parse.
 /// </summary>
 public sealed class FormattedTextBox : TextBox {
-	bool mAdmitNull = false;
-	ValueFormatter mDataBind = null;
+	bool mUseFormatter = false;
+	ValueFormatter mFormatter = null;
 	public FormattedTextBox() {}
 
 	protected override void OnValidating(CancelEventArgs e) {
@@ -19,7 +19,7 @@ public sealed class FormattedTextBox : TextBox {
 			e.Cancel = true;
 		} else {
 			if (UseFormatter() && Formatter() != null) {
-				if (Formatter().DisplayNull) {
+				if (Formatter().UseDisplayText) {
 					Text = Formatter().GetDisplay(mValue);
 				} else {
 					Text = Formatter().GetDisplayValue(mValue);
@@ -28,20 +28,20 @@ public sealed class FormattedTextBox : TextBox {
 		}
 	}
 
-	public bool UseFormatter() {return mAdmitNull;}
-	public void SetUseFormatter(bool pValue) {mAdmitNull = pValue;}
-	public ValueFormatter Formatter() {return mDataBind;}
+	public bool UseFormatter() {return mUseFormatter;}
+	public void SetUseFormatter(bool pValue) {mUseFormatter = pValue;}
+	public ValueFormatter Formatter() {return mFormatter;}
 	public void SetFormatter(ValueFormatter pValue) {
 		// Unhooking the old formatter first prevents it from keeping this control alive and
 		// raising refreshes on it.
-		if (mDataBind != pValue) {
-			if (mDataBind != null) {mDataBind.ValueChanged -= new EventHandler(DataBind_ValueChanged);}
-			mDataBind = pValue;
-			if (mDataBind != null) {mDataBind.ValueChanged += new EventHandler(DataBind_ValueChanged);}
+		if (mFormatter != pValue) {
+			if (mFormatter != null) {mFormatter.Changed -= new EventHandler(Formatter_Changed);}
+			mFormatter = pValue;
+			if (mFormatter != null) {mFormatter.Changed += new EventHandler(Formatter_Changed);}
 			RefreshFromFormatter();
 		}
 	}
-	private void DataBind_ValueChanged(object sender, EventArgs e) {
+	private void Formatter_Changed(object sender, EventArgs e) {
 		RefreshFromFormatter();
 	}
 
@@ -74,7 +74,7 @@ public sealed class FormattedTextBox : TextBox {
 
 	public void SetValue(object pValue) {
 		if (Formatter() != null) {
-			if (Formatter().DisplayNull) {
+			if (Formatter().UseDisplayText) {
 				Text = Formatter().GetDisplay(pValue);
 			} else {
 				Text = Formatter().GetDisplayValue(pValue);

@@ -103,7 +103,7 @@ public class ValueFormatter
 {
     private Type valueType;
     private CultureInfo culture = CultureInfo.CurrentCulture;
-    private bool displayNull;
+    private bool useDisplayText;
 
     /// <summary>
     /// Raised when a value is turned into the text shown for it.
@@ -123,7 +123,7 @@ public class ValueFormatter
     /// <summary>
     /// Raised when a setting of the formatter changes.
     /// </summary>
-    public event EventHandler ValueChanged;
+    public event EventHandler Changed;
 
     public ValueFormatter()
     {
@@ -143,14 +143,14 @@ public class ValueFormatter
     /// Whether text boxes show the display text of a value (GetDisplay) rather than its plain
     /// text (GetDisplayValue).
     /// </summary>
-    public bool DisplayNull
+    public bool UseDisplayText
     {
-        get { return displayNull; }
+        get { return useDisplayText; }
         set
         {
-            if (displayNull != value)
+            if (useDisplayText != value)
             {
-                displayNull = value;
+                useDisplayText = value;
                 OnChanged(EventArgs.Empty);
             }
         }
@@ -172,8 +172,8 @@ public class ValueFormatter
 
     protected void OnChanged(EventArgs e)
     {
-        if (ValueChanged != null)
-            ValueChanged(this, e);
+        if (Changed != null)
+            Changed(this, e);
     }
 
     /// <summary>
