@@ -4,40 +4,40 @@ using System.Reflection;
 public abstract class NamedEntry
 {
     private string name;
-    private string trafficCode;
-    private EntryKind columnType;
+    private string userSid;
+    private EntryKind kind;
 
 	private NamedEntryView view;
 
     internal NamedEntry(string name, 
-        string trafficCode,
-        EntryKind column_type)
+        string userSid,
+        EntryKind kind)
     {
-        // The machine group (WinApis) never keeps a code, whatever the caller passed.
-        if (column_type == EntryKind.WinApis)
+        // The machine group (WinApis) never keeps a user SID, whatever the caller passed.
+        if (kind == EntryKind.WinApis)
         {
-            // the machine group has no code
-            trafficCode = null;
+            // the machine group has no user SID
+            userSid = null;
         }
 
         this.name = name;
-        this.trafficCode = trafficCode;
-        this.columnType = column_type;
+        this.userSid = userSid;
+        this.kind = kind;
     }
 
     public string GetVersion()
     {
-        return trafficCode;
+        return userSid;
     }
 
     public EntryKind GetKind()
     {
-        return columnType;
+        return kind;
     }
 
     public abstract bool IsAvailable();
 
-    public abstract string GetValue(string tableName);
+    public abstract string GetValue(string property);
     
     /// <summary>
     /// Returns the view of this entry, created on first use
