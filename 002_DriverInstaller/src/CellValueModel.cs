@@ -39,9 +39,9 @@ public sealed class CellValueModel : CellModelBase, SourceGrid.Cells.Models.IVal
   /// <summary>
   /// Return the value of the current position.
   /// </summary>
-  /// <param name="objPosition">The position.</param>
+  /// <param name="objContext">The context of the cell.</param>
   /// <returns></returns>
-  public object GetValue(GridCellContext objPosition)
+  public object GetValue(GridCellContext objContext)
   {
     return this.value;
   }
@@ -49,9 +49,9 @@ public sealed class CellValueModel : CellModelBase, SourceGrid.Cells.Models.IVal
   /// <summary>
   /// Set a new value of the current position.
   /// </summary>
-  /// <param name="objPosition">The position.</param>
+  /// <param name="objContext">The context of the cell.</param>
   /// <param name="objValue">The new object value.</param>
-  public void SetValue(GridCellContext objPosition, object objValue)
+  public void SetValue(GridCellContext objContext, object objValue)
   {
     // Equal values, including null against an empty string, return without raising either
     // notification.
@@ -62,14 +62,14 @@ public sealed class CellValueModel : CellModelBase, SourceGrid.Cells.Models.IVal
     // read back from the event, so the handler can replace it.
     ItemState objEvent = new ItemState(this.value, objValue);
 
-    if (objPosition.grid != null)
-      objPosition.grid.GetController().OnValueChanging(objPosition, objEvent);
+    if (objContext.grid != null)
+      objContext.grid.GetController().OnValueChanging(objContext, objEvent);
     
     // The second notification is sent only after the new value is in place.
     this.value = objEvent.GetNewValue();
 
-    if (objPosition.grid != null)
-      objPosition.grid.GetController().OnValueChanged(objPosition, EventArgs.Empty);
+    if (objContext.grid != null)
+      objContext.grid.GetController().OnValueChanged(objContext, EventArgs.Empty);
   }
 
   /// <summary>
@@ -84,14 +84,14 @@ public sealed class CellValueModel : CellModelBase, SourceGrid.Cells.Models.IVal
     if ( objValue == this.value )
       return true;
 
-    object obj2 = this.value;
-    if (obj2 == null)
-      obj2 = string.Empty;
+    object objCurrent = this.value;
+    if (objCurrent == null)
+      objCurrent = string.Empty;
 
     if (objValue == null)
       objValue = string.Empty;
 
-    return objValue.Equals(obj2);
+    return objValue.Equals(objCurrent);
   }
 
   #endregion

@@ -144,11 +144,11 @@ public sealed class DatedEntry : IDatedEntry
   /// Determines whether the calendar entry is for the given DateTime
   /// </summary>
   /// <returns></returns>
-  public bool IsActiveOn(DateTime objIntoDay )
+  public bool IsActiveOn(DateTime objDate )
   {
     // The range is half-open: an entry is active from its start date up to but not including its
     // end date, so an entry whose start equals its end is never active.
-    return (this.startDate <= objIntoDay && this.endDate > objIntoDay);
+    return (this.startDate <= objDate && this.endDate > objDate);
   }
 
   /// <summary>

@@ -16,9 +16,9 @@ public sealed class EntryCollection : DictionaryBase {
 	public void Add(Entry pItem) {Dictionary.Add(pItem.GetColumnName(), pItem);}
 	public bool Contains(string pColumnName) {return Dictionary.Contains(pColumnName);}
 	public bool ContainsKey(string pColumnName) {return Dictionary.Contains(pColumnName);}
-	public bool ContainsEntry(Entry pBind) {
-		foreach(Entry mBind in this.Dictionary.Values) {
-			if (mBind == pBind) return true;
+	public bool ContainsEntry(Entry pEntry) {
+		foreach(Entry mEntry in this.Dictionary.Values) {
+			if (mEntry == pEntry) return true;
 		}
 		return false;
 	}
@@ -32,8 +32,8 @@ public sealed class EntryCollection : DictionaryBase {
 		Entry[] mArray = new Entry[Count];
 		for(int i=0; i<mArray.Length; i++) {
 			// Linear scan per position, so this is quadratic in the number of entries.
-			foreach(Entry mBind in Values) {
-				if (mBind.GetIndex() == i) {mArray[i]=mBind; break;}
+			foreach(Entry mEntry in Values) {
+				if (mEntry.GetIndex() == i) {mArray[i]=mEntry; break;}
 			}
 			if (mArray[i] == null) throw new IndexOutOfRangeError(i);
 		}

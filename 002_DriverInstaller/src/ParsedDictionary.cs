@@ -16,11 +16,11 @@ public sealed class ParsedDictionary : StringDictionary {
 		Regex OutputRegex = new Regex(SystemConst.REGOUTFORMAT, RegexOptions.IgnoreCase | RegexOptions.Compiled);
 		MatchCollection MyMatches = OutputRegex.Matches(pFormat);
 		// With no match at all there are no parts.
-		string[] Outpu = new string[Math.Max(MyMatches.Count - 1, 0)];
+		string[] Parts = new string[Math.Max(MyMatches.Count - 1, 0)];
 		for(int i = 1; i < MyMatches.Count; i++) {
-			Outpu[i - 1] = MyMatches[i].Value.Trim();
+			Parts[i - 1] = MyMatches[i].Value.Trim();
 		}
-		BuildFormat(Outpu);
+		BuildFormat(Parts);
 	}
 
 	public ParsedDictionary(string[] pFormat) {BuildFormat(pFormat);}

@@ -10,28 +10,28 @@ public sealed class ReflectedEditor : EditableCell
         this.GetModel().SetValueModel(new ColumnValueModel());
     }
 
-    public static Cell2 CreateForType(Type t, bool enableEdit)
+    public static Cell2 CreateForType(Type type, bool enableEdit)
     {
-        Cell2 ed;
+        Cell2 cell;
         // Booleans get a check box cell with no editor assigned here. Every other type gets the
         // default editor for that type.
-        if (t == typeof(bool))
+        if (type == typeof(bool))
         {
-            ed = new CheckBoxCell();
+            cell = new CheckBoxCell();
         }
         else
         {
-            ed = new ReflectedEditor();
-            ed.SetEditor(CellEditorFactory.CreateDefaultEditor(t));
+            cell = new ReflectedEditor();
+            cell.SetEditor(CellEditorFactory.CreateDefaultEditor(type));
         }
 
         // When no editor is set, the cell is returned without these settings.
-        if (ed.GetEditor() != null)
+        if (cell.GetEditor() != null)
         {
-            ed.GetEditor().SetAllowNull(true);
-            ed.GetEditor().EnableEdit = enableEdit;
+            cell.GetEditor().SetAllowNull(true);
+            cell.GetEditor().EnableEdit = enableEdit;
         }
 
-        return ed;
+        return cell;
     }
 }

@@ -15,39 +15,39 @@ public static class RichTextHelper
   /// </summary>
   public static DevAge.Windows.Forms.RichText CreateStyledRichText( string val, System.Drawing.FontStyle objFontStyle )
   {
-    string xret = string.Empty;
-    RichTextBox objRichText = new RichTextBox();
+    string rtf = string.Empty;
+    RichTextBox objRichTextBox = new RichTextBox();
     try 
     { 
-      objRichText.Text = val;
+      objRichTextBox.Text = val;
       if (objFontStyle != System.Drawing.FontStyle.Regular)
       {
         // update the font of the rtf 
-        objRichText.Font = new System.Drawing.Font(objRichText.Font, objFontStyle);
+        objRichTextBox.Font = new System.Drawing.Font(objRichTextBox.Font, objFontStyle);
       }
-      xret = objRichText.Rtf;
+      rtf = objRichTextBox.Rtf;
     }
     catch (Exception) 
     { 
-      objRichText.Text = String.Empty;
-      xret = objRichText.Rtf;
+      objRichTextBox.Text = String.Empty;
+      rtf = objRichTextBox.Rtf;
     }
-    objRichText.Dispose();
-    return new DevAge.Windows.Forms.RichText(xret);
+    objRichTextBox.Dispose();
+    return new DevAge.Windows.Forms.RichText(rtf);
   }
 
   public static string ExtractText( DevAge.Windows.Forms.RichText objRichText )
   {
-    string xret = string.Empty;
-    RichTextBox objTemp = new RichTextBox();
+    string text = string.Empty;
+    RichTextBox objRichTextBox = new RichTextBox();
     try 
     { 
-      objTemp.Rtf = objRichText.Rtf; 
-      xret = objTemp.Text;
+      objRichTextBox.Rtf = objRichText.Rtf; 
+      text = objRichTextBox.Text;
     }
     catch (Exception) {}
-    objTemp.Dispose();
-    return xret;
+    objRichTextBox.Dispose();
+    return text;
   }
 
   public static string ExtractCleanText( DevAge.Windows.Forms.RichText objRichText )
