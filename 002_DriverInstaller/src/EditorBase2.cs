@@ -10,7 +10,7 @@ public abstract class EditorBase2 : SourceGrid.Cells.Editors.EditorBase
 {
     #region <<Private variables>>
     private Control control;
-    private GridCell editContext;
+    private GridCell attachedGrid;
     private LinkedControl linkedControl;
     private bool ending;
     private KeyPressEventHandler keyPressHandler;
@@ -63,14 +63,14 @@ public abstract class EditorBase2 : SourceGrid.Cells.Editors.EditorBase
     /// <summary>
     /// Gets the grid the control is attached to.
     /// </summary>
-    public GridCell EditContext()
+    public GridCell AttachedGrid()
     {
-        return editContext;
+        return attachedGrid;
     }
 
     private bool IsAttached()
     {
-        return editContext != null;
+        return attachedGrid != null;
     }
     #endregion
 
@@ -80,7 +80,7 @@ public abstract class EditorBase2 : SourceGrid.Cells.Editors.EditorBase
     /// </summary>
     private void Attach(GridCell grid)
     {
-        editContext = grid;
+        attachedGrid = grid;
         // The position starts empty. StartEditing moves it onto the edited cell.
         linkedControl = new LinkedControl(Control(), SourceGrid.Position.Empty);
         Control().Hide();

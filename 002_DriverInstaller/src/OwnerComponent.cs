@@ -59,8 +59,8 @@ public class OwnerComponent : GridCell
             return null;
         PropertyDefinition definition = definitions.GetAt(row);
         if (column < GetFixedColumns())
-            return definition.GetPrimaryConverter();
-        return definition.GetConverter(GetRows().IndexToDataSourceIndex(column));
+            return definition.GetHeaderCell();
+        return definition.GetCell(GetRows().IndexToDataSourceIndex(column));
     }
 
     /// <summary>
@@ -193,14 +193,14 @@ public class OwnerComponent : GridCell
 
 /// <summary>
 /// A condition under which a PropertyDefinition shows the items of some rows with another cell:
-/// Matches picks the items, CreateConverter makes the cell for them from the definition's
+/// Matches picks the items, CreateCell makes the cell for them from the definition's
 /// fallback cell (a copy of it, which the filter may change).
 /// </summary>
-public abstract class ConverterFilter
+public abstract class CellFilter
 {
     public abstract bool Matches(PropertyDefinition column, int row, object item);
 
-    public virtual Cell2 CreateConverter(Cell2 fallback)
+    public virtual Cell2 CreateCell(Cell2 fallback)
     {
         EditableCell cell = fallback as EditableCell;
         return cell == null ? fallback : cell.Clone();

@@ -9,25 +9,25 @@ public sealed class PropertyDefinition : PropertyDescriptorBase
 {
     private string m_propertyName;
     private PropertyDescriptor m_descriptor;
-    private Cell2 m_primaryConverter;
-    private Cell2 m_fallbackConverter;
-    private List<ConverterFilter> m_filters = new List<ConverterFilter>();
-    private Dictionary<ConverterFilter, Cell2> m_filterConverters = new Dictionary<ConverterFilter, Cell2>();
+    private Cell2 m_headerCell;
+    private Cell2 m_fallbackCell;
+    private List<CellFilter> m_filters = new List<CellFilter>();
+    private Dictionary<CellFilter, Cell2> m_filterCells = new Dictionary<CellFilter, Cell2>();
 
     #region Constructors
     public PropertyDefinition(OwnerComponent owner)
         : base(owner)
     {
-        m_primaryConverter = new TextLabel(string.Empty);
-        m_fallbackConverter = new ReflectedEditor();
+        m_headerCell = new TextLabel(string.Empty);
+        m_fallbackCell = new ReflectedEditor();
     }
 
-    public PropertyDefinition(OwnerComponent owner, Cell2 primaryConverter, Cell2 fallbackConverter, string propertyName)
+    public PropertyDefinition(OwnerComponent owner, Cell2 headerCell, Cell2 fallbackCell, string propertyName)
         : base(owner)
     {
         m_propertyName = propertyName;
-        m_primaryConverter = primaryConverter;
-        m_fallbackConverter = fallbackConverter;
+        m_headerCell = headerCell;
+        m_fallbackCell = fallbackCell;
     }
     #endregion
 
@@ -74,27 +74,27 @@ public sealed class PropertyDefinition : PropertyDescriptorBase
         return m_descriptor;
     }
 
-    public Cell2 GetPrimaryConverter()
+    public Cell2 GetHeaderCell()
     {
-        return m_primaryConverter;
+        return m_headerCell;
     }
 
-    public void SetPrimaryConverter(Cell2 converter)
+    public void SetHeaderCell(Cell2 cell)
     {
-        m_primaryConverter = converter;
+        m_headerCell = cell;
     }
 
-    public Cell2 GetFallbackConverter()
+    public Cell2 GetFallbackCell()
     {
-        return m_fallbackConverter;
+        return m_fallbackCell;
     }
 
-    public void SetFallbackConverter(Cell2 converter)
+    public void SetFallbackCell(Cell2 cell)
     {
-        m_fallbackConverter = converter;
+        m_fallbackCell = cell;
     }
 
-    public List<ConverterFilter> GetFilters()
+    public List<CellFilter> GetFilters()
     {
         return m_filters;
     }
@@ -102,29 +102,29 @@ public sealed class PropertyDefinition : PropertyDescriptorBase
     /// <summary>
     /// Returns the cell for the given row, using the first filter that matches.
     /// </summary>
-    public Cell2 GetConverter(int row)
+    public Cell2 GetCell(int row)
     {
         // Filters are tried in list order and the first match wins; with no match the fallback
-        // converter is returned itself.
+        // cell is returned itself.
         object value = GetOwner().GetDataSource().GetItem(row);
 
-        foreach (ConverterFilter filter in GetFilters())
+        foreach (CellFilter filter in GetFilters())
         {
             if (filter.Matches(this, row, value))
             {
-                Cell2 converter;
-                // One converter is made per filter from the fallback and reused for every row;
-                // changing the fallback later does not affect converters already made.
-                if (!m_filterConverters.TryGetValue(filter, out converter))
+                Cell2 cell;
+                // One cell is made per filter from the fallback and reused for every row;
+                // changing the fallback later does not affect cells already made.
+                if (!m_filterCells.TryGetValue(filter, out cell))
                 {
-                    converter = filter.CreateConverter(GetFallbackConverter());
-                    m_filterConverters.Add(filter, converter);
+                    cell = filter.CreateCell(GetFallbackCell());
+                    m_filterCells.Add(filter, cell);
                 }
 
-                return converter;
+                return cell;
             }
         }
 
-        return GetFallbackConverter();
+        return GetFallbackCell();
     }
 }
