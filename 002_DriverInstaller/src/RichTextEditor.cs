@@ -29,42 +29,42 @@ public sealed class RichTextEditor : GridBase
         return (SourceGrid.Cells.Models.RichTextBox) this.GetModel().FindModel(typeof(SourceGrid.Cells.Models.RichTextBox));
     }
 
-    public System.Drawing.Font GetSelectionFont2()
+    public System.Drawing.Font GetSelectionFont()
     {
         return GetRichTextModel().GetSelectionFont(GetCellContext());
     }
 
-    public void SetSelectionFont2(System.Drawing.Font font)
+    public void SetSelectionFont(System.Drawing.Font font)
     {
         GetRichTextModel().SetSelectionFont(GetCellContext(), font);
     }
 
-    public System.Drawing.Color GetSelectionColor2()
+    public System.Drawing.Color GetSelectionColor()
     {
         return GetRichTextModel().GetSelectionColor(GetCellContext());
     }
 
-    public void SetSelectionColor2(System.Drawing.Color color)
+    public void SetSelectionColor(System.Drawing.Color color)
     {
         GetRichTextModel().SetSelectionColor(GetCellContext(), color);
     }
 
-    public int GetSelectionCharOffset2()
+    public int GetSelectionCharOffset()
     {
         return GetRichTextModel().GetSelectionCharOffset(GetCellContext());
     }
 
-    public void SetSelectionCharOffset2(int value)
+    public void SetSelectionCharOffset(int value)
     {
         GetRichTextModel().SetSelectionCharOffset(GetCellContext(), value);
     }
 
-    public System.Windows.Forms.HorizontalAlignment GetSelectionAlignment2()
+    public System.Windows.Forms.HorizontalAlignment GetSelectionAlignment()
     {
         return GetRichTextModel().GetSelectionAlignment(GetCellContext());
     }
 
-    public void SetSelectionAlignment2(System.Windows.Forms.HorizontalAlignment value)
+    public void SetSelectionAlignment(System.Windows.Forms.HorizontalAlignment value)
     {
         GetRichTextModel().SetSelectionAlignment(GetCellContext(), value);
     }
@@ -73,17 +73,17 @@ public sealed class RichTextEditor : GridBase
     {
         // XOR flips only the bold bit and keeps the other style flags; for example Bold|Italic
         // becomes Italic.
-        SetSelectionFont2(new System.Drawing.Font(GetSelectionFont2(), GetSelectionFont2().Style ^  System.Drawing.FontStyle.Bold));
+        SetSelectionFont(new System.Drawing.Font(GetSelectionFont(), GetSelectionFont().Style ^  System.Drawing.FontStyle.Bold));
     }
 
     public void ToggleItalic()
     {
-        SetSelectionFont2(new System.Drawing.Font(GetSelectionFont2(), GetSelectionFont2().Style ^ System.Drawing.FontStyle.Italic));
+        SetSelectionFont(new System.Drawing.Font(GetSelectionFont(), GetSelectionFont().Style ^ System.Drawing.FontStyle.Italic));
     }
 
     public void ToggleUnderline()
     {
-        SetSelectionFont2(new System.Drawing.Font(GetSelectionFont2(), GetSelectionFont2().Style ^ System.Drawing.FontStyle.Underline));
+        SetSelectionFont(new System.Drawing.Font(GetSelectionFont(), GetSelectionFont().Style ^ System.Drawing.FontStyle.Underline));
     }
 
     public void InsertText(string text)
