@@ -1,11 +1,11 @@
 using SourceGrid.Cells.Views;
 
-public class ButtonStyles : EditableCell
+public class ButtonCell : EditableCell
 {
     /// <summary>
     /// Gives the cell a button look and the shared context-menu mouse handler.
     /// </summary>
-    public ButtonStyles()
+    public ButtonCell()
     {
         this.SetView(SourceGrid.Cells.Views.Button.Default);
         this.AddController(ContextMouseHandler.Default);

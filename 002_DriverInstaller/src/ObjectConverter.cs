@@ -1,9 +1,9 @@
-public sealed class ObjectConverter : ResizableGrid
+public sealed class DefaultBehaviorRowHeader : ResizableGrid
 {
     /// <summary>
     /// Every instance gets a GridDefaultBehavior controller on its model at construction.
     /// </summary>
-    public ObjectConverter()
+    public DefaultBehaviorRowHeader()
     {
         AddController(new GridDefaultBehavior());
     }

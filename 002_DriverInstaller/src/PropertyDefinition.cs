@@ -19,7 +19,7 @@ public sealed class PropertyDefinition : PropertyDescriptorBase
         : base(owner)
     {
         m_headerCell = new TextLabel(string.Empty);
-        m_fallbackCell = new ReflectedEditor();
+        m_fallbackCell = new PropertyValueCell();
     }
 
     public PropertyDefinition(OwnerComponent owner, Cell2 headerCell, Cell2 fallbackCell, string propertyName)
@@ -33,7 +33,7 @@ public sealed class PropertyDefinition : PropertyDescriptorBase
 
     public static PropertyDefinition CreateDefault(OwnerComponent owner)
     {
-        return new PropertyDefinition(owner, new GridHeaderConfig(), new ObjectConverter(), null);
+        return new PropertyDefinition(owner, new GridHeaderConfig(), new DefaultBehaviorRowHeader(), null);
     }
 
     public OwnerComponent GetOwner()

@@ -3,9 +3,9 @@ using System;
 /// <summary>
 /// Cell that edits its value with an editor created for the value type.
 /// </summary>
-public sealed class ReflectedEditor : EditableCell
+public sealed class PropertyValueCell : EditableCell
 {
-    public ReflectedEditor()
+    public PropertyValueCell()
     {
         this.GetModel().SetValueModel(new ColumnValueModel());
     }
@@ -21,7 +21,7 @@ public sealed class ReflectedEditor : EditableCell
         }
         else
         {
-            cell = new ReflectedEditor();
+            cell = new PropertyValueCell();
             cell.SetEditor(CellEditorFactory.CreateDefaultEditor(type));
         }
 

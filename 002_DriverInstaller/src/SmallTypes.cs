@@ -37,11 +37,11 @@ public static class DateMath
 /// <summary>
 /// Base of objects bound to one cell of a grid: it keeps the context of that cell.
 /// </summary>
-public class GridBase2
+public class CellBoundObject
 {
     private GridCellContext context;
 
-    public GridBase2(GridCellContext context)
+    public CellBoundObject(GridCellContext context)
     {
         this.context = context;
     }
