@@ -102,7 +102,7 @@ namespace SourceGrid.Cells.Models
             using (Target target = new Target(context))
             {
                 Font font = target.Box.SelectionFont ?? target.Box.Font;
-                int shift = (int)(font.Height / 3);
+                int shift = font.Height / 3;
                 if (effect == TextEffect.Superscript)
                     target.Box.SelectionCharOffset = shift;
                 else if (effect == TextEffect.Subscript)
