@@ -22,7 +22,7 @@ public sealed class DatedEntry : IDatedEntry
   /// <summary>
   /// The view used to draw the cell.
   /// </summary>
-  private CellView cell;
+  private CellView view;
 
   /// <summary>
   /// The controller owning the entry
@@ -46,10 +46,10 @@ public sealed class DatedEntry : IDatedEntry
     this.title = objTitle;
     this.endDate = objEnd;
     this.startDate = objBegin;
-    this.cell = new SourceGrid.Cells.Views.Cell();
+    this.view = new SourceGrid.Cells.Views.Cell();
     // Each entry gets its own cell view with a one-pixel black rectangle border; replacing it
-    // through SetCell drops this border.
-    this.cell.SetBorder(DevAge.Drawing.RectangleBorder.RectangleBlack1Width);
+    // through SetView drops this border.
+    this.view.SetBorder(DevAge.Drawing.RectangleBorder.RectangleBlack1Width);
   }
 
   /// <summary>
@@ -122,8 +122,8 @@ public sealed class DatedEntry : IDatedEntry
   /// Gets the view used to draw the cell.
   /// </summary>
   /// <value>The cell view.</value>
-  public CellView GetCell() {
-    return this.cell;
+  public CellView GetView() {
+    return this.view;
   }
 
   /// <summary>
@@ -132,8 +132,8 @@ public sealed class DatedEntry : IDatedEntry
   /// <value>
   /// The cell view.
   /// </value>
-  public void SetCell(CellView value) {
-    this.cell = value;
+  public void SetView(CellView value) {
+    this.view = value;
   }
   
   #endregion
