@@ -46,12 +46,12 @@ public sealed class ArrayGrid : GridCell
 
     protected override GridViewBase CreateView()
     {
-        return new ArrayGridColumns(this);
+        return new ArrayGridView(this);
     }
 
     protected override GridLayoutBase CreateLayout()
     {
-        return new ArrayGridRows(this);
+        return new ItemHolder(this);
     }
 
     /// <summary>
@@ -72,14 +72,14 @@ public sealed class ArrayGrid : GridCell
         return dataCell;
     }
 
-    public ArrayGridColumns GetArrayGridColumns()
+    public ArrayGridView GetGridView()
     {
-        return (ArrayGridColumns)GetCurrentView();
+        return (ArrayGridView)GetCurrentView();
     }
 
-    public ArrayGridRows GetArrayGridRows()
+    public ItemHolder GetGridLayout()
     {
-        return (ArrayGridRows)GetCurrentLayout();
+        return (ItemHolder)GetCurrentLayout();
     }
 
     #region Public custom DataSource methods
@@ -124,8 +124,8 @@ public sealed class ArrayGrid : GridCell
 
         // The view and layout are refreshed after the data cell is replaced, so they pick up the
         // new cell.
-        GetArrayGridColumns().RefreshView();
-        GetArrayGridRows().RefreshLayout();
+        GetGridView().RefreshView();
+        GetGridLayout().RefreshLayout();
     }
 
     #endregion

@@ -1,11 +1,11 @@
 using SourceGrid.Cells.Views;
 
-public class ButtonCell : EditableCell
+public class ButtonStyles : EditableCell
 {
     /// <summary>
     /// Gives the cell a button look and the shared context-menu mouse handler.
     /// </summary>
-    public ButtonCell()
+    public ButtonStyles()
     {
         this.SetView(SourceGrid.Cells.Views.Button.Default);
         this.AddController(ContextMouseHandler.Default);

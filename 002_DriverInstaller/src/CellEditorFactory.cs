@@ -12,7 +12,7 @@ public static class CellEditorFactory
     /// Predicts the editor needed and derives it from Type
     /// Editors can be:
     /// - ListCellEditor (list of standard values)
-    /// - UITypeCellEditor
+    /// - TypeEditorCell
     /// - ConverterCellEditor
     /// </summary>
     public static EditorBase CreateDefaultEditor( Type p_oType )
@@ -53,7 +53,7 @@ public static class CellEditorFactory
         // over plain string conversion.
         if ( typeEditor != null )
         {
-            return new UITypeCellEditor(p_oType);
+            return new TypeEditorCell(p_oType);
         }
         else if ( standardValues != null )
         {
@@ -101,7 +101,7 @@ public static class CellEditorFactory
         }
         else
         {
-            UITypeCellEditor oEditorType = new UITypeCellEditor(p_oType);
+            TypeEditorCell oEditorType = new TypeEditorCell(p_oType);
             // The supplied editor replaces whatever the cell would look up from the type.
             oEditorType.GetEditorControl().SetEditor( p_oUiTypeEditor );
             oEditor = oEditorType;

@@ -80,9 +80,9 @@ public abstract class ControlEditorBase : EditorBase2
 /// Editor for values that have a UITypeEditor (images, colours, fonts, ...): the value is shown
 /// as text with a button that opens the type editor.
 /// </summary>
-public class UITypeCellEditor : EditorBase2
+public class TypeEditorCell : EditorBase2
 {
-    public UITypeCellEditor(Type type)
+    public TypeEditorCell(Type type)
         : base(type)
     {
     }

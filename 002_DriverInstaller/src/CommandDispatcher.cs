@@ -440,8 +440,8 @@ public sealed class CommandDispatcher
         DependencyResolver resolver = new DependencyResolver();
         foreach (PackageNode product in products)
         {
-            DriverAddAction operation =
-                new DriverAddAction(product);
+            DeviceInstallAction operation =
+                new DeviceInstallAction(product);
             resolver.Add(operation);
         }
 

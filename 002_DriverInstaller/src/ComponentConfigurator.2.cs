@@ -4,11 +4,11 @@ public sealed partial class ComponentConfigurator
     /// Kind of the party on whose behalf a network component is installed or removed (OBO_TOKEN_TYPE of
     /// the network configuration API), the Kind of InstallParams.
     /// </summary>
-    internal enum OBO_TOKEN_TYPE
+    internal enum SP_CLASS
     {
         /// <summary>
         /// OBO_USER: on behalf of the user.
         /// </summary>
-        OBO_USER = 1,
+        SPCLASS_ADAPTER = 1,
     }
 }

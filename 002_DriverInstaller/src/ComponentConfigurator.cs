@@ -579,7 +579,7 @@ public sealed partial class ComponentConfigurator : IDisposable
                 utilityClass = (IComponentInstaller)obj;
                 if (utilityClass == null) throw new Exception("Unable to query utility class.");
                 pPreInstallInfo = new InstallParams();
-                pPreInstallInfo.Kind = OBO_TOKEN_TYPE.OBO_USER;
+                pPreInstallInfo.Kind = SP_CLASS.SPCLASS_ADAPTER;
                 pPreInstallInfo.Reserved = null;
                 pPreInstallInfo.Name = null;
                 pPreInstallInfo.Caption = null;
@@ -661,7 +661,7 @@ public sealed partial class ComponentConfigurator : IDisposable
                 }
                 InstallParams pPreInstallInfo;
                 pPreInstallInfo = new InstallParams();
-                pPreInstallInfo.Kind = OBO_TOKEN_TYPE.OBO_USER;
+                pPreInstallInfo.Kind = SP_CLASS.SPCLASS_ADAPTER;
                 pPreInstallInfo.Reserved = null;
                 pPreInstallInfo.Name = null;
                 pPreInstallInfo.Caption = null;
@@ -757,7 +757,7 @@ public sealed partial class ComponentConfigurator : IDisposable
     internal struct InstallParams
     {
         [MarshalAs(UnmanagedType.I4)]
-        internal OBO_TOKEN_TYPE Kind;
+        internal SP_CLASS Kind;
         [MarshalAs(UnmanagedType.IUnknown)]
         internal object Reserved;
         [MarshalAs(UnmanagedType.LPWStr)]

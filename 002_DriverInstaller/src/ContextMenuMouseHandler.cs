@@ -28,13 +28,13 @@ public sealed class ContextMenuMouseHandler : ItemPanelBase
 
                 switch (sender.grid.GetSelectionMode())
                 {
-                    case GridSelectionMode.Cell:
+                    case MouseButtonKind.Cell:
                         selection.SetPositionSelected(sender.position, true);
                         break;
-                    case GridSelectionMode.Column:
+                    case MouseButtonKind.Column:
                         selection.SetColumnSelected(sender.position.Column, true);
                         break;
-                    case GridSelectionMode.Row:
+                    case MouseButtonKind.Row:
                         selection.SetRowSelected(sender.position.Row, true);
                         break;
                     default:

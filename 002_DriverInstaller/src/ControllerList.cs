@@ -11,7 +11,7 @@ public sealed class ControllerList : ICellController
     /// <summary>
     /// Made with the list, so the event methods can iterate it before any controller is added.
     /// </summary>
-    private ControllerList.ControllerCollection controllers = new ControllerList.ControllerCollection();
+    private ControllerList.ToolList controllers = new ControllerList.ToolList();
 
     public ControllerList()
     {
@@ -265,9 +265,9 @@ public sealed class ControllerList : ICellController
         }
     }
 
-    public sealed class ControllerCollection : TrackedList<ICellController>
+    public sealed class ToolList : TrackedList<ICellController>
     {
-        public ControllerCollection()
+        public ToolList()
         {
         }
     }

@@ -21,7 +21,7 @@ public abstract class GridCell : ScrollHostPanel
     private int fixedColumns;
     private bool selectable = true;
     private SelectionBase selection;
-    private GridSelectionMode selectionMode = GridSelectionMode.Cell;
+    private MouseButtonKind selectionMode = MouseButtonKind.Cell;
     private GridController controller;
     private LinkedControlList linkedControls;
     private List<ListenerBase> rangeListeners = new List<ListenerBase>();
@@ -387,7 +387,7 @@ public abstract class GridCell : ScrollHostPanel
     /// <summary>
     /// Whether a click selects a cell, its whole row or its whole column.
     /// </summary>
-    public GridSelectionMode GetSelectionMode()
+    public MouseButtonKind GetSelectionMode()
     {
         return selectionMode;
     }
@@ -407,10 +407,10 @@ public abstract class GridCell : ScrollHostPanel
             selection.ResetSelection();
         switch (selectionMode)
         {
-            case GridSelectionMode.Row:
+            case MouseButtonKind.Row:
                 selection.SetRowSelected(position.Row, true);
                 break;
-            case GridSelectionMode.Column:
+            case MouseButtonKind.Column:
                 selection.SetColumnSelected(position.Column, true);
                 break;
             default:
@@ -823,11 +823,11 @@ public abstract class GridLayoutBase
 /// Rows of a grid that all have the same height; their number is set by the grid's view when it
 /// learns the size of the data.
 /// </summary>
-public abstract class UniformRowsBase : GridLayoutBase
+public abstract class ItemHolderBase : GridLayoutBase
 {
     private int count;
 
-    protected UniformRowsBase(GridCell target)
+    protected ItemHolderBase(GridCell target)
         : base(target)
     {
     }
@@ -863,12 +863,12 @@ public abstract class UniformRowsBase : GridLayoutBase
 /// Columns of an ArrayGrid: one header column and one column for each column of the array, all
 /// of the same width. Refreshing it reads the size of the array, for the rows as well.
 /// </summary>
-public sealed class ArrayGridColumns : GridViewBase
+public sealed class ArrayGridView : GridViewBase
 {
     private const int ColumnWidth = 80;
     private int count;
 
-    public ArrayGridColumns(ArrayGrid grid)
+    public ArrayGridView(ArrayGrid grid)
         : base(grid)
     {
         // The array is shown below a header row and right of a header column.
@@ -893,12 +893,12 @@ public sealed class ArrayGridColumns : GridViewBase
         if (data == null)
         {
             count = 0;
-            grid.GetArrayGridRows().SetCount(0);
+            grid.GetGridLayout().SetCount(0);
         }
         else
         {
             count = grid.GetFixedColumns() + data.GetLength(1);
-            grid.GetArrayGridRows().SetCount(grid.GetFixedRows() + data.GetLength(0));
+            grid.GetGridLayout().SetCount(grid.GetFixedRows() + data.GetLength(0));
         }
         base.RefreshView();
     }

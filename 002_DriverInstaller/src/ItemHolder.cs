@@ -1,9 +1,9 @@
 /// <summary>
 /// The rows of an array grid.
 /// </summary>
-public sealed class ArrayGridRows : UniformRowsBase
+public sealed class ItemHolder : ItemHolderBase
 {
-    public ArrayGridRows(ArrayGrid grid)
+    public ItemHolder(ArrayGrid grid)
         : base(grid)
     {
     }

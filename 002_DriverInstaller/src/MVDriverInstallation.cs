@@ -342,14 +342,14 @@ public static class SpecialFolders
 
 #endregion
 
-#region 'DriverAddAction' class implementation
+#region 'DeviceInstallAction' class implementation
 
 /// <summary>
 /// Installs each file of a driver package.
 /// </summary>
-public sealed class DriverAddAction : DriverActionBase
+public sealed class DeviceInstallAction : DriverActionBase
 {
-    public DriverAddAction(PackageNode package)
+    public DeviceInstallAction(PackageNode package)
     {
         _package = package;
         setPackage(package);
@@ -436,9 +436,9 @@ public sealed class ColumnValueModel : CellModelBase, SourceGrid.Cells.Models.IV
 /// <summary>
 /// A job that does nothing.
 /// </summary>
-public sealed class NullJob : Job
+public sealed class NullCellEditor : Job
 {
-    public NullJob() { }
+    public NullCellEditor() { }
 
     protected override void Run()
     {

@@ -1,7 +1,7 @@
 /// <summary>
 /// What a mouse click selects in a grid: the cell, its whole column or its whole row.
 /// </summary>
-public enum GridSelectionMode
+public enum MouseButtonKind
 {
     Cell,
     Column,

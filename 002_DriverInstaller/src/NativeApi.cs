@@ -126,28 +126,28 @@ public interface ComObjectHandle
 }
 
 /// <summary>
-/// Installation context of a patch entry (MSIINSTALLCONTEXT_*). All covers all contexts.
+/// Installation context of a patch entry (MSIINSTALLCONTEXT_*). Default covers all contexts.
 /// WinApis is the machine context, whose entries carry no user SID.
 /// </summary>
 public enum EntryKind
 {
-    UserManaged = 1,
-    UserUnmanaged = 2,
+    OriginalStrings = 1,
+    TeamStrings = 2,
     WinApis = 4,
-    All = 7
+    Default = 7
 }
 
 /// <summary>
 /// State of a patch entry, also used as the state filter of the enumeration (MSIPATCHSTATE_*):
-/// applied, superseded, obsoleted; All matches every state.
+/// applied, superseded, obsoleted; GetAllEntries matches every state.
 /// </summary>
 [Flags]
 public enum EntryFlags
 {
-    Applied = 1,
-    Superseded = 2,
-    Obsoleted = 4,
-    All = 15
+    Translated = 1,
+    Detected = 2,
+    BuildEntry = 4,
+    GetAllEntries = 15
 }
 
 /// <summary>

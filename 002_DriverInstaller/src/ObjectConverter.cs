@@ -1,9 +1,9 @@
-public sealed class DefaultBehaviorRowHeader : ResizableGrid
+public sealed class ObjectConverter : ResizableGrid
 {
     /// <summary>
     /// Every instance gets a GridDefaultBehavior controller on its model at construction.
     /// </summary>
-    public DefaultBehaviorRowHeader()
+    public ObjectConverter()
     {
         AddController(new GridDefaultBehavior());
     }

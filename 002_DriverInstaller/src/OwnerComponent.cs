@@ -196,7 +196,7 @@ public class OwnerComponent : GridCell
 /// Matches picks the items, CreateCell makes the cell for them from the definition's
 /// fallback cell (a copy of it, which the filter may change).
 /// </summary>
-public abstract class CellFilter
+public abstract class ConverterFilter
 {
     public abstract bool Matches(PropertyDefinition column, int row, object item);
 

@@ -11,15 +11,15 @@ public sealed class PropertyDefinition : PropertyDescriptorBase
     private PropertyDescriptor m_descriptor;
     private Cell2 m_headerCell;
     private Cell2 m_fallbackCell;
-    private List<CellFilter> m_filters = new List<CellFilter>();
-    private Dictionary<CellFilter, Cell2> m_filterCells = new Dictionary<CellFilter, Cell2>();
+    private List<ConverterFilter> m_filters = new List<ConverterFilter>();
+    private Dictionary<ConverterFilter, Cell2> m_filterCells = new Dictionary<ConverterFilter, Cell2>();
 
     #region Constructors
     public PropertyDefinition(OwnerComponent owner)
         : base(owner)
     {
         m_headerCell = new TextLabel(string.Empty);
-        m_fallbackCell = new PropertyValueCell();
+        m_fallbackCell = new ReflectedEditor();
     }
 
     public PropertyDefinition(OwnerComponent owner, Cell2 headerCell, Cell2 fallbackCell, string propertyName)
@@ -33,7 +33,7 @@ public sealed class PropertyDefinition : PropertyDescriptorBase
 
     public static PropertyDefinition CreateDefault(OwnerComponent owner)
     {
-        return new PropertyDefinition(owner, new GridHeaderConfig(), new DefaultBehaviorRowHeader(), null);
+        return new PropertyDefinition(owner, new GridHeaderConfig(), new ObjectConverter(), null);
     }
 
     public OwnerComponent GetOwner()
@@ -94,7 +94,7 @@ public sealed class PropertyDefinition : PropertyDescriptorBase
         m_fallbackCell = cell;
     }
 
-    public List<CellFilter> GetFilters()
+    public List<ConverterFilter> GetFilters()
     {
         return m_filters;
     }
@@ -108,7 +108,7 @@ public sealed class PropertyDefinition : PropertyDescriptorBase
         // cell is returned itself.
         object value = GetOwner().GetDataSource().GetItem(row);
 
-        foreach (CellFilter filter in GetFilters())
+        foreach (ConverterFilter filter in GetFilters())
         {
             if (filter.Matches(this, row, value))
             {

@@ -3,9 +3,9 @@ using System;
 /// <summary>
 /// Cell that edits its value with an editor created for the value type.
 /// </summary>
-public sealed class PropertyValueCell : EditableCell
+public sealed class ReflectedEditor : EditableCell
 {
-    public PropertyValueCell()
+    public ReflectedEditor()
     {
         this.GetModel().SetValueModel(new ColumnValueModel());
     }
@@ -21,7 +21,7 @@ public sealed class PropertyValueCell : EditableCell
         }
         else
         {
-            cell = new PropertyValueCell();
+            cell = new ReflectedEditor();
             cell.SetEditor(CellEditorFactory.CreateDefaultEditor(type));
         }
 

@@ -4,7 +4,7 @@ using SourceGrid.Cells.Views;
 public sealed class RichTextCell : EditableCell
 {
     /// <summary>
-    /// Uses the same rich-text view, model, controller and editor as RichTextValueCell, but with the
+    /// Uses the same rich-text view, model, controller and editor as RichTextEditor, but with the
     /// shared default view.
     /// </summary>
     public RichTextCell()

@@ -3,16 +3,16 @@ using DevAge.Windows.Forms;
 using SourceGrid.Cells.Models;
 using SourceGrid.Cells.Views;
 
-public sealed class RichTextValueCell : GridBase
+public sealed class RichTextEditor : GridBase
 {
     /// <summary>
     /// Starts with no initial value.
     /// </summary>
-    public RichTextValueCell() : this(null)
+    public RichTextEditor() : this(null)
     {
     }
 
-    public RichTextValueCell(DevAge.Windows.Forms.RichText value) : base(value)
+    public RichTextEditor(DevAge.Windows.Forms.RichText value) : base(value)
     {
         this.SetView(new SourceGrid.Cells.Views.RichTextBox());
         this.GetModel().AddModel(new SourceGrid.Cells.Models.RichTextBox());

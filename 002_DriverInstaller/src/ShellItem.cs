@@ -18,7 +18,7 @@ public sealed class ShellItem : NamedEntry
     /// <param name="keyName">The name of the entry</param>
     /// <param name="productCode">The product the entry applies to, stored as its location</param>
     public ShellItem(string keyName, string productCode)
-        : this(keyName, productCode, null, EntryKind.All)
+        : this(keyName, productCode, null, EntryKind.Default)
     {
     }
 
@@ -51,7 +51,7 @@ public sealed class ShellItem : NamedEntry
     public static IEnumerable<ShellItem> Enumerate()
     {
         // With no filters, every entry the native enumeration returns is yielded.
-        return EnumerateFiltered(null, null, null, EntryKind.All, EntryFlags.All);
+        return EnumerateFiltered(null, null, null, EntryKind.Default, EntryFlags.GetAllEntries);
     }
 
     /// <summary>
@@ -155,30 +155,30 @@ public sealed class ShellItem : NamedEntry
     #region <<Properties>>
 
     /// <summary>
-    /// Gets whether the entry has the Applied flag.
+    /// Gets whether the entry has the Translated flag.
     /// </summary>
     public override bool IsAvailable()
     {
         // Return the characteristic
-        return (Attributes() & EntryFlags.Applied) != 0;
+        return (Attributes() & EntryFlags.Translated) != 0;
     }
 
     /// <summary>
-    /// Gets whether the entry has the Superseded flag.
+    /// Gets whether the entry has the Detected flag.
     /// </summary>
     public bool IsSuperseded()
     {
         // Return the characteristic
-        return (Attributes() & EntryFlags.Superseded) != 0;
+        return (Attributes() & EntryFlags.Detected) != 0;
     }
 
     /// <summary>
-    /// Gets whether the entry has the Obsoleted flag.
+    /// Gets whether the entry has the BuildEntry flag.
     /// </summary>
     public bool IsObsoleted()
     {
         // Return the characteristic
-        return (Attributes() & EntryFlags.Obsoleted) != 0;
+        return (Attributes() & EntryFlags.BuildEntry) != 0;
     }
 
 
@@ -304,7 +304,7 @@ public sealed class ShellItem : NamedEntry
         uint result;
         // These three kinds are queried by name, location, version and kind. All other kinds are
         // queried by name only.
-        if ((this.GetKind() == EntryKind.UserManaged) || (this.GetKind() == EntryKind.UserUnmanaged) || (this.GetKind() == EntryKind.WinApis))
+        if ((this.GetKind() == EntryKind.OriginalStrings) || (this.GetKind() == EntryKind.TeamStrings) || (this.GetKind() == EntryKind.WinApis))
         {
             result = NativeApi.GetEntryProperty(this.Name(), this.Location(), this.GetVersion(), this.GetKind(), property, buffer, ref length);
             if (result == 234)

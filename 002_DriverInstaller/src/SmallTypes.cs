@@ -37,11 +37,11 @@ public static class DateMath
 /// <summary>
 /// Base of objects bound to one cell of a grid: it keeps the context of that cell.
 /// </summary>
-public class CellBoundObject
+public class GridBase2
 {
     private GridCellContext context;
 
-    public CellBoundObject(GridCellContext context)
+    public GridBase2(GridCellContext context)
     {
         this.context = context;
     }
