@@ -57,7 +57,7 @@ public sealed class ArrayGrid : GridCell
     /// <summary>
     /// Returns the cell used for the specified row and column.
     /// </summary>
-    public override Cell2 GetColumn(int row, int column)
+    public override Cell2 GetCell(int row, int column)
     {
         // The corner is tested first because it is both a fixed row and a fixed column. With one
         // fixed row and column, (0,0) is the corner, (0,3) a header, (3,0) a row header and (2,2)

@@ -135,7 +135,7 @@ public sealed class ComClassInfo : IEquatable<ComClassInfo>
     /// <summary>
     /// Gets the package the driver belongs to.
     /// </summary>
-    public PackageNode Options()
+    public PackageNode Package()
     {
         return this.package;
     }

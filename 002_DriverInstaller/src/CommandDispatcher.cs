@@ -220,11 +220,11 @@ public sealed class CommandDispatcher
                 if (string.Compare(device_class, ComponentCatalog2.GetFriendlyName(RegisteredProvider.ProviderId), true) == 0)
                 {
                     // USB device
-                    if (installation.GetPrimaryEntries().ContainsKey(RegisteredProvider.ProviderId))
+                    if (installation.GetDevices().ContainsKey(RegisteredProvider.ProviderId))
                     {
                         // Contains keeps devices unique when the same class or device is requested
                         // more than once.
-                        foreach (Component usb_device in installation.GetPrimaryEntries()[RegisteredProvider.ProviderId])
+                        foreach (Component usb_device in installation.GetDevices()[RegisteredProvider.ProviderId])
                         {
                             if (!devices.Contains(usb_device))
                             {
@@ -236,9 +236,9 @@ public sealed class CommandDispatcher
                 if (string.Compare(device_class, ComponentCatalog2.GetFriendlyName(MachineRegistration.ClassId), true) == 0)
                 {
                     // PCI device
-                    if (installation.GetPrimaryEntries().ContainsKey(MachineRegistration.ClassId))
+                    if (installation.GetDevices().ContainsKey(MachineRegistration.ClassId))
                     {
-                        foreach (Component pci_device in installation.GetPrimaryEntries()[MachineRegistration.ClassId])
+                        foreach (Component pci_device in installation.GetDevices()[MachineRegistration.ClassId])
                         {
                             if (!devices.Contains(pci_device))
                             {
@@ -247,12 +247,12 @@ public sealed class CommandDispatcher
                         }
                     }
                 }
-                if (string.Compare(device_class, ComponentCatalog2.GetFriendlyName(ToolIds.DriverToolId), true) == 0)
+                if (string.Compare(device_class, ComponentCatalog2.GetFriendlyName(ToolIds.NetClassId), true) == 0)
                 {
                     // ethernet device
-                    if (installation.GetPrimaryEntries().ContainsKey(ToolIds.DriverToolId))
+                    if (installation.GetDevices().ContainsKey(ToolIds.NetClassId))
                     {
-                        foreach (Component ethernet_device in installation.GetPrimaryEntries()[ToolIds.DriverToolId])
+                        foreach (Component ethernet_device in installation.GetDevices()[ToolIds.NetClassId])
                         {
                             if (!devices.Contains(ethernet_device))
                             {
@@ -266,7 +266,7 @@ public sealed class CommandDispatcher
             {
                 // A plain argument selects at most the first device whose identifier matches
                 // exactly, with a case-sensitive comparison.
-                foreach (Component installed_device in installation.GetAllPrimaryEntries())
+                foreach (Component installed_device in installation.GetAllDevices())
                 {
                     if (installed_device.GetKeyName() == device_string)
                     {

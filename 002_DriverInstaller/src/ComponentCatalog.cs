@@ -19,7 +19,7 @@ public static class ComponentCatalog
     /// <summary>
     /// Returns each installed transport layer file with the given file name, with its version.
     /// </summary>
-    public static ComponentInfo[] QueryVersion(string name)
+    public static ComponentInfo[] FindTransportLayers(string name)
     {
         List<ComponentInfo> components = new List<ComponentInfo>();
         List<string> paths = new List<string>();
@@ -95,7 +95,7 @@ public static class ComponentCatalog
         /// <summary>
         /// Full path of the component's file.
         /// </summary>
-        public string GetDriverName()
+        public string GetPath()
         {
             return path;
         }

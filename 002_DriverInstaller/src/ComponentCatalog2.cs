@@ -95,7 +95,7 @@ public sealed class ComponentCatalog2
     /// <summary>
     /// Returns a copy of the discovered components per provider.
     /// </summary>
-    public EntryMap<Guid, Component[]> GetPrimaryEntries()
+    public EntryMap<Guid, Component[]> GetDevices()
     {
         return new EntryMap<Guid, Component[]>(m_devices);
     }
@@ -103,7 +103,7 @@ public sealed class ComponentCatalog2
     /// <summary>
     /// Returns all discovered components.
     /// </summary>
-    public Component[] GetAllPrimaryEntries()
+    public Component[] GetAllDevices()
     {
         List<Component> components = new List<Component>();
 
@@ -118,7 +118,7 @@ public sealed class ComponentCatalog2
     /// <summary>
     /// Returns a copy of the discovered packages per provider.
     /// </summary>
-    public EntryMap<Guid, PackageNode[]> GetFallbackEntries()
+    public EntryMap<Guid, PackageNode[]> GetPackages()
     {
         return new EntryMap<Guid, PackageNode[]>(m_packages);
     }
@@ -177,13 +177,13 @@ public sealed class ComponentCatalog2
             m_packages.Clear();
             m_packages[MachineRegistration.ClassId] = ComponentLoader.LoadPackages(MachineRegistration.ClassId);
             m_packages[RegisteredProvider.ProviderId] = ComponentLoader.LoadPackages(RegisteredProvider.ProviderId);
-            m_packages[ToolIds.DriverToolId] = ComponentLoader.LoadPackages(ToolIds.DriverToolId);
+            m_packages[ToolIds.NetClassId] = ComponentLoader.LoadPackages(ToolIds.NetClassId);
 
             // create the components for the discovered packages.
             m_devices.Clear();
             m_devices[MachineRegistration.ClassId] = ComponentFactory.CreateComponents(MachineRegistration.ClassId, m_packages[MachineRegistration.ClassId]);
             m_devices[RegisteredProvider.ProviderId] = ComponentFactory.CreateComponents(RegisteredProvider.ProviderId, m_packages[RegisteredProvider.ProviderId]);
-            m_devices[ToolIds.DriverToolId] = ComponentFactory.CreateComponents(ToolIds.DriverToolId, m_packages[ToolIds.DriverToolId]);
+            m_devices[ToolIds.NetClassId] = ComponentFactory.CreateComponents(ToolIds.NetClassId, m_packages[ToolIds.NetClassId]);
 
             Trace.WriteLine(StringTable.GetString(289377910));
             PrintPackages();
@@ -208,11 +208,11 @@ public sealed class ComponentCatalog2
 
     public int GetDeviceCount(Guid id)
     {
-        // GetPrimaryEntries builds a new copy on each call; an id that is missing or mapped to
+        // GetDevices builds a new copy on each call; an id that is missing or mapped to
         // null counts as zero.
-        if (GetPrimaryEntries().ContainsKey(id) && GetPrimaryEntries()[id] != null)
+        if (GetDevices().ContainsKey(id) && GetDevices()[id] != null)
         {
-            return GetPrimaryEntries()[id].Length;
+            return GetDevices()[id].Length;
         }
 
         return 0;
@@ -221,7 +221,7 @@ public sealed class ComponentCatalog2
     /// <summary>
     /// Compares two components by their version text.
     /// </summary>
-    public static int CompareEntries(Component first, Component second)
+    public static int CompareDevices(Component first, Component second)
     {
         // Null sorts before any component, and a null version text sorts before any version text.
         if (first == null && second == null) return 0;
@@ -296,7 +296,7 @@ public sealed class ComponentCatalog2
             }
             else if (component.GetOwner() != null)
             {
-                package = component.GetOwner().Options();
+                package = component.GetOwner().Package();
             }
             else
             {
@@ -461,7 +461,7 @@ public sealed class ComponentCatalog2
             {
                 providerName = MachineRegistration.DisplayName;
             }
-            else if (providerId == ToolIds.DriverToolId)
+            else if (providerId == ToolIds.NetClassId)
             {
                 providerName = StringTable.GetString(289374677);
             }
@@ -507,7 +507,7 @@ public sealed class ComponentCatalog2
                             Trace.WriteLine(String.Format(StringTable.GetString(289374431), driverFile.Name(), driverFile.Version() == null ? StringTable.GetString(289377544) : driverFile.Version().ToString()));
                             Trace.WriteLine(String.Format(StringTable.GetString(289374640), driverFile.Key()));
 
-                            PackageNode package = driverFile.Options();
+                            PackageNode package = driverFile.Package();
 
                             if (package == null)
                             {
@@ -536,7 +536,7 @@ public sealed class ComponentCatalog2
                 // provider.
                 if (providerId == MachineRegistration.ClassId)
                 {
-                    Trace.WriteLine(String.Format(StringTable.GetString(289375067), MachineRegistration.GetRegisteredCount(), MachineRegistration.ReadDefaultSetting()));
+                    Trace.WriteLine(String.Format(StringTable.GetString(289375067), MachineRegistration.GetFilterCount(), MachineRegistration.ReadFilterLimit()));
 
                     if (MachineRegistration.GetContext() != null && MachineRegistration.GetContext().GetProduct() != null)
                     {

@@ -16,9 +16,9 @@ public static class ComponentFactory
         {
             return MachineRegistration.ResolveFromItems(packages);
         }
-        if (id == ToolIds.DriverToolId)
+        if (id == ToolIds.NetClassId)
         {
-            return ToolIds.ResolveTools(packages);
+            return ToolIds.ResolveDevices(packages);
         }
         return new Component[0];
     }

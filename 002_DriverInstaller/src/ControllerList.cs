@@ -17,17 +17,17 @@ public sealed class ControllerList : ICellController
     {
     }
 
-    public ICellController GetTool(Type type)
+    public ICellController GetController(Type type)
     {
         return controllers.FindByType(type);
     }
 
-    public void AddTool(ICellController controller)
+    public void AddController(ICellController controller)
     {
         controllers.Add(controller);
     }
 
-    public void RemoveTool(ICellController controller)
+    public void RemoveController(ICellController controller)
     {
         controllers.Remove(controller);
     }

@@ -37,7 +37,7 @@ public sealed class DependencyResolver
     {
         for (int i = operations.Count - 1; i >= 0; i--)
         {
-            if (operations[i].getDriver() == device)
+            if (operations[i].getDevice() == device)
             {
                 return operations[i];
             }

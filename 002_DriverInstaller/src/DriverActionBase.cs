@@ -14,7 +14,7 @@ public abstract class DriverActionBase : ResolvedReference
         device = value;
     }
 
-    public override Component getDriver()
+    public override Component getDevice()
     {
         return device;
     }
@@ -42,7 +42,7 @@ public abstract class DriverActionBase : ResolvedReference
         ComClassInfo file = getPackage().FindFileById(classId);
         if (file == null)
         {
-            throw new Exception(string.Format("No counterpart found for {0} in driver {1}", getPackage(), getDriver()));
+            throw new Exception(string.Format("No counterpart found for {0} in driver {1}", getPackage(), getDevice()));
         }
         return file;
     }

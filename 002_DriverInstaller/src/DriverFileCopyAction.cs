@@ -16,7 +16,7 @@ public sealed class DriverFileCopyAction : DriverActionBase
 
     public override string GetDisplayName()
     {
-        return string.Format("Installing {0} on {1}", getPackage(), getDriver());
+        return string.Format("Installing {0} on {1}", getPackage(), getDevice());
     }
 
     public override void Run(out bool rebootRequired)
@@ -31,7 +31,7 @@ public sealed class DriverFileCopyAction : DriverActionBase
             File.Copy(pair.GetKey(), pair.GetValue(), true);
         }
 
-        Trace.WriteLine(string.Format("Installing driver {0} from {1} for {2}", driver, driver.Key(), getDriver().GetKeyName()));
+        Trace.WriteLine(string.Format("Installing driver {0} from {1} for {2}", driver, driver.Key(), getDevice().GetKeyName()));
         DriverFileHelper.InstallDriver(driver.Key(), out rebootRequired);
         setInstallStatus(InstallStatus.Succeeded);
     }

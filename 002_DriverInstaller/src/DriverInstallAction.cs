@@ -14,7 +14,7 @@ public sealed class DriverInstallAction : DriverActionBase
 
     public override string GetDisplayName()
     {
-        return string.Format("Installing {0} on {1}", getPackage(), getDriver());
+        return string.Format("Installing {0} on {1}", getPackage(), getDevice());
     }
 
     public override void Run(out bool rebootRequired)
@@ -22,8 +22,8 @@ public sealed class DriverInstallAction : DriverActionBase
         rebootRequired = false;
         setInstallStatus(InstallStatus.None);
 
-        ComClassInfo driver = FindDriverFile(ToolIds.DriverToolId);
-        Trace.WriteLine(string.Format("Installing driver {0} from {1} for {2}", driver, driver.Key(), getDriver().GetKeyName()));
+        ComClassInfo driver = FindDriverFile(ToolIds.NetClassId);
+        Trace.WriteLine(string.Format("Installing driver {0} from {1} for {2}", driver, driver.Key(), getDevice().GetKeyName()));
         DriverFileHelper.InstallDriver(driver.Key(), out rebootRequired);
         setInstallStatus(InstallStatus.Succeeded);
     }

@@ -40,7 +40,7 @@ public sealed class DriverInstallTask : DriverActionBase
     /// </summary>
     private MachineRegistration getAdapter()
     {
-        return (MachineRegistration)getDriver();
+        return (MachineRegistration)getDevice();
     }
 
     public bool IsRetryEnabled()
@@ -82,12 +82,12 @@ public sealed class DriverInstallTask : DriverActionBase
         // 13, the registered count has reached it, and retry is enabled.
         if (
             (MachineRegistration.GetContext() == null) &&
-            (MachineRegistration.ReadDefaultSetting() >= 0) &&
-            (MachineRegistration.GetRegisteredCount() >= MachineRegistration.ReadDefaultSetting()) &&
-            (MachineRegistration.ReadDefaultSetting() < 14) &&
+            (MachineRegistration.ReadFilterLimit() >= 0) &&
+            (MachineRegistration.GetFilterCount() >= MachineRegistration.ReadFilterLimit()) &&
+            (MachineRegistration.ReadFilterLimit() < 14) &&
             IsRetryEnabled())
         {
-            MachineRegistration.WriteDefaultSetting(MachineRegistration.GetRegisteredCount() + 1);
+            MachineRegistration.WriteFilterLimit(MachineRegistration.GetFilterCount() + 1);
         }
 
         // The configurator is created for each install and released in ReleaseResources, so

@@ -192,13 +192,13 @@ public sealed class DriverListGrid : Grid
             {
                 driverSource = driver.Title();
             }
-            else if (driverPackage.Options() == null)
+            else if (driverPackage.Package() == null)
             {
                 driverSource = driver.Summary();
             }
             else
             {
-                driverSource = driverPackage.Options().ToString();
+                driverSource = driverPackage.Package().ToString();
             }
 
             this[rowIndex, 0] = new GridBase(driver.GetDisplayName());
@@ -267,7 +267,7 @@ public sealed class DriverListGrid : Grid
 
                 // Matches by reference, so only the exact Component object placed in the row can
                 // disable it; references marked as updates never disable a row.
-                if (!notInstalledPackage.isUpdate() && notInstalledPackage.getDriver() == driver)
+                if (!notInstalledPackage.isUpdate() && notInstalledPackage.getDevice() == driver)
                 {
                     rowEnabled = false;
                     break;

@@ -78,14 +78,14 @@ public class EditableCell : Cell2
             m_controllers = new ControllerList();
         }
 
-        m_controllers.AddTool(controller);
+        m_controllers.AddController(controller);
     }
 
     public void RemoveController(ICellController controller)
     {
         if (m_controllers != null)
         {
-            m_controllers.RemoveTool(controller);
+            m_controllers.RemoveController(controller);
         }
     }
 
@@ -93,7 +93,7 @@ public class EditableCell : Cell2
     {
         if (m_controllers != null)
         {
-            return m_controllers.GetTool(type);
+            return m_controllers.GetController(type);
         }
 
         return null;

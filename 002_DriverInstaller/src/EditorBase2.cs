@@ -142,7 +142,7 @@ public abstract class EditorBase2 : SourceGrid.Cells.Editors.EditorBase
             context.grid.ArrangeLinkedControls();
             ApplyCellViewProperties(context, Control());
             SetEditCell(context);
-            SetEditedValueSafe(context.column.GetModel().GetValueModel().GetValue(context));
+            SetEditedValueSafe(context.cell.GetModel().GetValueModel().GetValue(context));
             ShowControl(Control());
         }
     }
@@ -154,9 +154,9 @@ public abstract class EditorBase2 : SourceGrid.Cells.Editors.EditorBase
     {
         if (UseCellViewProperties)
         {
-            target.BackColor = context.column.GetView().GetBackColor();
-            target.ForeColor = context.column.GetView().ForeColor;
-            target.Font = context.column.GetView().GetFont();
+            target.BackColor = context.cell.GetView().GetBackColor();
+            target.ForeColor = context.cell.GetView().ForeColor;
+            target.Font = context.cell.GetView().GetFont();
         }
     }
 

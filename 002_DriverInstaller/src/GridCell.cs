@@ -62,7 +62,7 @@ public abstract class GridCell : ScrollHostPanel
     /// <summary>
     /// Returns the cell shown at the row and column, or null when there is none.
     /// </summary>
-    public abstract Cell2 GetColumn(int row, int column);
+    public abstract Cell2 GetCell(int row, int column);
 
     public GridViewBase GetCurrentView()
     {
@@ -88,7 +88,7 @@ public abstract class GridCell : ScrollHostPanel
     {
         if (!IsValidPosition(position))
             return null;
-        return GetColumn(position.Row, position.Column);
+        return GetCell(position.Row, position.Column);
     }
 
     private bool IsValidPosition(Position position)
@@ -349,7 +349,7 @@ public abstract class GridCell : ScrollHostPanel
                     Rectangle area = RangeToRectangle(GetCellRange(position));
                     if (!area.IntersectsWith(clip))
                         continue;
-                    Cell2 cell = GetColumn(row, column);
+                    Cell2 cell = GetCell(row, column);
                     if (cell == null || cell.GetView() == null)
                         continue;
                     GridCellContext context = new GridCellContext(this, position, cell);
@@ -705,8 +705,8 @@ public abstract class GridCell : ScrollHostPanel
         /// </summary>
         public void OnValueChanging(GridCellContext context, ItemState state)
         {
-            if (context.column != null && context.column.GetControllers() != null)
-                context.column.GetControllers().OnValueChanging(context, state);
+            if (context.cell != null && context.cell.GetControllers() != null)
+                context.cell.GetControllers().OnValueChanging(context, state);
         }
 
         /// <summary>
@@ -715,8 +715,8 @@ public abstract class GridCell : ScrollHostPanel
         /// </summary>
         public void OnValueChanged(GridCellContext context, EventArgs e)
         {
-            if (context.column != null && context.column.GetControllers() != null)
-                context.column.GetControllers().OnValidated(context, e);
+            if (context.cell != null && context.cell.GetControllers() != null)
+                context.cell.GetControllers().OnValidated(context, e);
             grid.InvalidateCell(context.position);
         }
     }

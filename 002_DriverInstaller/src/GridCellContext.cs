@@ -26,13 +26,13 @@ public struct GridCellContext
     /// Cell position
     /// </summary>
     public Position position;
-    public Cell2 column;
+    public Cell2 cell;
     public GridCell grid;
 
     public GridCellContext(GridCell grid, Position cellPosition, Cell2 cell)
     {
         position = cellPosition;
-        column = cell;
+        this.cell = cell;
         this.grid = grid;
     }
 
@@ -42,18 +42,18 @@ public struct GridCellContext
         this.grid = grid;
         // The grid must not be null here, because the cell is looked up from the grid at this
         // position.
-        column = this.grid.GetCell(position);
+        cell = this.grid.GetCell(position);
     }
 
     public Size MeasureSize(Size availableSizeForPrinting)
     {
         // A context without a cell measures as Size.Empty, even when it has no grid.
-        if (column == null)
+        if (cell == null)
             return Size.Empty;
         if (grid == null)
             throw new AutoScrollNotSupportedException("Cell not in a valid grid.");
 
-        Size cellsize = column.GetView().GetPrintingSize(this, availableSizeForPrinting);
+        Size cellsize = cell.GetView().GetPrintingSize(this, availableSizeForPrinting);
 
         Range range = grid.GetCellRange(position);
 
@@ -67,15 +67,15 @@ public struct GridCellContext
 
     public void BeginEdit()
     {
-        if (column == null)
+        if (cell == null)
             throw new AutoScrollNotSupportedException("Cell null for cell position " + position.ToString());
         if (grid == null)
             throw new AutoScrollNotSupportedException("Cell not in a valid grid.");
 
         // A missing editor or disabled editing returns silently instead of throwing.
-        if (this.column.GetEditor() == null)
+        if (this.cell.GetEditor() == null)
             return;
-        if (this.column.GetEditor().EnableEdit == false)
+        if (this.cell.GetEditor().EnableEdit == false)
             return;
 
         // Returning here when already editing keeps the start events from being raised twice for
@@ -91,7 +91,7 @@ public struct GridCellContext
         grid.GetSelection().OnCellStartingEdit(this, cancel);
         if (cancel.Cancel == false)
         {
-            this.column.GetEditor().StartEditing(this);
+            this.cell.GetEditor().StartEditing(this);
             grid.GetSelection().OnCellStartedEdit(this, EventArgs.Empty);
         }
     }
@@ -102,16 +102,16 @@ public struct GridCellContext
     /// <returns></returns>
     public bool EndEdit(bool cancelEditing)
     {
-        if (column == null)
+        if (cell == null)
             return true;
         if (grid == null)
             return true;
-        if (this.column.GetEditor() != null && this.column.GetEditor().IsEditing)
+        if (this.cell.GetEditor() != null && this.cell.GetEditor().IsEditing)
         {
             // The context comes from the editor rather than from this struct, so the ended-edit
             // event names the position that was actually being edited.
-            GridCellContext editContext = this.column.GetEditor().EditCellContext;
-            bool endOk = this.column.GetEditor().EndEditing(cancelEditing);
+            GridCellContext editContext = this.cell.GetEditor().EditCellContext;
+            bool endOk = this.cell.GetEditor().EndEditing(cancelEditing);
 
             // Ended-edit is raised only when the editor's EndEdit returns true.
             if (endOk)
@@ -128,14 +128,14 @@ public struct GridCellContext
     /// <returns></returns>
     public bool IsEditing()
     {
-        if (column == null)
+        if (cell == null)
             return false;
         if (grid == null)
             return false;
         // One cell object, and therefore one editor, can serve many positions; ArrayGrid uses a
         // single data cell for every data position. The editor's context must therefore match this
         // exact context.
-        return (this.column.GetEditor() != null && this.column.GetEditor().IsEditing && this.column.GetEditor().EditCellContext == this);
+        return (this.cell.GetEditor() != null && this.cell.GetEditor().IsEditing && this.cell.GetEditor().EditCellContext == this);
     }
 
     /// <summary>
@@ -146,7 +146,7 @@ public struct GridCellContext
     {
         // A cell is drawable unless its editor is editing this cell and does not allow drawing
         // under the edit control.
-        return column != null && (column.GetEditor() == null || column.GetEditor().EnableCellDrawOnEdit || !IsEditing());
+        return cell != null && (cell.GetEditor() == null || cell.GetEditor().EnableCellDrawOnEdit || !IsEditing());
     }
 
     /// <summary>
@@ -154,7 +154,7 @@ public struct GridCellContext
     /// </summary>
     public void Focus()
     {
-        if (column == null)
+        if (cell == null)
             return;
         if (grid == null)
             return;
@@ -168,15 +168,15 @@ public struct GridCellContext
     /// <returns></returns>
     public string GetDisplayText()
     {
-        if (column == null)
+        if (cell == null)
             return null;
 
         // Exceptions from the value model or the editor's conversion become display text, so a
         // single bad value does not stop drawing.
         try
         {
-            object val = this.column.GetModel().GetValueModel().GetValue(this);
-            if (this.column.GetEditor() == null)
+            object val = this.cell.GetModel().GetValueModel().GetValue(this);
+            if (this.cell.GetEditor() == null)
             {
                 if (val == null)
                     return string.Empty;
@@ -184,7 +184,7 @@ public struct GridCellContext
                     return val.ToString();
             }
             else
-                return this.column.GetEditor().FormatValue(val);
+                return this.cell.GetEditor().FormatValue(val);
         }
         catch (Exception ex)
         {
@@ -196,19 +196,19 @@ public struct GridCellContext
     /// The value
     /// </summary>
     /// <returns></returns>
-    public object GetValue2()
+    public object GetValue()
     {
         // The cell must not be null, because nothing here checks for it.
-        return this.column.GetModel().GetValueModel().GetValue(this);
+        return this.cell.GetModel().GetValueModel().GetValue(this);
     }
 
     /// <summary>
     /// Sets the value
     /// </summary>
     /// <param name="val"></param>
-    public void SetValue2(object val)
+    public void SetValue(object val)
     {
-        this.column.GetModel().GetValueModel().SetValue(this, val);
+        this.cell.GetModel().GetValueModel().SetValue(this, val);
     }
 
     /// <summary>
@@ -251,7 +251,7 @@ public struct GridCellContext
     public bool SameAs(GridCellContext obj)
     {
         // Cell and grid are compared by reference, not by value.
-        return position == obj.position && column == obj.column && grid == obj.grid;
+        return position == obj.position && cell == obj.cell && grid == obj.grid;
     }
 
     /// <summary>

@@ -90,7 +90,7 @@ public static class RichTextControllers
         public override void OnKeyDown(GridCellContext sender, KeyEventArgs e)
         {
             base.OnKeyDown(sender, e);
-            if (e.Handled || !e.Control || sender.column == null)
+            if (e.Handled || !e.Control || sender.cell == null)
                 return;
 
             FontStyle style;
@@ -101,12 +101,12 @@ public static class RichTextControllers
                 case Keys.U: style = FontStyle.Underline; break;
                 default: return;
             }
-            SourceGrid.Cells.Models.RichTextBox model = (SourceGrid.Cells.Models.RichTextBox)sender.column.GetModel().FindModel(typeof(SourceGrid.Cells.Models.RichTextBox));
+            SourceGrid.Cells.Models.RichTextBox model = (SourceGrid.Cells.Models.RichTextBox)sender.cell.GetModel().FindModel(typeof(SourceGrid.Cells.Models.RichTextBox));
             if (model == null)
                 return;
             Font font = model.GetSelectionFont(sender);
             if (font == null)
-                font = sender.column.GetView().GetFont();
+                font = sender.cell.GetView().GetFont();
             model.SetSelectionFont(sender, new Font(font, font.Style ^ style));
             e.Handled = true;
         }
@@ -129,7 +129,7 @@ public class GridDefaultBehavior : ItemPanelBase
 
     private static bool Allows(GridCellContext context, EditableMode mode)
     {
-        return context.column.GetEditor() != null && (context.column.GetEditor().EditableMode & mode) == mode;
+        return context.cell.GetEditor() != null && (context.cell.GetEditor().EditableMode & mode) == mode;
     }
 
     public override void OnMouseDown(GridCellContext sender, MouseEventArgs e)
@@ -178,7 +178,7 @@ public class GridDefaultBehavior : ItemPanelBase
             sender.BeginEdit();
         if (sender.IsEditing())
         {
-            sender.column.GetEditor().SendCharToEditor(e.KeyChar);
+            sender.cell.GetEditor().SendCharToEditor(e.KeyChar);
             e.Handled = true;
         }
     }
@@ -212,7 +212,7 @@ public sealed class CheckBoxCell : EditableCell
             if (size <= 0)
                 return;
             Rectangle box = new Rectangle(area.X + 3, area.Y + (area.Height - size) / 2, size, size);
-            ButtonState state = true.Equals(context.GetValue2()) ? ButtonState.Checked : ButtonState.Normal;
+            ButtonState state = true.Equals(context.GetValue()) ? ButtonState.Checked : ButtonState.Normal;
             ControlPaint.DrawCheckBox(graphics, box, state | ButtonState.Flat);
         }
 
@@ -245,7 +245,7 @@ public sealed class CheckBoxCell : EditableCell
 
         private static void Switch(GridCellContext context)
         {
-            context.SetValue2(!true.Equals(context.GetValue2()));
+            context.SetValue(!true.Equals(context.GetValue()));
         }
     }
 }

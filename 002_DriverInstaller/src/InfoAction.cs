@@ -24,7 +24,7 @@ public sealed class InfoAction : ResolvedReference
         return null;
     }
 
-    public override Component getDriver()
+    public override Component getDevice()
     {
         return null;
     }
@@ -41,9 +41,9 @@ public sealed class InfoAction : ResolvedReference
         }
 
         output.WriteLine("Devices:");
-        foreach (Guid providerId in installation.GetPrimaryEntries().Keys)
+        foreach (Guid providerId in installation.GetDevices().Keys)
         {
-            Component[] devices = installation.GetPrimaryEntries()[providerId];
+            Component[] devices = installation.GetDevices()[providerId];
             output.WriteLine("  {0} ({1}): {2}", ComponentCatalog2.GetFriendlyName(providerId), providerId, devices == null ? 0 : devices.Length);
             if (devices == null)
             {
@@ -64,7 +64,7 @@ public sealed class InfoAction : ResolvedReference
                 else
                 {
                     output.WriteLine("      driver: {0}  {1}", driver, driver.Key());
-                    output.WriteLine("      package: {0}", driver.Options() == null ? device.Summary() : driver.Options().ToString());
+                    output.WriteLine("      package: {0}", driver.Package() == null ? device.Summary() : driver.Package().ToString());
                 }
             }
         }

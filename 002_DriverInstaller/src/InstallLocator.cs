@@ -38,7 +38,7 @@ public sealed class InstallLocator : PackageNode
         // different driver file is tried with an exchange file that supplies the version.
         if (File.Exists(Path.Combine(Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289394213))))
         {
-            ComClassInfo info = BuildDriverFile(ToolIds.DriverToolId, Path.Combine(description, "Protocol_Plugins"), null, StringTable.GetString(289394213));
+            ComClassInfo info = BuildDriverFile(ToolIds.NetClassId, Path.Combine(description, "Protocol_Plugins"), null, StringTable.GetString(289394213));
             if (info != null)
             {
                 files.Add(info);
@@ -46,7 +46,7 @@ public sealed class InstallLocator : PackageNode
         }
         else
         {
-            ComClassInfo info = BuildDriverFile(ToolIds.DriverToolId, Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289394259), StringTable.GetString(289394250));
+            ComClassInfo info = BuildDriverFile(ToolIds.NetClassId, Path.Combine(description, "Protocol_Plugins"), StringTable.GetString(289394259), StringTable.GetString(289394250));
             if (info != null)
             {
                 files.Add(info);
@@ -70,7 +70,7 @@ public sealed class InstallLocator : PackageNode
     /// </summary>
     public static PackageNode[] GetInstalledLocators(Guid id)
     {
-        if (id == ToolIds.DriverToolId || id == MachineRegistration.ClassId)
+        if (id == ToolIds.NetClassId || id == MachineRegistration.ClassId)
         {
             string filePath = (string)Registry.GetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\VPI25", "ImagePath", null);
 

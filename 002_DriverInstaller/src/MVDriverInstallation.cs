@@ -663,7 +663,7 @@ public sealed class ToolTipBehavior : ItemPanelBase
         SourceGrid.Cells.Models.IToolTipText toolTipText;
         // A tooltip is only set when the column's model provides tooltip text and that text is not
         // empty.
-        if ((toolTipText = (SourceGrid.Cells.Models.IToolTipText)sender.column.GetModel().FindModel(typeof(SourceGrid.Cells.Models.IToolTipText))) != null)
+        if ((toolTipText = (SourceGrid.Cells.Models.IToolTipText)sender.cell.GetModel().FindModel(typeof(SourceGrid.Cells.Models.IToolTipText))) != null)
         {
             string text = toolTipText.GetToolTipText(sender);
             if (text != null &&
@@ -689,7 +689,7 @@ public sealed class ToolTipBehavior : ItemPanelBase
     protected void HideTooltip(GridCellContext sender, System.EventArgs e)
     {
         // Clears the text only for columns that could have set it, mirroring ShowTooltip.
-        if (sender.column.GetModel().FindModel(typeof(SourceGrid.Cells.Models.IToolTipText)) != null)
+        if (sender.cell.GetModel().FindModel(typeof(SourceGrid.Cells.Models.IToolTipText)) != null)
             sender.grid.SetToolTipText(null);
     }
     #endregion

@@ -65,7 +65,7 @@ public sealed class MachineRegistration : ProviderBase
         return "ObtaTec GigE Transport Layer";
     }
 
-    public static int GetRegisteredCount()
+    public static int GetFilterCount()
     {
         return m_filterCount;
     }
@@ -75,7 +75,7 @@ public sealed class MachineRegistration : ProviderBase
         m_filterCount = filterCount;
     }
 
-    public static int ReadDefaultSetting()
+    public static int ReadFilterLimit()
     {
         // Opened read-only, so reading needs no write access to the machine hive.
         using ( Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey( @"Software\MozillaPlugins\@obtatec.com/AVT GigE;version=1.0" ) )
@@ -95,7 +95,7 @@ public sealed class MachineRegistration : ProviderBase
         }
     }
 
-    public static void WriteDefaultSetting( int filterLimit )
+    public static void WriteFilterLimit( int filterLimit )
     {
         // Opened writable, which needs write access to the local machine hive.
         using ( Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey( @"Software\MozillaPlugins\@obtatec.com/AVT GigE;version=1.0", true ) )
@@ -154,7 +154,7 @@ public sealed class MachineRegistration : ProviderBase
 
         try
         {
-            ComponentCatalog.ComponentInfo[] aVersionInfo = ComponentCatalog.QueryVersion( "VimbaGigETL.cti" );
+            ComponentCatalog.ComponentInfo[] aVersionInfo = ComponentCatalog.FindTransportLayers( "VimbaGigETL.cti" );
             // More than one installed version aborts the whole scan through the outer catch and
             // returns an empty list.
             if ( aVersionInfo.Length > 1 )
@@ -169,7 +169,7 @@ public sealed class MachineRegistration : ProviderBase
                 // over.
                 SetContext( new RegistrationContext() );
                 GetContext().SetProduct( aVersionInfo[ 0 ] );
-                Trace.WriteLine( string.Format( "Found driver: {0} with version: {1}", Path.GetFileName( GetContext().GetProduct().GetDriverName() ), GetContext().GetProduct().GetVersion().ToString() ) );
+                Trace.WriteLine( string.Format( "Found driver: {0} with version: {1}", Path.GetFileName( GetContext().GetProduct().GetPath() ), GetContext().GetProduct().GetVersion().ToString() ) );
 
                 // check if current driver is present in the package items
                 foreach ( PackageNode oItem in p_aItems )
@@ -181,7 +181,7 @@ public sealed class MachineRegistration : ProviderBase
 
                         // The driver name is compared case-insensitively against the file name
                         // only, and the version must match exactly.
-                        if ( String.Compare( oClassInfo.Name(), Path.GetFileName( GetContext().GetProduct().GetDriverName() ), true ) == 0 && oClassInfo.Version() == GetContext().GetProduct().GetVersion() )
+                        if ( String.Compare( oClassInfo.Name(), Path.GetFileName( GetContext().GetProduct().GetPath() ), true ) == 0 && oClassInfo.Version() == GetContext().GetProduct().GetVersion() )
                         {
                             GetContext().SetClassInfo( oClassInfo );
                             break;
@@ -194,11 +194,11 @@ public sealed class MachineRegistration : ProviderBase
                     // The placeholder keeps GetClassInfo non-null so bound registrations below
                     // always have a class info.
                     GetContext().SetClassInfo( new ComClassInfo( ClassId, GetContext().GetProduct().GetName(), null, GetContext().GetProduct().GetVersion(), null ) );
-                    Trace.WriteLine( string.Format( "Driver not found in trasport layers retrived from vimba! Wrong version?: {0} ({1}) with version: {2}", "VimbaGigETL.cti", GetContext().GetProduct().GetDriverName(), GetContext().GetProduct().GetVersion() ) );
+                    Trace.WriteLine( string.Format( "Driver not found in trasport layers retrived from vimba! Wrong version?: {0} ({1}) with version: {2}", "VimbaGigETL.cti", GetContext().GetProduct().GetPath(), GetContext().GetProduct().GetVersion() ) );
                 }
                 else
                 {
-                    Trace.WriteLine( string.Format( "Driver {0} ({1}, version {2}) matched transport layer {3}", "VimbaGigETL.cti", GetContext().GetProduct().GetDriverName(), GetContext().GetProduct().GetVersion(), GetContext().GetClassInfo() ) );
+                    Trace.WriteLine( string.Format( "Driver {0} ({1}, version {2}) matched transport layer {3}", "VimbaGigETL.cti", GetContext().GetProduct().GetPath(), GetContext().GetProduct().GetVersion(), GetContext().GetClassInfo() ) );
                 }
             }
             else
@@ -245,7 +245,7 @@ public sealed class MachineRegistration : ProviderBase
                 // above.
                 if ( oComponent.IsFilterComponent() )
                 {
-                    SetFilterCount( GetRegisteredCount() + 1 );
+                    SetFilterCount( GetFilterCount() + 1 );
                 }
             }
 

@@ -67,7 +67,7 @@ public sealed class MainWindow : Form
             Cursor = Cursors.Default;
         }
         choices.Clear();
-        grid.LoadProducts(catalog.GetAllPrimaryEntries());
+        grid.LoadProducts(catalog.GetAllDevices());
         ApplyChoices();
     }
 
@@ -120,7 +120,7 @@ public sealed class MainWindow : Form
     /// </summary>
     private List<PackageNode> GetPackages(Component[] devices)
     {
-        EntryMap<Guid, PackageNode[]> entries = catalog.GetFallbackEntries();
+        EntryMap<Guid, PackageNode[]> entries = catalog.GetPackages();
         List<PackageNode> packages = null;
         foreach (Component device in devices)
         {

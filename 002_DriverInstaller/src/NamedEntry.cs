@@ -25,7 +25,7 @@ public abstract class NamedEntry
         this.kind = kind;
     }
 
-    public string GetVersion()
+    public string GetUserSid()
     {
         return userSid;
     }

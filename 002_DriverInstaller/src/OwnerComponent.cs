@@ -53,7 +53,7 @@ public class OwnerComponent : GridCell
     /// The name of the property in the fixed column, then the cell its definition gives for the
     /// item of the column.
     /// </summary>
-    public override Cell2 GetColumn(int row, int column)
+    public override Cell2 GetCell(int row, int column)
     {
         if (row < 0 || row >= definitions.Count)
             return null;

@@ -24,7 +24,7 @@ public abstract class ResolvedReference
     /// <summary>
     /// The device the operation works on, or null.
     /// </summary>
-    public abstract Component getDriver();
+    public abstract Component getDevice();
 
     /// <summary>
     /// Prepares the operation; the base resets the result of an earlier run.
@@ -110,12 +110,12 @@ public abstract class ResolvedReference
     /// </summary>
     public bool isUpdate()
     {
-        Component device = getDriver();
+        Component device = getDevice();
         PackageNode package = getPackage();
-        if (device == null || package == null || device.GetOwner() == null || device.GetOwner().Options() == null)
+        if (device == null || package == null || device.GetOwner() == null || device.GetOwner().Package() == null)
         {
             return false;
         }
-        return device.GetOwner().Options().GetName() == package.GetName();
+        return device.GetOwner().Package().GetName() == package.GetName();
     }
 }

@@ -306,11 +306,11 @@ public sealed class ShellItem : NamedEntry
         // queried by name only.
         if ((this.GetKind() == EntryKind.OriginalStrings) || (this.GetKind() == EntryKind.TeamStrings) || (this.GetKind() == EntryKind.WinApis))
         {
-            result = NativeApi.GetEntryProperty(this.Name(), this.Location(), this.GetVersion(), this.GetKind(), property, buffer, ref length);
+            result = NativeApi.GetEntryProperty(this.Name(), this.Location(), this.GetUserSid(), this.GetKind(), property, buffer, ref length);
             if (result == 234)
             {
                 buffer.Capacity = (int)++length;
-                result = NativeApi.GetEntryProperty(this.Name(), this.Location(), this.GetVersion(), this.GetKind(), property, buffer, ref length);
+                result = NativeApi.GetEntryProperty(this.Name(), this.Location(), this.GetUserSid(), this.GetKind(), property, buffer, ref length);
             }
         }
 

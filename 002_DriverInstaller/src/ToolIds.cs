@@ -12,7 +12,7 @@ public sealed class ToolIds : ProviderBase
     /// <summary>
     /// Class of the network adapters (GUID_DEVCLASS_NET).
     /// </summary>
-    public static readonly Guid DriverToolId = new Guid("4d36e972-e325-11ce-bfc1-08002be10318");
+    public static readonly Guid NetClassId = new Guid("4d36e972-e325-11ce-bfc1-08002be10318");
 
     /// <summary>
     /// Class of the USB devices (GUID_DEVCLASS_USB), served by the USB transport layer.
@@ -21,10 +21,10 @@ public sealed class ToolIds : ProviderBase
 
     static ToolIds()
     {
-        ComponentCatalog2.SetFriendlyName(DriverToolId, StringTable.GetString(289374677));
+        ComponentCatalog2.SetFriendlyName(NetClassId, StringTable.GetString(289374677));
     }
 
-    private ToolIds() : base(DriverToolId) { }
+    private ToolIds() : base(NetClassId) { }
 
     public override string Title()
     {
@@ -39,13 +39,13 @@ public sealed class ToolIds : ProviderBase
     /// <summary>
     /// Detects the present devices of the class and the driver each has from the given packages.
     /// </summary>
-    public static ToolIds[] ResolveTools(PackageNode[] packages)
+    public static ToolIds[] ResolveDevices(PackageNode[] packages)
     {
         List<ToolIds> tools = new List<ToolIds>();
         try
         {
             DriverFileHelper.RegistryEntry[] entries;
-            using (DriverFileHelper helper = new DriverFileHelper(DriverToolId))
+            using (DriverFileHelper helper = new DriverFileHelper(NetClassId))
             {
                 entries = helper.GetEntries();
             }
@@ -59,7 +59,7 @@ public sealed class ToolIds : ProviderBase
                     tool.LoadEntry(entry);
                     foreach (PackageNode package in packages)
                     {
-                        tool.owner = package.FindFileAtPath(DriverToolId, entry.GetInfPath());
+                        tool.owner = package.FindFileAtPath(NetClassId, entry.GetInfPath());
                         if (tool.owner != null)
                             break;
                     }

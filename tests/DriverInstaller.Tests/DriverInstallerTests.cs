@@ -282,11 +282,11 @@ public class DriverInstallerTests : IClassFixture<SeededMachine>
 
         // Without a pattern (the hidden text 289377978) versions compare as text: only values whose text
         // and numeric orders agree are used here.
-        Assert.True(ComponentCatalog2.CompareEntries(new VersionedDevice("1.2.0.0"), new VersionedDevice("1.3.0.0")) < 0);
-        Assert.True(ComponentCatalog2.CompareEntries(new VersionedDevice("2.0.0.0"), new VersionedDevice("1.3.0.0")) > 0);
-        Assert.Equal(0, ComponentCatalog2.CompareEntries(new VersionedDevice("1.2.0.0"), new VersionedDevice("1.2.0.0")));
-        Assert.True(ComponentCatalog2.CompareEntries(new VersionedDevice(null), new VersionedDevice("0.0.0.0")) < 0);
-        Assert.True(ComponentCatalog2.CompareEntries(null, new VersionedDevice(null)) < 0);
+        Assert.True(ComponentCatalog2.CompareDevices(new VersionedDevice("1.2.0.0"), new VersionedDevice("1.3.0.0")) < 0);
+        Assert.True(ComponentCatalog2.CompareDevices(new VersionedDevice("2.0.0.0"), new VersionedDevice("1.3.0.0")) > 0);
+        Assert.Equal(0, ComponentCatalog2.CompareDevices(new VersionedDevice("1.2.0.0"), new VersionedDevice("1.2.0.0")));
+        Assert.True(ComponentCatalog2.CompareDevices(new VersionedDevice(null), new VersionedDevice("0.0.0.0")) < 0);
+        Assert.True(ComponentCatalog2.CompareDevices(null, new VersionedDevice(null)) < 0);
     }
 
     [Fact]
@@ -304,7 +304,7 @@ public class DriverInstallerTests : IClassFixture<SeededMachine>
         // A product's driver file needs its second file as well.
         Assert.Null(universal.FindFileById(MachineRegistration.ClassId));
         // The device runs the matched file; the other camera's driver is of no package.
-        Component[] cameras = catalog.GetPrimaryEntries()[RegisteredProvider.ProviderId];
+        Component[] cameras = catalog.GetDevices()[RegisteredProvider.ProviderId];
         Assert.Equal(file, Array.Find(cameras, device => device.GetKeyName() == SeededMachine.Camera0).GetOwner());
         Assert.Null(Array.Find(cameras, device => device.GetKeyName() == SeededMachine.Camera1).GetOwner());
     }
@@ -327,7 +327,7 @@ public class DriverInstallerTests : IClassFixture<SeededMachine>
         FileVersionInfo expected = FileVersionInfo.GetVersionInfo(exchange);
         Assert.Equal(new Version(expected.FileMajorPart, expected.FileMinorPart, expected.FileBuildPart, expected.FilePrivatePart), file.Version());
         Assert.NotEqual(new Version(0, 0, 0, 0), file.Version());
-        Assert.Equal(ToolIds.DriverToolId, file.Id());
+        Assert.Equal(ToolIds.NetClassId, file.Id());
 
         // Without an exchange file the version is read from the driver file's text: the first entry
         // after a product version line, comments skipped, with its optional revision.

@@ -37,7 +37,7 @@ namespace SourceGrid.Cells
             public override void OnClick(GridCellContext sender, EventArgs e)
             {
                 base.OnClick(sender, e);
-                ColumnHeader header = sender.column as ColumnHeader;
+                ColumnHeader header = sender.cell as ColumnHeader;
                 Grid grid = sender.grid as Grid;
                 if (header == null || grid == null || !header.AutomaticSortEnabled)
                     return;

@@ -63,7 +63,7 @@ namespace SourceGrid.Cells.Controllers
         public override void OnMouseEnter(GridCellContext sender, EventArgs e)
         {
             base.OnMouseEnter(sender, e);
-            GridBase cell = sender.column as GridBase;
+            GridBase cell = sender.cell as GridBase;
             if (cell == null || string.IsNullOrEmpty(cell.ToolTipText))
                 return;
             sender.grid.GetToolTip().IsBalloon = m_isBalloon;

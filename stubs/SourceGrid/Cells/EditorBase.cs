@@ -95,7 +95,7 @@ namespace SourceGrid.Cells.Editors
 
         public Cell2 EditCell
         {
-            get { return m_editCellContext.column; }
+            get { return m_editCellContext.cell; }
         }
 
         public void SetEditCell(GridCellContext context)
@@ -131,7 +131,7 @@ namespace SourceGrid.Cells.Editors
         {
             if (value == null && !m_allowNull)
                 throw new ArgumentNullException("value", "The cell does not accept an empty value.");
-            context.SetValue2(ObjectToValue(value));
+            context.SetValue(ObjectToValue(value));
             return true;
         }
 

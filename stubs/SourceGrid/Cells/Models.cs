@@ -140,7 +140,7 @@ namespace SourceGrid.Cells.Models
             public Target(GridCellContext context)
             {
                 m_context = context;
-                EditorBase2 editor = context.column == null ? null : context.column.GetEditor() as EditorBase2;
+                EditorBase2 editor = context.cell == null ? null : context.cell.GetEditor() as EditorBase2;
                 if (editor != null && context.IsEditing() && editor.Control() is System.Windows.Forms.RichTextBox)
                 {
                     m_box = (System.Windows.Forms.RichTextBox)editor.Control();
@@ -148,11 +148,11 @@ namespace SourceGrid.Cells.Models
                     return;
                 }
                 m_box = new System.Windows.Forms.RichTextBox();
-                DevAge.Windows.Forms.RichText value = context.GetValue2() as DevAge.Windows.Forms.RichText;
+                DevAge.Windows.Forms.RichText value = context.GetValue() as DevAge.Windows.Forms.RichText;
                 if (value != null && value.Rtf != null)
                     m_box.Rtf = value.Rtf;
-                else if (context.GetValue2() != null)
-                    m_box.Text = context.GetValue2().ToString();
+                else if (context.GetValue() != null)
+                    m_box.Text = context.GetValue().ToString();
                 m_box.SelectAll();
             }
 
@@ -172,7 +172,7 @@ namespace SourceGrid.Cells.Models
             public void Store()
             {
                 if (!m_editing)
-                    m_context.SetValue2(new DevAge.Windows.Forms.RichText(m_box.Rtf));
+                    m_context.SetValue(new DevAge.Windows.Forms.RichText(m_box.Rtf));
             }
 
             public void Dispose()

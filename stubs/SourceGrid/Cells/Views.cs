@@ -325,7 +325,7 @@ namespace SourceGrid.Cells.Views
 
         protected override string GetDisplayText(GridCellContext context)
         {
-            DevAge.Windows.Forms.RichText value = context.GetValue2() as DevAge.Windows.Forms.RichText;
+            DevAge.Windows.Forms.RichText value = context.GetValue() as DevAge.Windows.Forms.RichText;
             if (value == null)
                 return base.GetDisplayText(context);
             return RichTextHelper.ExtractText(value);
