@@ -7,7 +7,7 @@ using SourceGrid;
 
 /// <summary>
 /// The grid control: a scrollable panel of rows and columns whose cells are asked for by position
-/// (GetColumn), so one cell object can serve many positions. It draws the cells with their views,
+/// (GetCell), so one cell object can serve many positions. It draws the cells with their views,
 /// passes mouse and keyboard events to the controllers of the cell under the mouse or in focus,
 /// keeps the selection, places the editing controls over their cells and tells the range
 /// listeners when cells change. The first rows and columns (GetFixedRows, GetFixedColumns) do not

@@ -661,7 +661,7 @@ public sealed class ToolTipBehavior : ItemPanelBase
     protected void ShowTooltip(GridCellContext sender, System.EventArgs e)
     {
         SourceGrid.Cells.Models.IToolTipText toolTipText;
-        // A tooltip is only set when the column's model provides tooltip text and that text is not
+        // A tooltip is only set when the cell's model provides tooltip text and that text is not
         // empty.
         if ((toolTipText = (SourceGrid.Cells.Models.IToolTipText)sender.cell.GetModel().FindModel(typeof(SourceGrid.Cells.Models.IToolTipText))) != null)
         {
@@ -688,7 +688,7 @@ public sealed class ToolTipBehavior : ItemPanelBase
     /// </summary>
     protected void HideTooltip(GridCellContext sender, System.EventArgs e)
     {
-        // Clears the text only for columns that could have set it, mirroring ShowTooltip.
+        // Clears the text only for cells that could have set it, mirroring ShowTooltip.
         if (sender.cell.GetModel().FindModel(typeof(SourceGrid.Cells.Models.IToolTipText)) != null)
             sender.grid.SetToolTipText(null);
     }

@@ -89,7 +89,7 @@ public sealed class MachineRegistration : ProviderBase
             else
             {
                 // -1 means the key itself is missing, distinct from a missing value, which yields
-                // DefaultSetting.
+                // DefaultFilterLimit.
                 return -1;
             }
         }

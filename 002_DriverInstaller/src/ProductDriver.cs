@@ -14,13 +14,13 @@ using System.Diagnostics;
   /// Called through Activator.CreateInstance in LoadDrivers, so every concrete subclass must expose
   /// a constructor with exactly these two parameter types.
   /// </summary>
-  protected ProductDriver(PackageRecord versionInfo, DateTime dtpTimeStamp)
+  protected ProductDriver(PackageRecord record, DateTime dtpTimeStamp)
   {
     this.SetGuid(Guid.Empty);
-    this.name = versionInfo.GetDisplayName();
-    this.productName = versionInfo.GetProductName();
-    this.version = versionInfo.GetVersion();
-    this.buildDate = versionInfo.GetInstallDate();
+    this.name = record.GetDisplayName();
+    this.productName = record.GetProductName();
+    this.version = record.GetVersion();
+    this.buildDate = record.GetInstallDate();
     this.fileDate = dtpTimeStamp;
 
     string strVersion = this.version.ToString();
@@ -34,21 +34,21 @@ using System.Diagnostics;
   {
     List<PackageNode> assembledPackages = new List<PackageNode>();
     string strSearchPattern = StringTable.GetString(289402182) + systemId.ToString() + StringTable.GetString(289402190);
-    List<PackageRecord> driverVersionInfoList = new List<PackageRecord>();
-    driverVersionInfoList.AddRange(PackageRecord.FindRelated(strSearchPattern));
-    foreach (PackageRecord versionInfo in driverVersionInfoList)
+    List<PackageRecord> records = new List<PackageRecord>();
+    records.AddRange(PackageRecord.FindRelated(strSearchPattern));
+    foreach (PackageRecord record in records)
     {
       // Records without a name are skipped entirely and never turned into packages.
-      if (versionInfo.GetDisplayName() != null)
+      if (record.GetDisplayName() != null)
       {
-        System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289402230), versionInfo.GetDisplayName(), versionInfo.GetVersion(), systemId));
+        System.Diagnostics.Trace.WriteLine(string.Format(StringTable.GetString(289402230), record.GetDisplayName(), record.GetVersion(), systemId));
         // When the record's file is missing, the date stays at DateTime.MinValue instead of
         // failing.
         DateTime dtpVersionDate = new DateTime();
-        FileInfo fiTemp = new FileInfo(versionInfo.GetLocalPackage());
+        FileInfo fiTemp = new FileInfo(record.GetLocalPackage());
         if (fiTemp.Exists)
           dtpVersionDate = fiTemp.CreationTime;
-        ProductDriver assembledPackage = (ProductDriver)Activator.CreateInstance(assembledPackageType, new object[] { versionInfo, dtpVersionDate });
+        ProductDriver assembledPackage = (ProductDriver)Activator.CreateInstance(assembledPackageType, new object[] { record, dtpVersionDate });
         // The id is set after construction because the constructor always resets it to Guid.Empty;
         // AddDriverPackages runs afterwards so it can read the id.
         assembledPackage.SetGuid(systemId);
