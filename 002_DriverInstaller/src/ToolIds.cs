@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 
 /// <summary>
-/// Device of the driver tool's class, the network (ethernet) adapters, and the ids of the device
+/// A device of the network (ethernet) adapter class, and the ids of the device
 /// classes the products serve besides RegisteredProvider and MachineRegistration. A device's driver is
 /// the package file installed from the device's driver INF.
 /// </summary>
@@ -41,7 +41,7 @@ public sealed class ToolIds : ProviderBase
     /// </summary>
     public static ToolIds[] ResolveDevices(PackageNode[] packages)
     {
-        List<ToolIds> tools = new List<ToolIds>();
+        List<ToolIds> devices = new List<ToolIds>();
         try
         {
             DriverFileHelper.RegistryEntry[] entries;
@@ -55,15 +55,15 @@ public sealed class ToolIds : ProviderBase
                 // One failing entry is traced and skipped.
                 try
                 {
-                    ToolIds tool = new ToolIds();
-                    tool.LoadEntry(entry);
+                    ToolIds device = new ToolIds();
+                    device.LoadEntry(entry);
                     foreach (PackageNode package in packages)
                     {
-                        tool.owner = package.FindFileAtPath(NetClassId, entry.GetInfPath());
-                        if (tool.owner != null)
+                        device.owner = package.FindFileAtPath(NetClassId, entry.GetInfPath());
+                        if (device.owner != null)
                             break;
                     }
-                    tools.Add(tool);
+                    devices.Add(device);
                 }
                 catch (Exception ex)
                 {
@@ -77,6 +77,6 @@ public sealed class ToolIds : ProviderBase
             Trace.WriteLine("Error reading the network devices");
             Trace.WriteLine(ex.ToString());
         }
-        return tools.ToArray();
+        return devices.ToArray();
     }
 }
